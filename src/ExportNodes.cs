@@ -6,7 +6,7 @@ using FlexCel.XlsAdapter;
 using System.Drawing;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraEditors.Repository;
-using bririzoLib;
+using exnLib;
 using ILVSLib;
 
 namespace norriVel
@@ -63,12 +63,12 @@ namespace norriVel
             {
                 // Measurement rows leave the position cell empty.
                 if (m_Cols[i - 1] == m_Frm.tlcObjPos &&
-                    bririzoLibUtils.IsMeasurementRow(strType)) continue;
+                    exnLibUtils.IsMeasurementRow(strType)) continue;
                 // The stored value is read as an ARGB integer and becomes a solid fill. Rows that
                 // are not measurements leave the cell blank. Each call registers a new format.
                 if (m_Cols[i - 1] == m_Frm.tlcColor) 
                 {
-                    if (bririzoLibUtils.IsMeasurementRow(strType)) 
+                    if (exnLibUtils.IsMeasurementRow(strType)) 
                         m_XLS.SetCellFormat(m_RowCntr, 
                                             i, 
                                             CreateFormat(Color.FromArgb((int)node.GetValue(m_Cols[i - 1])), 1));
@@ -77,7 +77,7 @@ namespace norriVel
                 // The expression goes through Func2View, and only for measurement rows.
                 if (m_Cols[i - 1] == m_Frm.tlcExpr) 
                 {
-                    if (bririzoLibUtils.IsMeasurementRow(strType)) 
+                    if (exnLibUtils.IsMeasurementRow(strType)) 
                         m_XLS.SetCellValue(m_RowCntr,
                                            i,
                                            ilLIB.Func2View(node.GetDisplayText(m_Cols[i - 1]).ToString()));
@@ -87,7 +87,7 @@ namespace norriVel
                 // their own unit.
                 if (m_Cols[i - 1] == m_Frm.tlcUnit)
                 {
-                    if (bririzoLibUtils.IsMeasurementRow(strType))
+                    if (exnLibUtils.IsMeasurementRow(strType))
                         m_XLS.SetCellValue(m_RowCntr,
                                            i,
                                            node.ParentNode.GetDisplayText(m_Cols[i - 1]));
@@ -107,13 +107,13 @@ namespace norriVel
                         m_XLS.SetCellValue(m_RowCntr, i, str2Put);
                     else
                         m_XLS.SetCellValue(m_RowCntr, i, node.GetValue(m_Cols[i - 1]));
-                    if (bririzoLibUtils.IsMeasurementRow(strType))    // if MSRMNT
+                    if (exnLibUtils.IsMeasurementRow(strType))    // if MSRMNT
                     {
                         if (m_MeasurementRowfmt == -1)
                             m_MeasurementRowfmt = CreateFormat(Color.Blue, 2);
                         m_XLS.SetCellFormat(m_RowCntr, i, m_MeasurementRowfmt);
                     }
-                    else if (bririzoLibUtils.IsGroupRow(strType))       // if GROUP
+                    else if (exnLibUtils.IsGroupRow(strType))       // if GROUP
                     {
                         if (m_GroupRowfmt == -1)
                             m_GroupRowfmt = CreateFormat(Color.Empty, 3);

@@ -8,9 +8,9 @@ using ILVSLib;
 
 using ILStandardLIB;
 
-using bririzoMsrmntsBaseUI;
+using exnMsrmntsBaseUI;
 
-using bririzoLib;
+using exnLib;
 
 using VectorDraw.Geometry;
 using VectorDraw.Professional.vdPrimaries;

@@ -82,7 +82,7 @@ namespace norriVel
     public DevExpress.XtraEditors.TextEdit teBlockValNum;
     private DevExpress.XtraEditors.LabelControl lblBlockVal;
     private DevExpress.XtraEditors.RadioGroup rgCount;
-    private bool IsMeasurementDescr { get { return Msrmnt.OperationMode == MeasurementOpMode.FlyMeasureCreate || Msrmnt.OperationMode == MeasurementOpMode.FlyMeasureInstanceCreate; } }
+    private bool IsMeasurementDescr { get { return Msrmnt.OperationMode == MeasurementOpMode.FlyMeasureCreate || Msrmnt.OperationMode == MeasurementOpMode.FlyMeasureInstanceCreate || !DrngMsrmnt; } }
     /// <summary>
     /// Count method, 1..4, matching the rgCount items. The setter indexes Items[value - 1], so a
     /// value outside 1..4 throws. A value whose item is disabled falls back to 1 ("mark").
@@ -934,7 +934,7 @@ namespace norriVel
         }
       }
 
-      if (Msrmnt.OperationMode == exnLib.MeasurementOpMode.FlyMeasureCreate)
+      if (Msrmnt.OperationMode == exnLib.MeasurementOpMode.FlyMeasureCreate || Msrmnt.OperationMode == exnLib.MeasurementOpMode.New)
         SetupNewMeasurement();
       else
         SetupExistingMeasurement();
@@ -1387,7 +1387,7 @@ namespace norriVel
       }
       else
       {
-        string sTmp = Proj.MdtrExec(ProjMdtrActions.SelectWBS, new WBSSelectionPrms() { SelMode = Proj.ProjType == (byte)enProjectType.BuildingEleMonitoring ? WBSSelMode.WBSLs : WBSSelMode.WBSWIs, CurWPGID = GetFirstWP(), MultiSelect = false, NoneVisible = true }, false) as string;
+        string sTmp = Proj.MdtrExec(ProjMdtrActions.WBSSelectDialog, new WBSSelectionPrms() { SelMode = Proj.ProjType == (byte)enProjectType.BuildingEleMonitoring ? WBSSelMode.WBSLs : WBSSelMode.WBSWIs, CurWPGID = GetFirstWP(), MultiSelect = false, NoneVisible = true }, false) as string;
 
         foreach (DataRow dr in Msrmnt.TblMeasurementWPs.Select("", "", DataViewRowState.CurrentRows))
           dr.Delete();

@@ -8,14 +8,14 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraEditors.Controls;
 
-using bririzoLib;
+using exnLib;
 using bririzoDrawings;
 using bririzoDrawings.UI;
-using bririzoMsrmnts2d;
-using bririzoMsrmnts2d.Data;
-using bririzoMsrmntsBase;
-using bririzoMsrmntsBaseUI;
-using bririzoMediatorLib;
+using exnMsrmnts2d;
+using exnMsrmnts2d.Data;
+using exnMsrmntsBase;
+using exnMsrmntsBaseUI;
+using exnMediatorLib;
 using ILVSLib;
 using ILStandardLIB;
 

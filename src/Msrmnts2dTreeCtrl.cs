@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using ILVSLib;
-using bririzoLib;
+using exnLib;
 using DevExpress.XtraBars;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.Columns;
@@ -15,12 +15,12 @@ using ILStandardLIB;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
-using bririzoMsrmnts2d;
-using bririzoMsrmntsBase;
+using exnMsrmnts2d;
+using exnMsrmntsBase;
 using Licensing;
 using Extensions;
 using DevExpress.Utils.Drawing;
-using bririzoMsrmntsBaseUI;
+using exnMsrmntsBaseUI;
 using DevExpress.Utils;
 using VectorDraw.Professional.vdObjects;
 
@@ -60,7 +60,7 @@ namespace norriVel
 		/// </summary>
 		public static void AssignMsrmntToItems(Guid operationId, Base2dTreeCtrl base2dTreeCtrl, Guid msrmntId)
 		{
-			var measurement = MsrmntBase.LoadMeasurement(operationId, base2dTreeCtrl.Proj, msrmntId, MsrmntClassType.Measurements2d) as Msrmnt2d;
+			var measurement = MsrmntBase.LoadMeasurement(operationId, base2dTreeCtrl.Proj, msrmntId, MsrmntClassType.Measurement2d) as Msrmnt2d;
 			base2dTreeCtrl.SetMsrmntVisibility(measurement.MSRMNTGID.ToString(), true);
 			using (var frmWPs = new MeasurementWPsFrm(operationId, base2dTreeCtrl.Proj, measurement))
 			{
@@ -252,7 +252,7 @@ namespace norriVel
 					GetHyperlink();
 					break;
 				case 23:
-					ilStandardLIB.OpenUri(Proj.MdtrExec(ProjMdtrActions.GetHyperlink, CurMsrmntId()) as string);
+					ilStandardLIB.OpenUri(Proj.MdtrExec(ProjMdtrActions.GetMeasurementHyperlink, CurMsrmntId()) as string);
 					break;
 				case 24:
 					EditMsrmnts();
@@ -309,14 +309,14 @@ namespace norriVel
 		void GetHyperlink()
 		{
 			if (CurMsrmntId() == Guid.Empty) return;
-			var hyperlink = Proj.MdtrExec(ProjMdtrActions.GetHyperlink, CurMsrmntId());
+			var hyperlink = Proj.MdtrExec(ProjMdtrActions.GetMeasurementHyperlink, CurMsrmntId());
 			if (InputValueFrm.GetValue(ilStandardLIB.RsrcMngr.GetStrRsrc("EnterHyperlink"), ilStandardLIB.RsrcMngr.GetStrRsrc("Hyperlink"), "H", false, 400, ref hyperlink))
-				Proj.MdtrExec(ProjMdtrActions.SetHyperlink, new bririzoMediatorLib.ParameterClasses.HyperlinkPrms(CurMsrmntId(), hyperlink.ToString()));
+				Proj.MdtrExec(ProjMdtrActions.SetMeasurementHyperlink, new exnMediatorLib.ParameterClasses.HyperlinkPrms(CurMsrmntId(), hyperlink.ToString()));
 		}
 
 		protected override void BeforePopup()
 		{
-			var link = Proj.MdtrExec(ProjMdtrActions.GetHyperlink, CurMsrmntId()) as string;
+			var link = Proj.MdtrExec(ProjMdtrActions.GetMeasurementHyperlink, CurMsrmntId()) as string;
 			var barItem = GetButton("bbiHyperlink");
 			barItem.Visibility = string.IsNullOrEmpty(link) ? BarItemVisibility.Never : BarItemVisibility.Always;
 			barItem.Caption = link;
@@ -535,14 +535,14 @@ namespace norriVel
 					m_CurFocusedNodeKey = node[tlMain.KeyFieldName];
 					var sheetId = nodeType == (int)MsrmntNodeType.Sheet ? node.GetValue(tlcId).ToString() : node.GetValue(tlcParentId).ToString();
 					var r = MsrmntsBaseUIIntfc.OpenSheet(Proj, sheetId, false, DrawingOperationMode.Measurements);
-					if (r == bririzoLib.OpeningSheetResult.Failed) return true;
+					if (r == exnLib.OpeningSheetResult.Failed) return true;
 					if (nodeType == (int)MsrmntNodeType.Measurement)
 					{
 						var msrmntId = node.GetValue(tlcId).ToString();
 						// After a Saved result, the measurement is shown and the visibility of the
 						// whole sheet is re-read from the document, rather than toggling one
 						// layer.
-						if (r == bririzoLib.OpeningSheetResult.Saved)
+						if (r == exnLib.OpeningSheetResult.Saved)
 						{
 							CurDocCtrl.ShowMeasurements(msrmntId);
 							SetSheetMeasurementsVisibility(m_ActiveModule.CurDoc);
@@ -691,7 +691,7 @@ namespace norriVel
 				{
 					var unit = e.Node.GetValue(tlcUnit);
 					if (unit != null)
-						e.CellText = UnitsLIB.GetDisplayUnit(bririzoServices.BririzoAppServices.Lib.BaseToDisplayUnit, unit.ToString());
+						e.CellText = UnitsLIB.GetDisplayUnit(exnLib.exnServices.ExnAppServices.Lib.BaseToDisplayUnit, unit.ToString());
 					if (e.Column == tlcValue)
 					{
 						unit = e.Node.GetValue(tlcValue);

@@ -5,10 +5,10 @@ using VectorDraw.Professional.vdPrimaries;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdCollections;
 using VectorDraw.Geometry;
-using bririzoMsrmntsBaseUI;
-using bririzoLib;
-using bririzoMsrmnts2d;
-using bririzoMediatorLib;
+using exnMsrmntsBaseUI;
+using exnLib;
+using exnMsrmnts2d;
+using exnMediatorLib;
 
 namespace norriVel
 {

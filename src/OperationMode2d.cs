@@ -14,16 +14,16 @@ using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
-using bririzoLib;
-using bririzoLib.bririzoServices;
-using bririzoMsrmntsBase;
-using bririzoMsrmntsBaseUI;
-using bririzoMsrmnts2d;
-using bririzoMediatorLib.ParameterClasses;
+using exnLib;
+using exnLib.exnServices;
+using exnMsrmntsBase;
+using exnMsrmntsBaseUI;
+using exnMsrmnts2d;
+using exnMediatorLib.ParameterClasses;
 using VectorDraw.Professional.Constants;
 using AForge.Imaging;
 using ILStandardLIB;
-using bririzoProject;
+using exnProject;
 using VectorDraw.Professional.vdActionUtilities;
 using VectorDraw.Professional.ActionJobs;
 using System.Collections;
@@ -157,7 +157,7 @@ namespace norriVel
 
     private void bbiTableV1__Msrmnts2dTables_GetItemData(object sender, EventArgs e)
     {
-      IEnumerable<string> bt = from d in BririzoAppServices.Lib.Msrmnt2dTablesSpecs.AsEnumerable()
+      IEnumerable<string> bt = from d in ExnAppServices.Lib.Msrmnt2dTablesSpecs.AsEnumerable()
                                select string.Format("Tag={0};Caption={1}", d["DSId"].ToString(), d["DSDescription"].ToString());
       List<string> l = new List<string>(bt);
       BarMngr.FillDropDown(m_DocCtrl.bbiTableV1__Msrmnts2dTables, l, bbiTableV1__Msrmnts2dTables_ItemClick, m_DocCtrl.bmDoc.Categories["Assigned"]);
@@ -329,7 +329,7 @@ namespace norriVel
     private void CustomMeasurement_ItemClick(object sender, ItemClickEventArgs e)
     {
       // Single quotes are doubled so the tag can't break the DataTable filter expression.
-      DataRow[] rows = BririzoAppServices.Lib.Measurements.Select(string.Format("MSRMNTGID = '{0}'", e.Item.Tag.ToString().Replace("'", "''")));
+      DataRow[] rows = ExnAppServices.Lib.Measurements.Select(string.Format("MSRMNTGID = '{0}'", e.Item.Tag.ToString().Replace("'", "''")));
       // Zero or duplicate matching specs are ignored and no measurement is started.
       if (rows.Length != 1) return;
       // The stored MSRMNTType is stepped up by one to match the measurement type numbering used by
@@ -479,7 +479,7 @@ namespace norriVel
       // Links are rebuilt on every popup so that measurement specs added or renamed since the last
       // popup show up.
       m_DocCtrl.ppCustomMeasurements.ItemLinks.Clear(); // clear all previously had links
-      DataRow[] rows = BririzoAppServices.Lib.Measurements.Select("", "MSRMNTDescr"); // retrieve all measurements
+      DataRow[] rows = ExnAppServices.Lib.Measurements.Select("", "MSRMNTDescr"); // retrieve all measurements
       foreach (DataRow row in rows)
       { // search for the specific bar item, that might have been added previously
         BarButtonItem bb = null;
@@ -526,7 +526,7 @@ namespace norriVel
       else if (e.Item == m_DocCtrl.bbiFigLayerVisOnly) ShowThisLayerOnly(layerFig, false);
       else if (e.Item == m_DocCtrl.bbiShowAllLayers) ShowThisLayerOnly(null, true);
       else if (e.Item == m_DocCtrl.bbiEditHyperlink) EditHyperlink(fig);
-      else if (e.Item == m_DocCtrl.bbiHyperlink) ilStandardLIB.OpenUri(Proj.MdtrExec(ProjMdtrActions.GetHyperlink, new Guid(fig.Layer.MeasurementGID()), false) as string); // MeasurementGid
+      else if (e.Item == m_DocCtrl.bbiHyperlink) ilStandardLIB.OpenUri(Proj.MdtrExec(ProjMdtrActions.GetMeasurementHyperlink, new Guid(fig.Layer.MeasurementGID()), false) as string); // MeasurementGid
       else if (e.Item == m_DocCtrl.bbiMoveFigureSide 
         || e.Item == m_DocCtrl.bbiMoveFigure 
         || e.Item == m_DocCtrl.bbiCopyFigureSide
@@ -568,7 +568,7 @@ namespace norriVel
           bool fromMsrmntLayer = fig.Layer.IsMeasurementLayer() && !fig.Layer.Lock;
           m_DocCtrl.bbiEditMeasurement.Enabled = fromMsrmntLayer;
           m_DocCtrl.bbiEditHyperlink.Enabled = fromMsrmntLayer;
-          string hlnk = Proj.MdtrExec(ProjMdtrActions.GetHyperlink, ilLIB.GetGuid(fig.Layer.MeasurementGID()), false) as string;
+          string hlnk = Proj.MdtrExec(ProjMdtrActions.GetMeasurementHyperlink, ilLIB.GetGuid(fig.Layer.MeasurementGID()), false) as string;
           m_DocCtrl.bbiHyperlink.Visibility = string.IsNullOrEmpty(hlnk) ? BarItemVisibility.Never : BarItemVisibility.Always;
           m_DocCtrl.bbiHyperlink.Caption = hlnk;
           m_DocCtrl.bbiHyperlink.Enabled = true;
@@ -680,7 +680,7 @@ namespace norriVel
       // The layer is captured before deletion, because it is recorded in the undo action after the
       // figure is removed.
       vdLayer l = fig.Layer;
-      IAction act = bririzoLib.ActionsList.CreateAction(typeof(bririzoDrawings.DrngDeleteFigureAction), new bririzoDrawings.DrngActionParams() { ParentActionsList = actionsList, Proj = Proj, Fig = fig, DocId = new Guid(m_DocCtrl.SheetGID) });
+      IAction act = exnLib.ActionsList.CreateAction(typeof(bririzoDrawings.DrngDeleteFigureAction), new bririzoDrawings.DrngActionParams() { ParentActionsList = actionsList, Proj = Proj, Fig = fig, DocId = new Guid(m_DocCtrl.SheetGID) });
       AlcMultiline.DeleteFig(fig);
       act.Actions.Add(act, l);
     }
@@ -688,7 +688,7 @@ namespace norriVel
     public override void DeleteMsrmntFigures(KeyValuePair<vdLayer, List<vdFigure>> msrmntFigs, IActionsList actionsList)
     {
       Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, msrmntFigs.Key, ((ilUserControl)m_DocCtrl).OperationId) as Msrmnt2d;
-      IAction act = bririzoLib.ActionsList.CreateAction(typeof(MsrmntDeleteFiguresAction), new MsrmntActionParams() { ParentActionsList = actionsList, Info = msrmnt });      
+      IAction act = exnLib.ActionsList.CreateAction(typeof(MsrmntDeleteFiguresAction), new MsrmntActionParams() { ParentActionsList = actionsList, Info = msrmnt });      
       foreach (vdFigure fig in msrmntFigs.Value)      
         AlcMultiline.DeleteFig(fig);
       // All figures are deleted first and the measurement is then recalculated once into a single
@@ -951,9 +951,9 @@ namespace norriVel
     {
       Guid msrmntId = ilLIB.GetGuid(fig.Layer.MeasurementGID());
       if (msrmntId == Guid.Empty) return;
-      object o = Proj.MdtrExec(ProjMdtrActions.GetHyperlink, msrmntId, false);
+      object o = Proj.MdtrExec(ProjMdtrActions.GetMeasurementHyperlink, msrmntId, false);
       if (InputValueFrm.GetValue(RsrcMngr.GetStrRsrc("EnterHyperlink"), RsrcMngr.GetStrRsrc("Hyperlink"), "H", false, 400, ref o))
-        Proj.MdtrExec(ProjMdtrActions.SetHyperlink, new HyperlinkPrms(msrmntId, o.ToString()), false);
+        Proj.MdtrExec(ProjMdtrActions.SetMeasurementHyperlink, new HyperlinkPrms(msrmntId, o.ToString()), false);
     }
 
     private void UpdateNote(vdMText note, string noteText, double textHeight, Color TextColor)

@@ -5,7 +5,7 @@ namespace norriVel
     /// Options for gathering selected measurements, adding the work item unit column and unit and
     /// duplicate checks.
     /// </summary>
-    public class SelectWBSMsrmntsParams : bririzoMsrmnts2d.SelectMsrmntsParams
+    public class SelectWBSMsrmntsParams : exnMsrmnts2d.SelectMsrmntsParams
     {
         public TreeListColumn WPUnitClmn { get; set; }
         /// <summary>

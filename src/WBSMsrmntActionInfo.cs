@@ -1,7 +1,7 @@
 using System;
-using bririzoMsrmnts2d;
+using exnMsrmnts2d;
 using ILStandardLIB;
-using bririzoLib;
+using exnLib;
 
 namespace norriVel
 {

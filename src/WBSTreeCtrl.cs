@@ -13,14 +13,14 @@ using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.Nodes.Operations;
-using bririzoLib;
-using bririzoLib.bririzoServices;
-using bririzoLib.MainOps;
-using bririzoMediatorLib;
-using bririzoMediatorLib.ParameterClasses;
-using bririzoMsrmnts2d;
-using bririzoMsrmntsBase;
-using bririzoMsrmntsBaseUI;
+using exnLib;
+using exnLib.exnServices;
+using exnLib.MainOps;
+using exnMediatorLib;
+using exnMediatorLib.ParameterClasses;
+using exnMsrmnts2d;
+using exnMsrmntsBase;
+using exnMsrmntsBaseUI;
 using Extensions;
 using HostServices;
 using ILStandardLIB;
@@ -459,8 +459,8 @@ namespace norriVel
 				return;
 			// A measurement row takes its unit from its parent work item. Any other row uses its
 			// own WPUnit.
-			string unit = bririzoLibUtils.IsMeasurementRow(ObjType(tlMain.FocusedNode)) ? tlMain.FocusedNode.ParentNode.GetValue(tlcWPUnit).ToString() : tlMain.FocusedNode.GetValue(tlcWPUnit).ToString();
-			using (NewMsrmnt2dFrm mfrm = new NewMsrmnt2dFrm(Proj, UnitsLIB.UnitType(BririzoAppServices.Lib.UnitAliases, unit), DrawingOperationMode.DrawingGUI))
+			string unit = exnLibUtils.IsMeasurementRow(ObjType(tlMain.FocusedNode)) ? tlMain.FocusedNode.ParentNode.GetValue(tlcWPUnit).ToString() : tlMain.FocusedNode.GetValue(tlcWPUnit).ToString();
+			using (NewMsrmnt2dFrm mfrm = new NewMsrmnt2dFrm(Proj, UnitsLIB.UnitType(ExnAppServices.Lib.UnitAliases, unit), DrawingOperationMode.DrawingGUI))
 			{
 				if (mfrm.ShowDialog() != DialogResult.OK)
 					return;
@@ -549,7 +549,7 @@ namespace norriVel
 			string objType = "";
 			if (tlMain.FocusedNode != null)
 				objType = ObjType(tlMain.FocusedNode);
-			if (!bririzoLibUtils.IsMeasurementRow(objType))
+			if (!exnLibUtils.IsMeasurementRow(objType))
 				return;
 			// Only measurements with no sheet (an all-zero SheetGID) are deleted here. Drawn ones
 			// go through DeleteMeasurement.
@@ -611,7 +611,7 @@ namespace norriVel
 		private Guid CurMsrmntId()
 		{
 			if ((tlMain.FocusedNode != null) &&
-				bririzoLibUtils.IsMeasurementRow(ObjType(tlMain.FocusedNode)))
+				exnLibUtils.IsMeasurementRow(ObjType(tlMain.FocusedNode)))
 				return new Guid(tlMain.FocusedNode.GetValue(tlcMSRMNTGID).ToString());
 			else
 				return Guid.Empty;
@@ -627,7 +627,7 @@ namespace norriVel
 				if (tln == null)
 					return ns;
 				string objType = ObjType(tln);
-				if (bririzoLibUtils.IsMeasurementRow(objType))
+				if (exnLibUtils.IsMeasurementRow(objType))
 				{
 					// Same value as NodeIsMeasurement.
 					ns.msrmntNodeType = 3;
@@ -648,7 +648,7 @@ namespace norriVel
 				{
 					
 					ns.wpGID = new Guid(tln[tlMain.KeyFieldName].ToString());
-					ns.IsWP = bririzoLibUtils.IsWIRow(objType);
+					ns.IsWP = exnLibUtils.IsWIRow(objType);
 				}
 			}
 			return ns;
@@ -662,16 +662,16 @@ namespace norriVel
 			if (tlMain.Selection.Count == 1)
 			{
 				string objType = ObjType(tlMain.Selection[0]);
-				if (bririzoLibUtils.IsMeasurementRow(objType))
+				if (exnLibUtils.IsMeasurementRow(objType))
 					sel.Add(tlMain.Selection[0].GetValue(tlMain.ParentFieldName).ToString());
-				else if (bririzoLibUtils.IsWIRow(objType))
+				else if (exnLibUtils.IsWIRow(objType))
 					sel.Add(tlMain.Selection[0].GetValue(tlMain.KeyFieldName).ToString());
 			}
 			else
 			{
 				foreach (TreeListNode tln in tlMain.Selection)
 				{
-					if (bririzoLibUtils.IsWIRow(ObjType(tln)))
+					if (exnLibUtils.IsWIRow(ObjType(tln)))
 					{
 						string tlnGID = tln.GetValue(tlMain.KeyFieldName).ToString();
 						int p = sel.IndexOf(tlnGID);
@@ -731,7 +731,7 @@ namespace norriVel
 			bool freeForEdit =
 				Proj.Services.GetObjectMode(DataItem.DrawingObject,
 				Proj.Services.DocCode(Proj.ProjGID,
-					new Guid(bririzoLib.vdDocumentExt.DrawingGID(m_ActiveModule.CurDoc)),
+					new Guid(exnLib.vdDocumentExt.DrawingGID(m_ActiveModule.CurDoc)),
 					new Guid(CurDocCtrl.SheetGID))) == ObjectUseMode.ForEdit;
 			// With checkIfLocked false, a sheet not open for edit still counts as reached, so zoom
 			// can work on read-only sheets.
@@ -748,7 +748,7 @@ namespace norriVel
 				return false;
 			if (node == null)
 				return false;
-			if (!bririzoLibUtils.IsMeasurementRow(ObjType(node)))
+			if (!exnLibUtils.IsMeasurementRow(ObjType(node)))
 				return true;
 			if (node.GetValue(tlcSheetGID).ToString() != Guid.Empty.ToString())
 			{
@@ -900,9 +900,9 @@ namespace norriVel
 		protected override void SetNodeImage(GetSelectImageEventArgs e)
 		{
 			if (e.Node != null)
-				if (bririzoLibUtils.IsMeasurementRow(ObjType(e.Node)))
+				if (exnLibUtils.IsMeasurementRow(ObjType(e.Node)))
 					e.NodeImageIndex = m_MeasurementImageId;
-				else if (bririzoLibUtils.IsWIRow(ObjType(e.Node)))
+				else if (exnLibUtils.IsWIRow(ObjType(e.Node)))
 				{
 					// If node is WI, icon is determined by WIType
 
@@ -926,7 +926,7 @@ namespace norriVel
 		{
 			// The Visible cell can only be focused for measurements on the sheet currently open.
 			if (node != null)
-				tlcVisible.OptionsColumn.AllowFocus = bririzoLibUtils.IsMeasurementRow(ObjType(node)) &&
+				tlcVisible.OptionsColumn.AllowFocus = exnLibUtils.IsMeasurementRow(ObjType(node)) &&
 						(CurDocCtrl != null && node.GetValue(tlcSheetGID).ToString() == CurDocCtrl.SheetGID);
 		}
 		private void tlMain_FocusedNodeChanged(object sender, FocusedNodeChangedEventArgs e)
@@ -950,7 +950,7 @@ namespace norriVel
 		}
 		private void tlWPs_CustomDrawNodeCell(object sender, CustomDrawNodeCellEventArgs e)
 		{
-			bool isMeasurement = bririzoLibUtils.IsMeasurementRow(ObjType(e.Node));
+			bool isMeasurement = exnLibUtils.IsMeasurementRow(ObjType(e.Node));
 			bool isCurrentSheet = false;
 			if (isMeasurement)
 			{
@@ -987,7 +987,7 @@ namespace norriVel
 				if (e.Column == tlcQnt)
 				{
 					e.CellText = "";
-					if (bririzoLibUtils.IsWIRow(ObjType(e.Node)))
+					if (exnLibUtils.IsWIRow(ObjType(e.Node)))
 						e.CellText = ilLIB.Double2Str(e.Node.GetValue(tlcQnt), "");
 				}
 				else if (e.Column == tlcSheetGID)
@@ -1148,7 +1148,7 @@ namespace norriVel
 		/// </summary>
 		public void OpenNodeSheets(TreeListNode node)
 		{
-			if (!bririzoLibUtils.IsWIRow(ObjType(node)))
+			if (!exnLibUtils.IsWIRow(ObjType(node)))
 				return;
 
 			// Children are copied first because opening sheets can change node.Nodes while it is
@@ -1174,16 +1174,16 @@ namespace norriVel
 				if (tlMain.Selection.Count == 1)
 				{
 					string objType = ObjType(tlMain.Selection[0]);
-					if (bririzoLibUtils.IsMeasurementRow(objType))
+					if (exnLibUtils.IsMeasurementRow(objType))
 						strNodes = tlMain.Selection[0].GetValue(tlMain.ParentFieldName).ToString();
-					else if (bririzoLibUtils.IsWIRow(objType))
+					else if (exnLibUtils.IsWIRow(objType))
 						strNodes = tlMain.Selection[0].GetValue(tlMain.KeyFieldName).ToString();
 				}
 				else
 				{
 					foreach (TreeListNode tln in tlMain.Selection)
 					{
-						if (bririzoLibUtils.IsWIRow(ObjType(tln)))
+						if (exnLibUtils.IsWIRow(ObjType(tln)))
 						{
 							string tlnGID = tln.GetValue(tlMain.KeyFieldName).ToString();
 							// Duplicates are found by a case-insensitive substring search on the
@@ -1264,7 +1264,7 @@ namespace norriVel
 		private bool WPExistsInSelection()
 		{
 			foreach (TreeListNode tln in tlMain.Selection)
-				if (bririzoLibUtils.IsWIRow(ObjType(tln)))
+				if (exnLibUtils.IsWIRow(ObjType(tln)))
 					return true;
 			return false;
 		}
@@ -1296,7 +1296,7 @@ namespace norriVel
 		private bool MsrmntInSelection()
 		{
 			foreach (TreeListNode tln in tlMain.Selection)
-				if (bririzoLibUtils.IsMeasurementRow(ObjType(tln)))
+				if (exnLibUtils.IsMeasurementRow(ObjType(tln)))
 					return true;
 			return false;
 		}
@@ -1366,8 +1366,8 @@ namespace norriVel
 					string objType = "";
 					if (tlMain.FocusedNode != null)
 						objType = ObjType(tlMain.FocusedNode);
-					SetBtnAbility(BarMngrItem.NewMeasurement, (bririzoLibUtils.IsMeasurementRow(objType) ||
-						bririzoLibUtils.IsWIRow(objType)) && !IsTextNode(tlMain.FocusedNode));
+					SetBtnAbility(BarMngrItem.NewMeasurement, (exnLibUtils.IsMeasurementRow(objType) ||
+						exnLibUtils.IsWIRow(objType)) && !IsTextNode(tlMain.FocusedNode));
 				}
 				else
 				{

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using bririzoLib;
+using exnLib;
 using bririzoDrawings;
-using bririzoMsrmnts2d;
+using exnMsrmnts2d;
 using static bririzoDrawings.SheetsOperations;
 using DevExpress.XtraTreeList;
-using bririzoMsrmntsBase;
+using exnMsrmntsBase;
 using ILStandardLIB;
 using System.Data;
 using HostServices;
@@ -79,7 +79,7 @@ namespace norriVel
             if (item.MsrmntType > 0 && doc == null)
                 return ilStandardLIB.RsrcMngr.GetStrRsrc("SheetNotFound");
             bool AddLayer = item.MsrmntType > 0;
-            Msrmnt2d msrmntDup = MsrmntBase.LoadMeasurement(m_Proj.OperationId, m_Proj, item.MsrmntId, MsrmntClassType.MSRMNT2D, AddLayer ? doc : null) as Msrmnt2d;
+            Msrmnt2d msrmntDup = MsrmntBase.LoadMeasurement(m_Proj.OperationId, m_Proj, item.MsrmntId, MsrmntClassType.Measurement2d, AddLayer ? doc : null) as Msrmnt2d;
             DataRow[] rows = msrmntDup.TblMeasurementWPs.Select(String.Format("WPGID = '{0}'", item.WBSItemId));
             // The source must be linked exactly once to the work item it was selected under.
             if (rows.Length != 1)

@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 using VectorDraw.Professional.vdObjects;
 using HostServices;
-using bririzoLib;
+using exnLib;
 using DevExpress.XtraTreeList;
 
 namespace norriVel

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using bririzoDrawings;
 using HostServices;
-using bririzoLib;
+using exnLib;
 using DevExpress.XtraTreeList;
-using bririzoMsrmntsBase;
+using exnMsrmntsBase;
 using System.Data;
 using ILStandardLIB;
-using bririzoMsrmnts2d;
+using exnMsrmnts2d;
 using static bririzoDrawings.SheetsOperations;
 
 namespace norriVel
@@ -74,7 +74,7 @@ namespace norriVel
         /// <returns>An error message if the operation fails, null otherwise</returns>
         private string MoveMsrmnt2d(WBSMsrmntActionInfo item, Guid workItemId)
         {
-            Msrmnt2d msrmnt = MsrmntBase.LoadMeasurement(m_Proj.OperationId, m_Proj, item.MsrmntId, MsrmntClassType.MSRMNT2D) as Msrmnt2d;
+            Msrmnt2d msrmnt = MsrmntBase.LoadMeasurement(m_Proj.OperationId, m_Proj, item.MsrmntId, MsrmntClassType.Measurement2d) as Msrmnt2d;
             // Refuses the move when the measurement is already linked to the target, so no
             // duplicate link is made.
             DataRow[] rows = msrmnt.TblMeasurementWPs.Select(String.Format("WPGID = '{0}'", workItemId));

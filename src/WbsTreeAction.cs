@@ -1,14 +1,14 @@
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using bririzoDrawings;
-using bririzoLib;
-using bririzoMsrmnts2d;
+using exnLib;
+using exnMsrmnts2d;
 using ILVSLib;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Frames = bririzoMsrmntsBaseUI;
+using Frames = exnMsrmntsBaseUI;
 
 namespace norriVel
 {
@@ -36,7 +36,7 @@ namespace norriVel
             // Only measurement rows are gathered, in selection order. Other selected nodes are
             // ignored.
             foreach (TreeListNode selectedNode in m_TreeList.Selection)
-                if (bririzoLibUtils.IsMeasurementRow(ObjType(selectedNode, prms.NodeTypeClmn)))
+                if (exnLibUtils.IsMeasurementRow(ObjType(selectedNode, prms.NodeTypeClmn)))
                 {
                     // Just one WI per all measurements
                     //----------------------------------------------------------------------------------------
