@@ -1,5 +1,6 @@
 using exnMediatorLib;
 using ILVSLib;
+using Notifications = ILVSLib.Notifications;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using ILVSLib;
+using Notifications = ILVSLib.Notifications;
 using exnLib;
 using DevExpress.XtraBars;
 using DevExpress.XtraTreeList.Nodes;

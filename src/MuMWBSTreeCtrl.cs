@@ -116,7 +116,7 @@ namespace norriVel
         {
             // The embedded browser is given a first navigation before the layout runs, so later
             // updates can write into its existing document.
-            BrowserCtrl.Navigate("about.blank");
+            BrowserCtrl.Navigate("about:blank");
             base.AfterLoad();
             
             sccMainTree.PanelVisibility = SplitPanelVisibility.Both;
@@ -173,7 +173,7 @@ namespace norriVel
                 // sub-measurements.
                 TreeListNode node = tlMain.Selection[0];
                 if (node != null)   // I have one selection or no selection
-                    SetBtnAbility("bbiSubMeasurements", bmMain.Items["bbiSubMeasurements"].Enabled && !IsTextNode(node));
+                    SetBtnAbility(BarMngrItem.NewMeasurement, GetButton(BarMngrItem.NewMeasurement).Enabled && !IsTextNode(node));
             }
         }
 

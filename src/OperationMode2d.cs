@@ -1,4 +1,5 @@
 using ILVSLib;
+using Notifications = ILVSLib.Notifications;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -21,7 +22,6 @@ using exnMsrmntsBaseUI;
 using exnMsrmnts2d;
 using exnMediatorLib.ParameterClasses;
 using VectorDraw.Professional.Constants;
-using AForge.Imaging;
 using ILStandardLIB;
 using exnProject;
 using VectorDraw.Professional.vdActionUtilities;
@@ -46,11 +46,12 @@ namespace norriVel
     public static string[] ValidProps = new string[] {
       "VertexList", // type (0) polyline: a newly added vertex 
       "StartPoint;EndPoint", // type (1) line: a newly added end point
-      "Radious;StartAngle;EndAngle;Center", // type (2) arc: mousedown, or a property has been changed
+      "Radius;StartAngle;EndAngle;Center", // type (2) arc: mousedown, or a property has been changed
       "MajorLength;MinorLength;Center", // type (3) ellipse: mousedown, or a property has been changed
       "Radius;Center", // type (4) circle
       "Height;Width;InsertionPoint", // type (5) rect
       "InsertionPoint", // type (6) insert
+      "DefPoint1;DefPoint2", // type (7) dimension: a parameter figure whose measured length has been changed
     };
 
     public const int polylineValidProps = 0;
@@ -60,6 +61,7 @@ namespace norriVel
     public const int circleValidProps = 4;
     public const int rectValidProps = 5;
     public const int insValidProps = 6;
+    public const int dimValidProps = 7;
 
     public OperationMode2d(DocCtrl docCtrl)
       : base(docCtrl)
@@ -1108,7 +1110,7 @@ namespace norriVel
       m_DocCtrl.bbiRotate__Selection.Enabled = enableRotate;
       m_DocCtrl.bbiRotate_Anticlockwise90.Enabled = enableRotate;
       m_DocCtrl.bbiRotate_Clockwise90.Enabled = enableRotate;      
-      m_DocCtrl.bbiLabelFigures.Enabled = m_DocCtrl.bbiLabelFigures.Enabled;
+      m_DocCtrl.bbiLabelFigures.Enabled = m_DocCtrl.bbiLabelFigures.Enabled & to;
       m_DocCtrl.bbiClearLabels.Enabled = m_DocCtrl.bbiLabelFigures.Enabled;
     }
     #endregion [enabling buttons]
@@ -1134,9 +1136,10 @@ namespace norriVel
       else if (fig is vdCircle) index = circleValidProps;
       else if (fig is vdRect) index = rectValidProps;
       else if (fig is vdInsert) index = insValidProps;
+      else if (fig is vdDimension) index = dimValidProps;
       else return false;
       // Each list and the name are wrapped in ';' so only whole names match: "Center" matches
-      // "Radious;StartAngle;EndAngle;Center" but "Cent" does not. The match ignores case, and a
+      // "Radius;StartAngle;EndAngle;Center" but "Cent" does not. The match ignores case, and a
       // multi-name entry such as "StartPoint;EndPoint" becomes several separate tokens.
       return (";" + ValidProps[index] + ";").IndexOf(";" + propertyName + ";", StringComparison.InvariantCultureIgnoreCase) >= 0;
     }

@@ -71,7 +71,7 @@ namespace norriVel
         /// </summary>
         private void ClearInMultipleItems(SelectedWBSMsrmnts items)
         {
-            if (items.Selected == null && items.Selected.Count == 0)
+            if (items.Selected == null || items.Selected.Count == 0)
                 return;
 
             // The scan restarts after each removal, because Selected cannot change during a

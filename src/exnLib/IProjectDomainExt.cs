@@ -26,6 +26,9 @@ namespace exnLib
 		/// <summary>Measurement categories: MCGID, MCDescr.</summary>
 		DataTable Categories { get; }
 		ProjectServices Services { get; }
+		/// <summary>The application's UI of the project: its panels, open sheets and active module.</summary>
+		IProjectUI ProjUI { get; }
+		ProjectDrawingsManagement ProjectDrawingsManagement { get; }
 		/// <summary>One row per sheet with its drawing: SheetGID, DRNGDrawingGID, DRNGTitle.</summary>
 		DataTable GetDrawings();
 		/// <summary>

@@ -57,6 +57,7 @@ namespace exnProject
 			ds.AcceptChanges();
 			ProjectDomain proj = new ProjectDomain(ds);
 			proj.FileName = Path.GetFullPath(fileName);
+			s_Opened[proj.ProjGID] = proj;
 			return proj;
 		}
 

@@ -170,7 +170,7 @@ namespace DevExpress.XtraBars
 		}
 
 		public event ItemClickEventHandler ItemClick;
-		internal BarManager Manager { get; set; }
+		public BarManager Manager { get; set; }
 		public int Id { get; set; } = -1;
 		public string Name { get; set; } = "";
 		public object Tag { get; set; }
@@ -409,7 +409,7 @@ namespace DevExpress.XtraBars
 			m_Links = new BarLinks(() => m_Links.Fill(Strip.Items, false));
 		}
 
-		internal BarManager Manager { get; set; }
+		public BarManager Manager { get; set; }
 		public string BarName { get; set; } = "";
 		public string Text { get; set; } = "";
 		public int DockCol { get; set; }

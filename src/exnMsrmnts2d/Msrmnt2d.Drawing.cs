@@ -1,0 +1,220 @@
+using System;
+using System.Data;
+using exnLib;
+using exnMsrmntsBase;
+using exnMsrmntsBaseUI;
+using ILVSLib;
+using VectorDraw.Professional.vdFigures;
+using VectorDraw.Professional.vdObjects;
+using VectorDraw.Professional.vdPrimaries;
+
+namespace exnMsrmnts2d
+{
+	/// <summary>What the figures of an instance are, by measurement type and job type.</summary>
+	public enum MsrmntFigKind
+	{
+		/// <summary>Count marks (inserts of the count-mark block, or small circles): the instance's MICount.</summary>
+		Marks = 1,
+		/// <summary>Lines (open polylines): the instance's MILength.</summary>
+		Lines = 2,
+		/// <summary>Closed figures with a hatch: the instance's MIArea.</summary>
+		Areas = 3,
+	}
+
+	/// <summary>
+	/// The drawing side of a 2-D measurement: its layer in the open sheet (named after and marked
+	/// with its MSRMNTGID), the figures on it (XProps FigMINo = instance number, FigData = figure
+	/// data tokens) and the instance values measured from them.
+	/// </summary>
+	public partial class Msrmnt2d
+	{
+		// Job types of area and volume by direction (row) and method or count type (column), as Msrmnt2dFrm writes them.
+		private static readonly int[,] m_AreaJobTypes = { { 1, 2, 8, 11 }, { 3, 4, 9, 12 }, { 5, 6, 7, 10 } };
+
+		/// <summary>The sheet control while the measurement is measured or edited in the drawing (null otherwise).</summary>
+		public DocCtrl MsrmntDocCtrl { get; set; }
+
+		private vdDocument SheetDoc
+		{
+			get { return MsrmntDocCtrl != null ? MsrmntDocCtrl.vdDoc : m_Doc as vdDocument; }
+		}
+
+		/// <summary>The measurement's layer in its sheet's document (null while it has none, or without a document).</summary>
+		public vdLayer MSRMNTLayer
+		{
+			get
+			{
+				vdDocument doc = SheetDoc;
+				if (doc == null)
+					return null;
+				foreach (vdLayer l in doc.Layers)
+					if (LayerMeasurementGID(l) == MSRMNTGID)
+						return l;
+				return null;
+			}
+		}
+
+		/// <summary>The measurement a layer belongs to (its MSRMNTGID XProperty); Guid.Empty for any other layer.</summary>
+		public static Guid LayerMeasurementGID(vdLayer layer)
+		{
+			vdXProperty p = layer == null ? null : layer.XProperties.FindName("MSRMNTGID");
+			return p == null ? Guid.Empty : ilLIB.GetGuid(Convert.ToString(p.Value));
+		}
+
+		/// <summary>The measurement's layer, made when it has none: named after the id, in the measurement's colour.</summary>
+		public vdLayer AddMSRMNTLayer()
+		{
+			vdLayer l = MSRMNTLayer;
+			if (l == null)
+			{
+				l = SheetDoc.GetLayer(MSRMNTGID.ToString("D"), true);
+				l.XProperties.Add("MSRMNTGID").Value = MSRMNTGID.ToString("D");
+			}
+			l.PenColor = new vdColor(System.Drawing.Color.FromArgb(MSRMNTColor));
+			return l;
+		}
+
+		/// <summary>The figure kind of a job type of a measurement type.</summary>
+		public static MsrmntFigKind FigKind(int msrmntType, int jobType)
+		{
+			if (msrmntType == (int)eMsrmntBase.Count)
+				return MsrmntFigKind.Marks;
+			if (msrmntType == (int)eMsrmntBase.Length)
+				return jobType >= 8 && jobType <= 11 ? MsrmntFigKind.Marks : MsrmntFigKind.Lines;
+			if (IsCounting(jobType))
+				return MsrmntFigKind.Marks;
+			return IsPerpendicular(jobType) ? MsrmntFigKind.Lines : MsrmntFigKind.Areas;
+		}
+
+		/// <summary>
+		/// How the figures of a job type are taken: for marks the count type (1 mark points, 2 select
+		/// objects, 3 count blocks or texts, 4 objects search), otherwise the method (1 points, 2 select
+		/// objects, 3 line enclosing a point, 4 rectangle).
+		/// </summary>
+		public static int FigMethod(int msrmntType, int jobType)
+		{
+			if (msrmntType == (int)eMsrmntBase.Count)
+				return jobType;
+			if (msrmntType == (int)eMsrmntBase.Length)
+			{
+				if (jobType >= 8 && jobType <= 11)
+					return jobType - 7;
+				return jobType == 2 || jobType == 6 ? 2 : jobType == 3 ? 3 : jobType == 7 ? 4 : 1;
+			}
+			for (int d = 0; d < 3; d++)
+				for (int m = 0; m < 4; m++)
+					if (m_AreaJobTypes[d, m] == jobType)
+						return m + 1;
+			return 1;
+		}
+
+		/// <summary>The instance a figure belongs to (its FigMINo; 0 when none).</summary>
+		public static int FigInstance(vdFigure fig)
+		{
+			vdXProperty p = fig.XProperties.FindName("FigMINo");
+			return p == null ? 0 : ilLIB.ToInt(p.Value, 0);
+		}
+
+		/// <summary>
+		/// Measures each instance from the figures on the layer: MICount from the marks, MILength
+		/// from the lines, MIArea from the closed figures, as its job type implies (the other two
+		/// are 0). Parameter figures (XProp ParamFig) are not measured. Nothing changes without a layer.
+		/// </summary>
+		public void MeasureFigures()
+		{
+			vdLayer l = MSRMNTLayer;
+			if (l == null)
+				return;
+			VectorDraw.Professional.vdCollections.vdEntities figs = l.GetReferenceObjects();
+			foreach (DataRow r in TblMeasurementInstances.Rows)
+			{
+				if (r.RowState == DataRowState.Deleted)
+					continue;
+				int id = (int)r["InstanceId"];
+				MsrmntFigKind kind = FigKind(MSRMNTType, r["MIJobType"] is int j ? j : 0);
+				double cnt = 0, len = 0, ar = 0;
+				foreach (vdFigure f in figs)
+				{
+					if (FigInstance(f) != id || f.XProperties.FindName("ParamFig") != null)
+						continue;
+					vdCurve c = f as vdCurve;
+					if (kind == MsrmntFigKind.Marks)
+						cnt++;
+					else if (c != null && kind == MsrmntFigKind.Lines)
+						len += c.Length();
+					else if (c != null)
+						ar += c.Area();
+				}
+				r["MICount"] = cnt;
+				r["MILength"] = Math.Round(len, DecimalsNo);
+				r["MIArea"] = Math.Round(ar, DecimalsNo);
+			}
+		}
+
+		/// <summary>
+		/// Recalculates as Calculate(..., object) does; with figures it first measures the instances
+		/// from the figures (MeasureFigures). With save it saves (notifying) and records the undo
+		/// action of the change in its list.
+		/// </summary>
+		public void Calculate(bool instances, bool wps, bool figures, bool save, IAction action)
+		{
+			if (figures)
+				MeasureFigures();
+			Calculate(instances, wps, figures, false, (object)action);
+			if (!save)
+				return;
+			Save(new MsrmntSaveParams { NotifyAfterSave = true, Action = action });
+			if (action != null && action.Actions != null)
+				action.Actions.Add(action, MSRMNTLayer);
+		}
+
+		/// <summary>
+		/// The figure data of a figure of a measurement (tokens "Name=value;..."): its FigData and,
+		/// with instanceData, the data of its instance (MIData) for the names the figure lacks.
+		/// "" for a figure of no measurement.
+		/// </summary>
+		public static string GetFigureData(Guid operationId, IProjectDomainExt proj, vdFigure fig, bool instanceData)
+		{
+			if (fig == null)
+				return "";
+			vdXProperty p = fig.XProperties.FindName("FigData");
+			string data = p == null ? "" : Convert.ToString(p.Value);
+			if (!instanceData)
+				return data;
+			Msrmnt2d m = MsrmntBase.GetMeasurement(proj, fig.Layer, operationId) as Msrmnt2d;
+			if (m == null)
+				return data;
+			foreach (string token in m.MIData(FigInstance(fig)).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string name = token.Split('=')[0];
+				if (!ilLIB.TokenExists(name, data, ";"))
+					data = ilLIB.WriteToken(name, data, token.Substring(Math.Min(token.Length, name.Length + 1)), ";");
+			}
+			return data;
+		}
+
+		/// <summary>
+		/// The value of a parameter of an instance as measured in the drawing: the length of the
+		/// parameter's dimension (XProp ParamFig "name_instance") on the layer; 0 without one.
+		/// </summary>
+		public double GetInstanceParamValue(vdLayer layer, string paramName, int instanceNo)
+		{
+			string spec = paramName + "_" + instanceNo;
+			foreach (vdFigure f in layer.GetReferenceObjects())
+			{
+				vdXProperty p = f.XProperties.FindName("ParamFig");
+				if (f is vdDimension && p != null && string.Equals(Convert.ToString(p.Value), spec, StringComparison.OrdinalIgnoreCase))
+					return Math.Round(((vdDimension)f).DimLength, DecimalsNo);
+			}
+			return 0;
+		}
+
+		/// <summary>Writes a parameter's value into the parameters (MIParams) of an instance.</summary>
+		public void UpdateParameterValue(string paramName, double value, int instanceNo)
+		{
+			DataRow r = MeasurementInstanceRow(instanceNo, false);
+			if (r != null)
+				r["MIParams"] = ilLIB.WriteToken(paramName, r["MIParams"] as string ?? "", value.d2s(), ";");
+		}
+	}
+}
