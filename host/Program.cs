@@ -18,6 +18,8 @@ namespace norriVel.Host
 		static int Main(string[] args)
 		{
 			Application.EnableVisualStyles();
+			// The module ends a command by throwing its message (ilLIB.MessageException): the application shows it.
+			Application.ThreadException += (s, e) => MessageBox.Show(e.Exception.Message, "norriVel");
 			string file = args.Length > 0 ? args[0] : FindSample();
 			if (file == null || !File.Exists(file))
 			{

@@ -381,10 +381,8 @@ namespace norriVel
                     if (m_acvMode.m_SelectedFigure == insert.ObjectCounted)
                         idxFocuse = i + 1;
 
+                    // Match points are in world coordinates (both search paths store them so).
                     gPoint pt = insert.pt;
-                    // Match points are in view coordinates and are moved to world coordinates
-                    // before the marker is placed.
-                    pt = Doc.View2WorldMatrix.Transform(pt);
 
                     vdInsert ni = new vdInsert(Doc, m_Block4Mark, pt, 0, 1, 1, 1);
                     ni.Layer = Layer(SearchLayers.Objects);
@@ -395,7 +393,7 @@ namespace norriVel
                     // The marker keeps its index in the sorted list, and the matched entity's
                     // original handle, as extended properties.
                     ni.SetXProp(ListId, i); // Keep ListIndex (Index in extents list)
-                    ni.SetXProp("OriginalHandleId", insert.ObjectCounted.HandleId); 
+                    ni.SetXProp("OriginalHandleId", ilLIB.ToULong(insert.ObjectCounted.GetXPropStr("OriginalHandleId"), 0));
                     ni.Invalidate();
                     insert.Object4Mark = ni;
                 }

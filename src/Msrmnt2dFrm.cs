@@ -1366,7 +1366,7 @@ namespace norriVel
     /// </summary>
     private void AddPreSelectedItems()
     {
-      object wpgid = ILVSLib.Notifications.NotificationsManager.GetData(new ProjectViewNotificationMessage(ProjectViewNotificationCode.GetSelectedObjGIDs, Proj.ProjGID, null));
+      object wpgid = ILVSLib.Notifications.NotificationsManager.GetData(new ProjectViewNotificationMessage(ProjectViewNotificationCode.GetSelectedData, Proj.ProjGID, null));
       string sTmp = wpgid != null ? wpgid.ToString() : "";
       while (sTmp != "")
         Msrmnt.AddWP(ILStandardLIB.ilStandardLIB.StrUpToToken(ref sTmp, DataItem.DefDelimeter), true);

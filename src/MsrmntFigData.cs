@@ -252,7 +252,7 @@ namespace norriVel
           Nodes.Add(new PolylineNode(i, valPar));
         }
         else
-          Nodes.Add(new PolylineNode(i, ilLIB.s2d(figData)));
+          Nodes.Add(new PolylineNode(i, ilLIB.s2d(ilLIB.ReadToken(parName == NoParamInFigData ? "Height" : parName, figData, ";"))));
       }
     }
     /// <summary>

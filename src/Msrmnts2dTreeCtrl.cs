@@ -691,8 +691,7 @@ namespace norriVel
 				if (e.Column == tlcValue || e.Column == tlcUnit)
 				{
 					var unit = e.Node.GetValue(tlcUnit);
-					if (unit != null)
-						e.CellText = UnitsLIB.GetDisplayUnit(exnLib.exnServices.ExnAppServices.Lib.BaseToDisplayUnit, unit.ToString());
+					e.CellText = unit == null ? "" : UnitsLIB.GetDisplayUnit(exnLib.exnServices.ExnAppServices.Lib.BaseToDisplayUnit, unit.ToString());
 					if (e.Column == tlcValue)
 					{
 						unit = e.Node.GetValue(tlcValue);

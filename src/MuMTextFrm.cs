@@ -37,6 +37,10 @@ namespace norriVel
         {
             m_MuMWBSTreeCtrl = wbsTree;
             FocusTreeCtrl = false;
+            // Set before the window exists: changed in Load they make Mono build the window again,
+            // and closing it with its title-bar button then fails.
+            this.ShowInTaskbar = false;
+            this.FormBorderStyle = FormBorderStyle.SizableToolWindow;
         }
 
         public BrowserCtrl BrowserCtrl
@@ -74,8 +78,6 @@ namespace norriVel
             ilLIB.RestoreControlLayout(this, "Extraxion");
             PrepareControls(null, null, null, false);
             MinimumSize = new System.Drawing.Size(300, 300);
-            this.ShowInTaskbar = false;
-            this.FormBorderStyle = FormBorderStyle.SizableToolWindow;
         }
 
         private void MuMTextFrm_FormClosing(object sender, FormClosingEventArgs e)

@@ -86,7 +86,7 @@ namespace norriVel
                     {
                         MSRMNTGID = mm.Field<Guid>("MSRMNTGID"),
                         MSRMNTDRNGGID = mm.Field<Guid>("MSRMNTDRNGGID"),
-                        MSRMNTMCGID = mm.Field<Guid>("MSRMNTMCGID"),
+                        MSRMNTMCGID = mm.Field<Guid?>("MSRMNTMCGID"),
                         MSRMNTDescr = mm.Field<string>("MSRMNTDescr"),
                         MSRMNTColor = ILVSLib.ilLIB.IsNull(mm.Field<int?>("MSRMNTColor")) ? 0 : mm.Field<int>("MSRMNTColor"),
                         MSRMNTUnit = ILStandardLIB.UnitsLIB.GetDisplayUnit(

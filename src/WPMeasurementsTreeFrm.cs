@@ -236,7 +236,9 @@ namespace norriVel
                         // duplicate matches these columns stay DBNull.
                         if (WPMSRowsFunc.Length == 1)
                         {
-                            MSRMNTWPCurRow["Formula"] = ilLIB.Func2View(WPMSRowsFunc[0]["Func"].ToString());
+                            string csFormula = ilLIB.Func2View(WPMSRowsFunc[0]["Func"].ToString());
+                            if (csFormula.Length > 500) csFormula = csFormula.Substring(0, 497) + "...";
+                            MSRMNTWPCurRow["Formula"] = csFormula;
 
                             DataRow[] WPMSRows = measurementInstances.Select(sSQL);
                             string csFormula4Output = "";
@@ -383,8 +385,8 @@ namespace norriVel
                     case 1:
                         // A settings file beside the executable can override the columns exported
                         // for case 1. Each FieldName is looked up as the column named "tlc" +
-                        // FieldName. A name that does not match leaves a null entry, and the
-                        // header loop skips it.
+                        // FieldName, else as the column bound to that field. A name that matches
+                        // neither leaves a null entry, and the header loop skips it.
                         string csXLSSpecFilename = ILStandardLIB.ilStandardLIB.ExecutingAssemblyFolder + @"\Settings\WBSXlsSpec.xml";
                         if (System.IO.File.Exists(csXLSSpecFilename))
                         {
@@ -397,7 +399,8 @@ namespace norriVel
                             for (int i = 0; i < TLCols.Length; i++)
                                 TLCols[i] =
                                     tlWPs.Columns.ColumnByName("tlc" +
-                                                                XLSCols.Rows[i]["FieldName"].ToString());
+                                                                XLSCols.Rows[i]["FieldName"].ToString()) ??
+                                    tlWPs.Columns[XLSCols.Rows[i]["FieldName"].ToString()];
                         }
                         else
                         {

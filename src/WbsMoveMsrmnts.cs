@@ -79,7 +79,7 @@ namespace norriVel
             // duplicate link is made.
             DataRow[] rows = msrmnt.TblMeasurementWPs.Select(String.Format("WPGID = '{0}'", workItemId));
             if (rows.Length == 1)
-                return ilStandardLIB.RsrcMngr.GetStrRsrc("MsrmntAlreadyInWotkItem") + " (" + item.MsrmntDescr + ")";
+                return ilStandardLIB.RsrcMngr.GetStrRsrc("MsrmntAlreadyInWotkItem");
 
             rows = msrmnt.TblMeasurementWPs.Select(String.Format("WPGID = '{0}'", item.WBSItemId));
             if (rows.Length != 1)

@@ -239,7 +239,8 @@ namespace norriVel
 
 		/// <summary>
 		/// Called for every figure drawn during a block search; the render matrix maps the insert
-		/// midpoint into the current view.
+		/// midpoint into the current view, which is taken to world coordinates at once (the view
+		/// changes back after the search), as the text search stores them.
 		/// </summary>
 		private void doc_CountOnDrawFigure(object sender, VectorDraw.Render.vdRender render, ref bool cancel)
 		{
@@ -256,7 +257,7 @@ namespace norriVel
 					{
 						var ptIns = insert.BoundingBox.MidPoint;
 						if (SearchRegion != null && !SearchRegion.BoundingBox.PointInBox(ptIns)) return;
-						AddElement(insert, render.CurrentMatrix.Transform(ptIns));
+						AddElement(insert, m_Doc.View2WorldMatrix.Transform(render.CurrentMatrix.Transform(ptIns)));
 					}
 				}
 			}
@@ -287,7 +288,7 @@ namespace norriVel
 				{
 					// Attribute definitions are matched only at top level; inside a block the
 					// insert's attributes are checked instead.
-					if (ecsMat == null) MarkFigure(f, (f as vdAttribDef).TagString, ecsMat, null);
+					if (parentIns == null) MarkFigure(f, (f as vdAttribDef).TagString, ecsMat, null);
 					continue;
 				}
 				if (f is vdText) MarkFigure(f, (f as vdText).TextString, ecsMat, parentIns);

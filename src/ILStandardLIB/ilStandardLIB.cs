@@ -81,9 +81,10 @@ namespace ILStandardLIB
 		/// <summary>Starts the names under which panels store their layouts.</summary>
 		public const string CtrlAuxNamePrefix = "norriVel.";
 
+		/// <summary>The folder the assembly was loaded from (its CodeBase: a shadow copy's Location is elsewhere).</summary>
 		public static string ExecutingAssemblyFolder
 		{
-			get { return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); }
+			get { return Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath); }
 		}
 
 		/// <summary>Opens a link or file with the program the system has for it.</summary>

@@ -152,14 +152,13 @@ namespace exnMsrmnts2d
 		}
 
 		/// <summary>
-		/// Recalculates as Calculate(..., object) does; with figures it first measures the instances
-		/// from the figures (MeasureFigures). With save it saves (notifying) and records the undo
-		/// action of the change in its list.
+		/// Recalculates as Calculate(..., object) does, after measuring the instances from the
+		/// figures (MeasureFigures: the drawing calls it when figures or their data changed). With
+		/// save it saves (notifying) and records the undo action of the change in its list.
 		/// </summary>
 		public void Calculate(bool instances, bool wps, bool figures, bool save, IAction action)
 		{
-			if (figures)
-				MeasureFigures();
+			MeasureFigures();
 			Calculate(instances, wps, figures, false, (object)action);
 			if (!save)
 				return;

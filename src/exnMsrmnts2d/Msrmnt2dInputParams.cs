@@ -23,29 +23,33 @@ namespace exnMsrmnts2d
 			new Dictionary<string, Msrmnt2dInputParams>(StringComparer.OrdinalIgnoreCase);
 
 		public event PropertyChangedEventHandler PropertyChanged;
+		// The dialog binds its editors to these values; Mono's Binding follows "<Name>Changed"
+		// events only, not PropertyChanged.
+		public event EventHandler CoefNum2dChanged, BlockVal2dChanged, Height2dChanged, Width2dChanged, SlopeAngle2dChanged, BaseOffset2dChanged, MarkBlockSize2dChanged;
 
 		private double m_CoefNum2d, m_BlockVal2d, m_Height2d, m_Width2d, m_BaseOffset2d, m_MarkBlockSize2d, m_LineWidth;
 		private string m_SlopeAngle2d = "";
 		private int m_LineWeight, m_LinePosition, m_LineColorTransparency;
 		private LineMode m_LineMode;
 
-		private void Set<T>(ref T field, T value, [CallerMemberName] string name = "")
+		private void Set<T>(ref T field, T value, EventHandler changed = null, [CallerMemberName] string name = "")
 		{
 			if (EqualityComparer<T>.Default.Equals(field, value))
 				return;
 			field = value;
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+			changed?.Invoke(this, EventArgs.Empty);
 		}
 
 		/// <summary>The drawing unit the values are in.</summary>
 		public string Unit { get; set; }
-		public double CoefNum2d { get { return m_CoefNum2d; } set { Set(ref m_CoefNum2d, value); } }
-		public double BlockVal2d { get { return m_BlockVal2d; } set { Set(ref m_BlockVal2d, value); } }
-		public double Height2d { get { return m_Height2d; } set { Set(ref m_Height2d, value); } }
-		public double Width2d { get { return m_Width2d; } set { Set(ref m_Width2d, value); } }
-		public string SlopeAngle2d { get { return m_SlopeAngle2d; } set { Set(ref m_SlopeAngle2d, value ?? ""); } }
-		public double BaseOffset2d { get { return m_BaseOffset2d; } set { Set(ref m_BaseOffset2d, value); } }
-		public double MarkBlockSize2d { get { return m_MarkBlockSize2d; } set { Set(ref m_MarkBlockSize2d, value); } }
+		public double CoefNum2d { get { return m_CoefNum2d; } set { Set(ref m_CoefNum2d, value, CoefNum2dChanged); } }
+		public double BlockVal2d { get { return m_BlockVal2d; } set { Set(ref m_BlockVal2d, value, BlockVal2dChanged); } }
+		public double Height2d { get { return m_Height2d; } set { Set(ref m_Height2d, value, Height2dChanged); } }
+		public double Width2d { get { return m_Width2d; } set { Set(ref m_Width2d, value, Width2dChanged); } }
+		public string SlopeAngle2d { get { return m_SlopeAngle2d; } set { Set(ref m_SlopeAngle2d, value ?? "", SlopeAngle2dChanged); } }
+		public double BaseOffset2d { get { return m_BaseOffset2d; } set { Set(ref m_BaseOffset2d, value, BaseOffset2dChanged); } }
+		public double MarkBlockSize2d { get { return m_MarkBlockSize2d; } set { Set(ref m_MarkBlockSize2d, value, MarkBlockSize2dChanged); } }
 		public int LineWeight { get { return m_LineWeight; } set { Set(ref m_LineWeight, value); } }
 		public LineMode LineMode { get { return m_LineMode; } set { Set(ref m_LineMode, value); } }
 		public int LinePosition { get { return m_LinePosition; } set { Set(ref m_LinePosition, value); } }
@@ -56,6 +60,7 @@ namespace exnMsrmnts2d
 		{
 			Msrmnt2dInputParams c = (Msrmnt2dInputParams)MemberwiseClone();
 			c.PropertyChanged = null;
+			c.CoefNum2dChanged = c.BlockVal2dChanged = c.Height2dChanged = c.Width2dChanged = c.SlopeAngle2dChanged = c.BaseOffset2dChanged = c.MarkBlockSize2dChanged = null;
 			return c;
 		}
 

@@ -356,15 +356,23 @@ namespace exnMsrmnts2d
 		private vdFigure FigureAt(gPoint pt)
 		{
 			double tol = Doc.GlobalRenderProperties.PickSize * Doc.ActiveLayOut.PixelSize;
-			return Doc.Model.Entities.Reverse().FirstOrDefault(f => !f.Deleted && f.Layer != null && !f.Layer.Frozen
+			return PickableFigures().Reverse().FirstOrDefault(f => !f.Deleted && f.Layer != null && !f.Layer.Frozen
 				&& Msrmnt2d.LayerMeasurementGID(f.Layer) == Guid.Empty && f.HitTest(pt, tol));
+		}
+
+		/// <summary>The sheet's own figures, after the figures of its main drawing (an external reference) placed as the sheet shows them.</summary>
+		private IEnumerable<vdFigure> PickableFigures()
+		{
+			vdInsert main = Doc.MainDrawing();
+			IEnumerable<vdFigure> own = Doc.Model.Entities.Where(f => f != main);
+			return main == null ? own : main.Explode().Concat(own);
 		}
 
 		/// <summary>The smallest closed figure (not a measurement's) whose outline holds the point.</summary>
 		private vdCurve EnclosingFigure(gPoint pt)
 		{
 			vdCurve best = null;
-			foreach (vdFigure f in Doc.Model.Entities)
+			foreach (vdFigure f in PickableFigures())
 			{
 				vdCurve c = f as vdCurve;
 				if (c == null || c.Deleted || c.Layer == null || c.Layer.Frozen || Msrmnt2d.LayerMeasurementGID(c.Layer) != Guid.Empty)

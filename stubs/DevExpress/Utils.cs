@@ -337,9 +337,17 @@ namespace DevExpress.Utils
 		}
 	}
 
-	public class ImageCollection : Component
+	public class ImageCollection : Component, ISupportInitialize
 	{
 		public ImageCollection()
+		{
+		}
+
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
 		{
 		}
 

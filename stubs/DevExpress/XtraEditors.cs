@@ -493,8 +493,15 @@ namespace DevExpress.XtraEditors
 		}
 	}
 
-	public class ListBoxControl : ListBox
+	public class ListBoxControl : ListBox, ISupportInitialize
 	{
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
+		}
 	}
 
 	public class SimpleButton : Button

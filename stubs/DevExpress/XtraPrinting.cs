@@ -19,11 +19,19 @@ namespace DevExpress.XtraPrinting
 		public SheetExportOptions Xlsx { get; } = new SheetExportOptions();
 	}
 
-	public class PrintingSystem : Component
+	public class PrintingSystem : Component, ISupportInitialize
 	{
 		public PrintingSystem(IContainer container)
 		{
 			container?.Add(this);
+		}
+
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
 		}
 
 		public ExportOptions ExportOptions { get; } = new ExportOptions();

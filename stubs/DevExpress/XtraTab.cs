@@ -17,8 +17,16 @@ namespace DevExpress.XtraTab
 	}
 
 	/// <summary>Shows the selected page below a header row with one tab per page; ShowTabHeader = False hides the row.</summary>
-	public class XtraTabControl : Control
+	public class XtraTabControl : Control, System.ComponentModel.ISupportInitialize
 	{
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
+		}
+
 		private const int HeaderHeight = 22;
 		private DefaultBoolean m_ShowTabHeader = DefaultBoolean.Default;
 		private XtraTabPage m_Selected;
@@ -68,7 +76,7 @@ namespace DevExpress.XtraTab
 				if (m_Selected == null)
 					SelectedTabPage = page;
 				else
-					page.Visible = false;
+					page.Visible = page == m_Selected;
 			}
 			else
 			{

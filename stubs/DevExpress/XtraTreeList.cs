@@ -527,6 +527,9 @@ namespace DevExpress.XtraTreeList
 
 		internal object GetNodeValue(TreeListNode node, string field)
 		{
+			// a node kept from before the data source was replaced reads its own row
+			if (node.m_Data is System.Data.DataRowView old && field != null && old.DataView != m_List)
+				return old.Row.Table.Columns.Contains(field) ? old[field] : null;
 			PropertyDescriptor pd = field == null || m_Props == null ? null : m_Props.Find(field, true);
 			return pd == null || node.m_Data == null ? null : pd.GetValue(node.m_Data);
 		}

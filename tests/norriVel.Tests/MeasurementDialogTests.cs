@@ -1,0 +1,374 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraEditors;
+using DevExpress.XtraTreeList;
+using exnLib;
+using exnMsrmnts2d;
+using exnMsrmntsBase;
+using exnMsrmntsBaseUI;
+using HostServices;
+using Xunit;
+
+namespace norriVel.Tests
+{
+	/// <summary>The measurement dialog (Msrmnt2dFrm) as its callers open it: the work-items panel and the drawing mode.</summary>
+	public class MeasurementDialogTests
+	{
+		private static readonly BindingFlags All = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+		private static Exception m_Failure;
+
+		private static T F<T>(object o, string name)
+		{
+			FieldInfo f = o.GetType().GetField(name, All);
+			return (T)(f != null ? f.GetValue(o) : o.GetType().GetProperty(name, All).GetValue(o));
+		}
+
+		private static object Call(object o, string name, params object[] args)
+		{
+			return o.GetType().GetMethod(name, All).Invoke(o, args);
+		}
+
+		/// <summary>Runs act on the next visible modal form of type T, from a timer (the code under test waits in ShowDialog).</summary>
+		private static void OnDialog<T>(Action<T> act, Func<T, bool> when = null) where T : Form
+		{
+			Timer t = new Timer { Interval = 30 };
+			t.Tick += (s, e) =>
+			{
+				T f = Application.OpenForms.OfType<T>().LastOrDefault(x => x.Visible && x.Modal && (when == null || when(x)));
+				if (f == null)
+					return;
+				t.Dispose();
+				f.BeginInvoke(new Action(() =>
+				{
+					try
+					{
+						act(f);
+					}
+					catch (Exception ex)
+					{
+						m_Failure = m_Failure ?? ex;
+						f.DialogResult = DialogResult.Cancel;
+					}
+				}));
+			};
+			t.Start();
+		}
+
+		/// <summary>Runs the caller's action that opens the dialog(s); reports a failed step of a dialog handler.</summary>
+		private static void Run(Action call)
+		{
+			m_Failure = null;
+			call();
+			if (m_Failure != null)
+				throw new Exception("In a dialog: " + m_Failure.Message, m_Failure);
+		}
+
+		/// <summary>Types into the dialog's editor as the user does: it takes the focus, then gets the text.</summary>
+		private static void Type(object owner, string editor, string text)
+		{
+			TextEdit te = F<TextEdit>(owner, editor);
+			te.Focus();
+			te.Text = text;
+		}
+
+		/// <summary>OK as the user presses it: the button takes the focus (the edited value is validated into its binding), then clicks.</summary>
+		private static void Ok(Form f)
+		{
+			((Control)f.AcceptButton).Focus();
+			Application.DoEvents();
+			f.AcceptButton.PerformClick();
+		}
+
+		/// <summary>Gives the points (or "" for Enter) to the drawing action when the open sheet waits for them.</summary>
+		private static void Draw(params object[] input)
+		{
+			Timer t = new Timer { Interval = 30 };
+			t.Tick += (s, e) =>
+			{
+				if (MsrmntsBaseUIIntfc.CurDocCtrl == null || !MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Waiting)
+					return;
+				t.Dispose();
+				foreach (object i in input)
+					MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Post(i);
+			};
+			t.Start();
+		}
+
+		/// <summary>The sheet opened by a double-click on a measurement in the work-items panel; its drawing mode.</summary>
+		private static OperationModeBase OpenSheet(TestApp app)
+		{
+			WBSTreeCtrl w = app.Panel<WBSTreeCtrl>(ProjMdtrActions.FILLWBSTREE);
+			TreeList tl = TestApp.Find<TreeList>(w);
+			tl.FocusedNode = tl.FindNodeByFieldValue("MSRMNTGID", ModelTests.Id(7, 1));
+			TestApp.Raise(tl, "OnDoubleClick", EventArgs.Empty);
+			return MsrmntsBaseUIIntfc.CurOperationModeBase;
+		}
+
+		private static DataRow Instance(TestApp app, int msrmnt, int instance)
+		{
+			Msrmnt2d m = (Msrmnt2d)MsrmntBase.LoadMeasurement(app.Proj.OperationId, app.Proj, ModelTests.Id(7, msrmnt), MsrmntClassType.Measurement2d);
+			return m.MeasurementInstanceRow(instance, false);
+		}
+
+		private static void WbsClick(WBSTreeCtrl w, int id)
+		{
+			BarItem item = F<BarManager>(w, "bmMain").Items.Cast<BarItem>().Single(i => i.Id == id);
+			Call(w, "bb_ItemClick", w, new ItemClickEventArgs(item));
+		}
+
+		[Fact]
+		public void NonDrawingEditSavesTheTypedValues()
+		{
+			using (TestApp app = new TestApp())
+			{
+				WBSTreeCtrl w = app.Panel<WBSTreeCtrl>(ProjMdtrActions.FILLWBSTREE);
+				TreeList tl = TestApp.Find<TreeList>(w);
+				tl.FocusedNode = tl.FindNodeByFieldValue("MSRMNTGID", ModelTests.Id(7, 6));
+				string shown = null, notes = null;
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					shown = F<TextEdit>(f, "teDescr").Text + "|" + F<TextEdit>(f, "teCoefNum").Text;
+					Type(f, "teDescr", "Cleaning, final");
+					Type(f, "teCoefNum", "20");
+					Type(f, "meComments", "two people\nfrom 8 to 12");
+					Call(f, "ppceNotes_Closed", null, null);
+					notes = F<PopupContainerEdit>(f, "ppceNotes").Text;
+					Ok(f);
+				});
+				Run(() => WbsClick(w, 7));
+				Assert.Equal("Cleaning after works|16", shown);
+				Msrmnt2d m = (Msrmnt2d)MsrmntBase.LoadMeasurement(app.Proj.OperationId, app.Proj, ModelTests.Id(7, 6), MsrmntClassType.Measurement2d);
+				Assert.Equal("Cleaning, final", m.MSRMNTDescr);
+				Assert.Equal(20, m.MSRMNTNonDrngValue);
+				Assert.Equal("two people", notes);
+				Assert.Equal("two people\nfrom 8 to 12", m.MSRMNTComments);
+				Assert.Equal("Cleaning, final", tl.FindNodeByFieldValue("MSRMNTGID", ModelTests.Id(7, 6)).GetValue("WPDescr"));
+			}
+		}
+
+		[Fact]
+		public void NonDrawingCreateSavesTheMeasurementOnTheFocusedWorkItem()
+		{
+			using (TestApp app = new TestApp())
+			{
+				WBSTreeCtrl w = app.Panel<WBSTreeCtrl>(ProjMdtrActions.FILLWBSTREE);
+				TreeList tl = TestApp.Find<TreeList>(w);
+				tl.FocusedNode = TestApp.NodeByKey(tl, ModelTests.Id(2, 7));
+				string wp = null, firstCheck = null;
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					wp = F<ButtonEdit>(f, "beWP").Text;
+					firstCheck = (string)Call(f, "DoChecks");
+					Type(f, "teDescr", "Window cleaning");
+					Type(f, "teUnit", "h");
+					Type(f, "teCoefNum", "4");
+					F<ColorEdit>(f, "ceColor").Color = Color.Teal;
+					Type(f, "meComments", "outside too");
+					Ok(f);
+				});
+				Run(() => WbsClick(w, 1));
+				Assert.Equal("Final cleaning", wp);
+				Assert.Equal("EmptyDescription", firstCheck);
+				DataRow r = Msrmnts2dIntfc.Msrmnts2d(app.Proj).Select("MSRMNTDescr = 'Window cleaning'").Single();
+				Assert.Equal(new object[] { 0, ModelTests.Id(3, 1), Color.Teal.ToArgb(), "h", 4.0, "outside too" },
+					new[] { "MSRMNTType", "MSRMNTMCGID", "MSRMNTColor", "MSRMNTUnit", "MSRMNTNonDrngValue", "MSRMNTComments" }.Select(c => r[c]));
+				Msrmnt2d m = (Msrmnt2d)MsrmntBase.LoadMeasurement(app.Proj.OperationId, app.Proj, (Guid)r["MSRMNTGID"], MsrmntClassType.Measurement2d);
+				Assert.Equal(ModelTests.Id(2, 7), m.TblMeasurementWPs.Rows.Cast<DataRow>().Single()["WPGID"]);
+				Assert.Equal(ModelTests.Id(2, 7), tl.FindNodeByFieldValue("WPDescr", "Window cleaning").ParentNode.GetValue("WPGID"));
+			}
+		}
+
+		[Fact]
+		public void DrawingCountCreateUsesTheChosenCountBlock()
+		{
+			using (TestApp app = new TestApp())
+			{
+				OperationModeBase om = OpenSheet(app);
+				List<string> blocks = null;
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					ComboBoxEdit cb = F<ComboBoxEdit>(f, "cbImageName");
+					blocks = cb.Properties.Items.Cast<object>().Select(o => o.ToString()).ToList();
+					cb.SelectedIndex = blocks.IndexOf("Square");
+					Type(f, "teDescr", "Sockets");
+					Ok(f);
+				});
+				Draw(new VectorDraw.Geometry.gPoint(1, 1), new VectorDraw.Geometry.gPoint(2, 1), "");
+				Run(() => om.AddMeasurement(1, Guid.Empty, Guid.Empty));
+				Assert.Equal(new[] { "Circle", "Cross", "Square", "Triangle" }, blocks);
+				DataRow r = Msrmnts2dIntfc.Msrmnts2d(app.Proj).Select("MSRMNTDescr = 'Sockets'").Single();
+				Assert.Equal(2.0, Convert.ToDouble(r["MSRMNTValue"]));
+				VectorDraw.Professional.vdObjects.vdLayer l = MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.Layers.FindName(r["MSRMNTGID"].ToString());
+				Assert.Equal("Square", l.XProperties.FindName("MSRMNTBlock4Count").Value);
+				Assert.Equal(new[] { "Square", "Square" }, l.GetReferenceObjects().Cast<VectorDraw.Professional.vdFigures.vdInsert>().Select(x => x.Block.Name));
+			}
+		}
+
+		/// <summary>The results PerformMeasurement reads (MIJobType, MIData) for the choices of a new drawing measurement, and the first failed check.</summary>
+		[Theory]
+		[InlineData(2, "rgLinear=1;cbExtraLength=1", "", 4, "ExtraLen=?")]
+		[InlineData(2, "rgLinear=5;rgCount=3;teBlockValNum=2.5", "", 10, "Length=2.5")]
+		[InlineData(3, "rgAreaDirection=2;teHeightNum=3", "", 3, "Height=3;BaseOffset=")]
+		[InlineData(4, "rgVolumeDirection=2;teWidthNum=0.3;teHeightNum=0.5", "", 3, "Width=0.3;Height=0.5;BaseOffset=")]
+		[InlineData(1, "teDescr=", "EmptyDescription", 0, null)]
+		[InlineData(1, "teDescr=77777777-0000-4000-8000-000000000001", "MeasurementExists", 0, null)]
+		[InlineData(3, "teSlope=abc", "ErrorInSlope", 0, null)]
+		[InlineData(3, "rgAreaDirection=3;rgCount=3", "NoCommonAreaDefined", 0, null)]
+		[InlineData(4, "rgVolumeDirection=2;teHeightNum=0.5", "NoWidthDefined", 0, null)]
+		[InlineData(4, "rgVolumeDirection=1", "NoHeightDefined", 0, null)]
+		public void DrawingCreateResultsAndChecks(int type, string choices, string check, int jobType, string data)
+		{
+			using (TestApp app = new TestApp())
+			{
+				OperationModeBase om = OpenSheet(app);
+				DocCtrl doc = MsrmntsBaseUIIntfc.CurDocCtrl;
+				// As PerformMeasurement.DoMeasurement sets up a new measurement.
+				Msrmnt2d m = (Msrmnt2d)MsrmntBase.AddMeasurement(app.Proj.OperationId, app.Proj, (Guid)app.Proj.Sheets.Rows[0]["DRNGDrawingGID"], ModelTests.Id(5, 1), MsrmntClassType.Measurement2d, "", doc.vdDoc, null);
+				m.MSRMNTType = type;
+				m.MSRMNTCustomMeasurementGID = Guid.Empty.ToString();
+				m.MSRMNTDescr = "New";
+				m.OperationMode = MeasurementOpMode.FlyMeasureCreate;
+				m.CurInstanceNo = 1;
+				m.MsrmntDocCtrl = doc;
+				m.MsrmntDrngOperations = om;
+				using (Msrmnt2dFrm f = new Msrmnt2dFrm(app.Proj, m))
+				{
+					f.Show();
+					foreach (string c in choices.Split(';'))
+					{
+						string[] nv = c.Split('=');
+						object editor = f.GetType().GetField(nv[0], All).GetValue(f);
+						if (editor is RadioGroup rg)
+							rg.EditValue = int.Parse(nv[1]);
+						else if (editor is CheckEdit ce)
+							ce.Checked = nv[1] == "1";
+						else
+							Type(f, nv[0], nv[1]);
+					}
+					((Control)f.AcceptButton).Focus();
+					Application.DoEvents();
+					Assert.Equal(check, Call(f, "DoChecks"));
+					if (check == "")
+					{
+						Assert.Equal(jobType, f.MIJobType);
+						Assert.Equal(data, f.MIData);
+					}
+				}
+			}
+		}
+
+		[Fact]
+		public void NewInstanceIsEditedInTheInstanceControl()
+		{
+			using (TestApp app = new TestApp())
+			{
+				OperationModeBase om = OpenSheet(app);
+				bool recalc = false;
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					MeasurementInstanceCtrl ic = F<MeasurementInstanceCtrl>(f, "ctrlMsrmntInstance");
+					Assert.Equal(3, f.MeasurementCurrentInstanceNo);
+					Type(ic, "teDescr", "Beam 2");
+					Type(ic, "teWidthNum", "0.4");
+					LineTypeCtrl lt = F<LineTypeCtrl>(f, "m_LineTypeCtrl");
+					F<RadioGroup>(lt, "rgLineMode").EditValue = LineMode.UserDefinedVariable;
+					Type(lt, "teLineWidthNum", "0.1");
+					Call(f, "ppceLineType_CloseUp", null, null);
+					Ok(f);
+					recalc = f.Recalc;
+				});
+				Draw(new VectorDraw.Geometry.gPoint(0, 0), new VectorDraw.Geometry.gPoint(4, 0), "", "");
+				Run(() => om.ContinueMeasurement(true, ModelTests.Id(7, 5)));   // Slab and beams: the beam's job (volume, linear item)
+				DataRow r = Instance(app, 5, 3);
+				Assert.Equal(new object[] { "Beam 2", 1, 3, "Width=0.4;Height=0.5;BaseOffset=" }, new[] { "MIDescr", "MISign", "MIJobType", "MIData" }.Select(c => r[c]));
+				Assert.Equal(0.8, Convert.ToDouble(r["MIValue"]), 6);
+				Msrmnt2d m = (Msrmnt2d)MsrmntBase.LoadMeasurement(app.Proj.OperationId, app.Proj, ModelTests.Id(7, 5), MsrmntClassType.Measurement2d);
+				Assert.Equal(LineMode.UserDefinedVariable, m.MSRMNTLineMode);
+				Assert.Equal(0.1, m.MSRMNTLineWidth);
+				Assert.True(recalc);
+			}
+		}
+
+		[Fact]
+		public void ParameterGridValueIsTypedOrMeasuredInTheDrawing()
+		{
+			using (TestApp app = new TestApp())
+			{
+				OperationModeBase om = OpenSheet(app);
+				object editorOnH = null, editorOnT = null;
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					var gv = F<DevExpress.XtraGrid.Views.Grid.GridView>(f, "xgvMeasurementParams");
+					var value = F<DevExpress.XtraGrid.Columns.GridColumn>(f, "gcValue");
+					gv.FocusedRowHandle = 1;
+					editorOnT = value.ColumnEdit;
+					gv.SetRowCellValue(1, value, 0.3);
+					gv.FocusedRowHandle = 0;
+					editorOnH = value.ColumnEdit;
+					// Measure in drawing: the dialog closes, the dimension is drawn and the dialog comes back with its length.
+					MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Post(new VectorDraw.Geometry.gPoint(0, 0));
+					MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Post(new VectorDraw.Geometry.gPoint(0, 3));
+					OnDialog<Msrmnt2dFrm>(x =>
+					{
+						// Shown again with the measured length: activated (as the window manager does), it takes the value.
+						typeof(Form).GetMethod("OnActivated", All).Invoke(x, new object[] { EventArgs.Empty });
+						Ok(x);
+					}, x => x.ParamValue != 0);
+					Call(f, "riMeasureInDrawing_ButtonClick", null, null);
+				});
+				Run(() => om.EditMeasurement(ModelTests.Id(7, 3).ToString()));   // Walls: parameters H (measurable in the drawing) and T
+				Assert.Null(editorOnT);
+				Assert.NotNull(editorOnH);
+				Assert.Equal("H=3;T=0.3", Instance(app, 3, 2)["MIParams"]);
+			}
+		}
+
+		[Fact]
+		public void WorkPackagesAreChosenForTheMeasurement()
+		{
+			using (TestApp app = new TestApp())
+			{
+				WBSTreeCtrl w = app.Panel<WBSTreeCtrl>(ProjMdtrActions.FILLWBSTREE);
+				TreeList tl = TestApp.Find<TreeList>(w);
+				tl.FocusedNode = tl.FindNodeByFieldValue("MSRMNTGID", ModelTests.Id(7, 6));
+				string shown = null;
+				Action<exnMediatorLib.WBSSelectFrm, int> choose = (s, wp) =>
+				{
+					TreeView tv = F<TreeView>(s, "m_Tree");
+					tv.SelectedNode = tv.Nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(n.Nodes.Cast<TreeNode>())).Single(n => n.Tag.Equals(ModelTests.Id(2, wp)));
+					s.AcceptButton.PerformClick();
+				};
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					// The button is licence-gated: its handler is called. Without the multiple-WPs licence the choice replaces the work item.
+					OnDialog<exnMediatorLib.WBSSelectFrm>(s => choose(s, 6));
+					Call(f, "beWP_ButtonClick", null, null);
+					shown = F<ButtonEdit>(f, "beWP").Text;
+					Ok(f);
+				});
+				Run(() => WbsClick(w, 7));
+				Assert.Equal("Roof tiles", shown);
+				Msrmnt2d m = (Msrmnt2d)MsrmntBase.LoadMeasurement(app.Proj.OperationId, app.Proj, ModelTests.Id(7, 6), MsrmntClassType.Measurement2d);
+				Assert.Equal(new object[] { ModelTests.Id(2, 6) }, m.TblMeasurementWPs.Rows.Cast<DataRow>().Select(r => r["WPGID"]));
+
+				// With the licence, MeasurementWPsFrm adds links; closed without OK it puts them back.
+				using (MeasurementWPsFrm f = new MeasurementWPsFrm(app.Proj.OperationId, app.Proj, m))
+				{
+					f.Show();
+					OnDialog<exnMediatorLib.WBSSelectFrm>(s => choose(s, 7));
+					Run(() => Call(f, "sbAdd_Click", null, null));
+					Assert.Equal(2, m.TblMeasurementWPs.Rows.Count);
+					f.Close();
+				}
+				Assert.Equal(new object[] { ModelTests.Id(2, 6) }, m.TblMeasurementWPs.Rows.Cast<DataRow>().Select(r => r["WPGID"]));
+			}
+		}
+	}
+}
