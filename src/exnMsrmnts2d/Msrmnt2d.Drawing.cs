@@ -117,8 +117,8 @@ namespace exnMsrmnts2d
 
 		/// <summary>
 		/// Measures each instance from the figures on the layer: MICount from the marks, MILength
-		/// from the lines, MIArea from the closed figures, as its job type implies (the other two
-		/// are 0). Parameter figures (XProp ParamFig) are not measured. Nothing changes without a layer.
+		/// from the lines (and MIArea from their node heights), MIArea from the closed figures, as
+		/// its job type implies. Parameter figures (XProp ParamFig) are not measured. Nothing changes without a layer.
 		/// </summary>
 		public void MeasureFigures()
 		{
@@ -141,7 +141,10 @@ namespace exnMsrmnts2d
 					if (kind == MsrmntFigKind.Marks)
 						cnt++;
 					else if (c != null && kind == MsrmntFigKind.Lines)
+					{
 						len += c.Length();
+						ar += NodeHeightsArea(c as vdPolyline);
+					}
 					else if (c != null)
 						ar += c.Area();
 				}
@@ -149,6 +152,27 @@ namespace exnMsrmnts2d
 				r["MILength"] = Math.Round(len, DecimalsNo);
 				r["MIArea"] = Math.Round(ar, DecimalsNo);
 			}
+		}
+
+		/// <summary>
+		/// A line's area from the heights of its nodes (FigData "Height=h1/h2/...", written by the
+		/// figure-data dialog): segment by segment, its length times the mean of its two heights;
+		/// 0 for a line without node heights.
+		/// </summary>
+		private static double NodeHeightsArea(vdPolyline pl)
+		{
+			string[] h = pl == null ? new string[0] : ilLIB.ReadToken("Height", pl.GetXPropStr("FigData"), ";").Split('/');
+			if (pl == null || h.Length != pl.VertexList.Count)
+				return 0;
+			double a = 0;
+			for (int i = 1; i <= h.Length; i++)
+			{
+				if (i == h.Length && !pl.IsClosed)
+					break;
+				int j = i % h.Length;
+				a += pl.VertexList[i - 1].VertexPoint.Distance2D(pl.VertexList[j].VertexPoint) * (h[i - 1].s2d() + h[j].s2d()) / 2;
+			}
+			return a;
 		}
 
 		/// <summary>

@@ -344,8 +344,9 @@ namespace exnMsrmnts2d
 						return count * Token(data, "Length");
 					return length + Token(data, "ExtraLen");
 				case eMsrmntBase.Area:
+					// Heights given node by node (figure data) leave no Height in the instance's data.
 					if (IsPerpendicular(job))
-						return length * Token(data, "Height");
+						return area > 0 && !ILVSLib.ilLIB.TokenExists("Height", data, ";") ? area : length * Token(data, "Height");
 					if (IsCounting(job))
 						return count * Token(data, "Area");
 					double slope = (ILVSLib.ilLIB.ReadToken("Slope", data, ";") is string s && s != "?") ? s.GetSlope() : 0;
