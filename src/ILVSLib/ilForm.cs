@@ -62,9 +62,14 @@ namespace ILVSLib
 			item.Click += HandleDXItemOnClick;
 		}
 
-		/// <summary>A context menu item added by PrepareDXPopupMenuItem was clicked; forms override it.</summary>
+		/// <summary>
+		/// A context menu item added by PrepareDXPopupMenuItem was clicked: "ResetLayout" gives the
+		/// columns back the visibility the application's flags set; forms add their own work.
+		/// </summary>
 		protected virtual void HandleDXItemOnClick(object sender, EventArgs args)
 		{
+			if ((sender as ToolStripItem)?.Name == "ResetLayout")
+				FixColmnsVisibility();
 		}
 
 		protected virtual void FixColmnsVisibility()

@@ -151,6 +151,10 @@ namespace norriVel.Tests
 					Assert.Equal(83.16, walls.GetValue("MSRMNTValue"));
 					Assert.Equal("North side", walls.GetValue("Comments"));
 					Assert.Equal("Ground floor plan", walls.GetDisplayText(tl.Columns.ColumnByName("tlcDrawing")));
+					// Reset layout shows again a column that the flags show.
+					tl.Columns.ColumnByName("tlcWPCode").Visible = false;
+					tl.ContextMenuStrip.Items["ResetLayout"].PerformClick();
+					Assert.True(tl.Columns.ColumnByName("tlcWPCode").Visible);
 
 					When(() => Top() is PrintPreviewDialog, () => Top().Close());
 					frm.GetType().GetMethod("bbiPrint_ItemClick", All).Invoke(frm, new object[] { null, null });
