@@ -414,11 +414,17 @@ namespace exnMsrmnts2d
 		/// <summary>
 		/// A polyline from points picked or typed one after the other (not in the document yet):
 		/// Enter or a right click ends it, "C" ends it closed, Escape drops it. With closed it is
-		/// closed. It has the fill set by SetAreaHatch. Null when it has too few points.
+		/// closed. After "A" each point ends an arc tangent to the segment before it (the first
+		/// segment stays straight), after "L" a line again: the Arc button, enabled meanwhile.
+		/// It has the fill set by SetAreaHatch. Null when it has too few points.
 		/// </summary>
 		public vdPolyline GetPolyline(bool closed)
 		{
 			m_Points = new List<gPoint>();
+			List<double> bulges = new List<double>();
+			bool arc = false;
+			double tangent = double.NaN;
+			Ctrl.bbiDrawingArc.Enabled = true;
 			try
 			{
 				while (true)
@@ -428,7 +434,19 @@ namespace exnMsrmnts2d
 						? Doc.ActionUtility.getUserPoint(RsrcMngr.GetStrRsrc("FirstPoint"), out p)
 						: Doc.ActionUtility.getUserPoint(RsrcMngr.GetStrRsrc("NextPoint"), m_Points[m_Points.Count - 1], out p);
 					if (sc == StatusCode.Success)
+					{
+						if (m_Points.Count > 0)
+						{
+							gPoint last = m_Points[m_Points.Count - 1];
+							double chord = Math.Atan2(p.y - last.y, p.x - last.x), turn = 0;
+							if (arc && !double.IsNaN(tangent))
+								turn = Math.IEEERemainder(chord - tangent, 2 * Math.PI);
+							// a tangent arc sweeps twice the angle from the tangent to the chord: bulge tan(sweep / 4)
+							bulges.Add(Math.Tan(turn / 2));
+							tangent = chord + turn;
+						}
 						m_Points.Add(p);
+					}
 					else if (sc == StatusCode.Cancel)
 						return null;
 					else if (sc == StatusCode.Finish)
@@ -438,10 +456,15 @@ namespace exnMsrmnts2d
 						closed = true;
 						break;
 					}
+					else
+						arc = string.Equals(Doc.ActionUtility.LastString, "A", StringComparison.OrdinalIgnoreCase)
+							|| (arc && !string.Equals(Doc.ActionUtility.LastString, "L", StringComparison.OrdinalIgnoreCase));
 				}
 				if (m_Points.Count < (closed ? 3 : 2))
 					return null;
 				vdPolyline pl = new vdPolyline(Doc, m_Points);
+				for (int i = 0; i < bulges.Count; i++)
+					pl.VertexList[i].Bulge = bulges[i];
 				pl.setDocumentDefaults();
 				if (closed)
 					pl.Flag = VdConstPlineFlag.VdPLINE_CLOSED;
@@ -452,6 +475,7 @@ namespace exnMsrmnts2d
 			finally
 			{
 				m_Points = null;
+				Ctrl.bbiDrawingArc.Enabled = Ctrl.bbiDrawingArc.Down = false;
 			}
 		}
 

@@ -309,7 +309,7 @@ namespace exnMsrmntsBaseUI
 			vdDoc.ActiveLayer = layer;
 		}
 
-		/// <summary>Shows the layers of the listed measurements (GIDs separated by ',' or ';') and hides the other measurements' layers.</summary>
+		/// <summary>Shows the layers of the listed measurements (GIDs separated by ',' or ';') and hides the other measurements' layers; the trees are told.</summary>
 		public void ShowMeasurements(string msrmntIds)
 		{
 			HashSet<Guid> show = new HashSet<Guid>((msrmntIds ?? "").Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(s => ilLIB.GetGuid(s.Trim())));
@@ -320,11 +320,12 @@ namespace exnMsrmntsBaseUI
 					if (hide && vdDoc.ActiveLayer == l)
 						vdDoc.ActiveLayer = vdDoc.Layer0();
 					l.Frozen = hide;
+					OperationMode?.SendVisibility(l.MeasurementGID(), !hide);
 				}
 			vdDoc.Redraw(true);
 		}
 
-		/// <summary>Shows or hides a measurement's layer; false when the sheet has no layer of it.</summary>
+		/// <summary>Shows or hides a measurement's layer (the trees are told); false when the sheet has no layer of it.</summary>
 		public bool SetLayerVisibility(string msrmntId, bool visible)
 		{
 			vdLayer l = vdDoc.GetMeasurementLayer(msrmntId);
@@ -333,6 +334,7 @@ namespace exnMsrmntsBaseUI
 			if (!visible && vdDoc.ActiveLayer == l)
 				vdDoc.ActiveLayer = vdDoc.Layer0();
 			l.SetFrozen(!visible, true, false);
+			OperationMode?.SendVisibility(msrmntId, visible);
 			return true;
 		}
 

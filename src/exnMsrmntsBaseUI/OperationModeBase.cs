@@ -413,7 +413,7 @@ namespace exnMsrmntsBaseUI
 		#endregion commands on the selection
 
 		#region layers
-		private void SendVisibility(string msrmntId, bool visible)
+		internal void SendVisibility(string msrmntId, bool visible)
 		{
 			NotificationsManager.SendNotification(new ProjectViewNotificationMessage(ProjectViewNotificationCode.SetMeasurementVisibility, Proj.ProjGID,
 				string.Format("{0}SheetGID={1};IsVisible={2}", msrmntId == "" ? "" : "MSRMNTGID=" + msrmntId + ";", m_DocCtrl.SheetGID, visible ? 1 : 0)));

@@ -482,6 +482,7 @@ namespace norriVel.Tests
 				Func<int, bool> frozen = n => doc.Layers.FindName(Id(7, n).ToString()).Frozen;
 				Assert.False(frozen(3));
 				Assert.True(frozen(1));                                 // only the work item's measurements
+				Assert.Equal(0, visible(1));                            // and their boxes say so
 
 				tl.FocusedNode = Msrmnt(tl, 1);
 				Call(w, "riWPsMeasurementVisible_CheckedChanged", new DevExpress.XtraEditors.CheckEdit { Checked = true }, EventArgs.Empty);
