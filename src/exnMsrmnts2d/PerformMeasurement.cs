@@ -35,6 +35,8 @@ namespace exnMsrmnts2d
 		private vdColor m_AreaHatch;
 		// The points of the polyline being picked (null when none is).
 		private List<gPoint> m_Points;
+		// The bulges of its segments so far (arcs after "A").
+		private List<double> m_Bulges;
 		// Parameter dimensions measured while the dialog of a measurement without a layer was open.
 		private readonly List<vdDimension> m_ParamDims = new List<vdDimension>();
 
@@ -421,7 +423,7 @@ namespace exnMsrmnts2d
 		public vdPolyline GetPolyline(bool closed)
 		{
 			m_Points = new List<gPoint>();
-			List<double> bulges = new List<double>();
+			m_Bulges = new List<double>();
 			bool arc = false;
 			double tangent = double.NaN;
 			Ctrl.bbiDrawingArc.Enabled = true;
@@ -442,7 +444,7 @@ namespace exnMsrmnts2d
 							if (arc && !double.IsNaN(tangent))
 								turn = Math.IEEERemainder(chord - tangent, 2 * Math.PI);
 							// a tangent arc sweeps twice the angle from the tangent to the chord: bulge tan(sweep / 4)
-							bulges.Add(Math.Tan(turn / 2));
+							m_Bulges.Add(Math.Tan(turn / 2));
 							tangent = chord + turn;
 						}
 						m_Points.Add(p);
@@ -462,9 +464,7 @@ namespace exnMsrmnts2d
 				}
 				if (m_Points.Count < (closed ? 3 : 2))
 					return null;
-				vdPolyline pl = new vdPolyline(Doc, m_Points);
-				for (int i = 0; i < bulges.Count; i++)
-					pl.VertexList[i].Bulge = bulges[i];
+				vdPolyline pl = PickedPolyline();
 				pl.setDocumentDefaults();
 				if (closed)
 					pl.Flag = VdConstPlineFlag.VdPLINE_CLOSED;
@@ -477,6 +477,14 @@ namespace exnMsrmnts2d
 				m_Points = null;
 				Ctrl.bbiDrawingArc.Enabled = Ctrl.bbiDrawingArc.Down = false;
 			}
+		}
+
+		private vdPolyline PickedPolyline()
+		{
+			vdPolyline pl = new vdPolyline(Doc, m_Points);
+			for (int i = 0; i < m_Bulges.Count; i++)
+				pl.VertexList[i].Bulge = m_Bulges[i];
+			return pl;
 		}
 
 		/// <summary>The polylines GetPolyline makes are filled with the colour.</summary>
@@ -499,9 +507,7 @@ namespace exnMsrmnts2d
 			VectorDraw.Actions.BaseAction a = action as VectorDraw.Actions.BaseAction;
 			if (a == null || a.MouseLocation == null || m_Points == null || m_Points.Count == 0)
 				return;
-			double len = a.MouseLocation.Distance2D(m_Points[m_Points.Count - 1]);
-			for (int i = 1; i < m_Points.Count; i++)
-				len += m_Points[i].Distance2D(m_Points[i - 1]);
+			double len = a.MouseLocation.Distance2D(m_Points[m_Points.Count - 1]) + PickedPolyline().Length();
 			Doc.ToolTipText = string.Format("{0}: {1}", RsrcMngr.GetStrRsrc("Length"), Math.Round(len, 3).d2s());
 		}
 
