@@ -458,9 +458,10 @@ namespace exnMsrmnts2d
 						closed = true;
 						break;
 					}
-					else
-						arc = string.Equals(Doc.ActionUtility.LastString, "A", StringComparison.OrdinalIgnoreCase)
-							|| (arc && !string.Equals(Doc.ActionUtility.LastString, "L", StringComparison.OrdinalIgnoreCase));
+					else if (string.Equals(Doc.ActionUtility.LastString, "A", StringComparison.OrdinalIgnoreCase))
+						arc = true;
+					else if (string.Equals(Doc.ActionUtility.LastString, "L", StringComparison.OrdinalIgnoreCase))
+						arc = false;
 				}
 				if (m_Points.Count < (closed ? 3 : 2))
 					return null;
