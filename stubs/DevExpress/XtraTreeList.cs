@@ -720,7 +720,8 @@ namespace DevExpress.XtraTreeList
 				m_VScroll.Value = 0;
 		}
 
-		private void FocusNode(TreeListNode node, bool toggle, bool range)
+		/// <summary>Focuses the node; a plain focus selects it alone, unless keep (a right-click on a selected row) leaves the selection as it is.</summary>
+		private void FocusNode(TreeListNode node, bool toggle, bool range, bool keep = false)
 		{
 			TreeListNode old = m_Focused;
 			if (node != old)
@@ -745,7 +746,7 @@ namespace DevExpress.XtraTreeList
 				for (int i = Math.Min(a, b); i <= Math.Max(a, b) && i >= 0; i++)
 					sel.Add(m_Rows[i]);
 			}
-			else
+			else if (!keep)
 			{
 				sel.Clear();
 				if (node != null)
@@ -916,6 +917,8 @@ namespace DevExpress.XtraTreeList
 					if (e.Button == MouseButtons.Left && m_Focused == node)
 						ToggleCheckCell(node, CalcHitInfo(e.Location).Column);
 				}
+				else
+					FocusNode(node, false, false, true);
 			}
 			base.OnMouseDown(e);
 		}
