@@ -51,6 +51,8 @@ namespace exnMsrmnts2d
 		private readonly DataRow m_Row;
 		// The sheet document the measurement was loaded with (null when none).
 		private readonly object m_Doc;
+		// The source's layer of a copy that is to get its own layer (Duplicate with AddLayer), until saved.
+		private VectorDraw.Professional.vdObjects.vdLayer m_DupFrom;
 
 		private Msrmnt2d(Guid operationId, IProjectDomainExt proj, DataRow row, object doc) : base(operationId, proj)
 		{
@@ -442,11 +444,28 @@ namespace exnMsrmnts2d
 					t.Rows.Remove(r);
 		}
 
-		/// <summary>Calculates the measurement and writes it, its links and its instances to the project.</summary>
+		/// <summary>
+		/// Calculates the measurement and writes it, its links and its instances to the project. With
+		/// SaveMeasurementDoc the sheet document is written too, and a copy (Duplicate with AddLayer)
+		/// that has no layer yet first gets its own with copies of the source's figures.
+		/// </summary>
 		public void Save(MsrmntSaveParams prms)
 		{
 			if (MSRMNTType < 0)
 				throw new InvalidOperationException("The measurement type is not set");
+			if (prms != null && prms.SaveMeasurementDoc && m_DupFrom != null && MSRMNTLayer == null)
+			{
+				VectorDraw.Professional.vdObjects.vdLayer l = AddMSRMNTLayer();
+				foreach (var p in m_DupFrom.XProperties)
+					if (!ILVSLib.ilLIB.IsEqual(p.Name, "MSRMNTGID"))
+						l.SetXProp(p.Name, p.Value);
+				foreach (var f in m_DupFrom.GetReferenceObjects())
+				{
+					var c = (VectorDraw.Professional.vdPrimaries.vdFigure)f.Clone(SheetDoc);
+					c.Layer = l;
+					SheetDoc.Model.Entities.AddItem(c);
+				}
+			}
 			Calculate(true, true, false, false, null);
 			RemoveFromProject();
 			DataTable[] own;
@@ -462,6 +481,8 @@ namespace exnMsrmnts2d
 					}
 				own[i++].AcceptChanges();
 			}
+			if (prms != null && prms.SaveMeasurementDoc && SheetDoc != null)
+				SheetDoc.SaveAs(SheetDoc.FileName);
 			OperationMode = MeasurementOpMode.Edit;
 			if (prms != null && prms.NotifyAfterSave)
 				((ProjectDomain)Proj).NotifyMeasurementsChanged(MSRMNTGID);
@@ -477,7 +498,8 @@ namespace exnMsrmnts2d
 
 		/// <summary>
 		/// A copy with a new id on the given sheet, with the same links and instances, not saved yet.
-		/// When it gets its own layer its description is made unique on the sheet ("descr (2)").
+		/// When it gets its own layer its description is made unique on the sheet ("descr (2)"), and
+		/// Save with SaveMeasurementDoc makes the layer from the source's unless one was made before.
 		/// </summary>
 		public MsrmntBase Duplicate(MsrmntDuplicateInfo info)
 		{
@@ -495,6 +517,7 @@ namespace exnMsrmnts2d
 				for (int n = 2; msrmnts.Select(string.Format("MSRMNTDRNGGID = '{0}' AND MSRMNTDescr = '{1}'", info.ParentId, descr.Replace("'", "''"))).Length > 0; n++)
 					descr = MSRMNTDescr + " (" + n + ")";
 				d.MSRMNTDescr = descr;
+				d.m_DupFrom = MSRMNTLayer;
 			}
 			DataTable[] src = { TblMeasurementWPs, TblMeasurementInstances, TblMeasurementInstancesWPs };
 			DataTable[] dst = { d.TblMeasurementWPs, d.TblMeasurementInstances, d.TblMeasurementInstancesWPs };

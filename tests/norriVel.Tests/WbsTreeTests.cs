@@ -300,6 +300,27 @@ namespace norriVel.Tests
 			}
 		}
 
+		[Fact]
+		public void RightClickOnTheSelectedRowFocusesItForDelete()
+		{
+			using (TestApp app = new TestApp())
+			{
+				TreeList tl;
+				WBSTreeCtrl w = Panel(app, out tl, 3);
+				tl.FocusedNode = Msrmnt(tl, 1);
+				tl.FocusedNode = Msrmnt(tl, 3);                         // as ctrl-clicked on and off: focused, not selected
+				tl.Selection.Clear();
+				tl.Selection.Add(Msrmnt(tl, 1));
+				int y = Enumerable.Range(0, 400).First(v => tl.CalcHitInfo(new System.Drawing.Point(40, v)).Node == Msrmnt(tl, 1));
+				TestApp.Raise(tl, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 40, y, 0));
+				List<string> d = AnswerMessage(DialogResult.Yes);
+				Click(w, 10);
+				Assert.Single(d);
+				Assert.Null(Msrmnt(tl, 1));
+				Assert.NotNull(Msrmnt(tl, 3));
+			}
+		}
+
 		[Theory]
 		[InlineData(8, typeof(MeasurementAnalysisFrm))]
 		[InlineData(5, typeof(WPMeasurementsTreeFrm))]
@@ -398,6 +419,10 @@ namespace norriVel.Tests
 				Assert.Equal(before + 1, app.Proj.Msrmnts2d().Rows.Count);
 				Assert.Equal(new[] { 1, 2 }, new[] { WI(tl, 2).Nodes.Count(), WI(tl, 6).Nodes.Count() });
 				Assert.Equal(Id(2, 6), tl.FocusedNode.GetValue("WPGID"));
+				VectorDraw.Professional.vdObjects.vdDocument saved = new VectorDraw.Professional.vdObjects.vdDocument();
+				saved.Open(System.IO.Path.Combine(app.Folder, "Sheet1.vdml"));       // the copy's own layer and figures
+				Assert.Equal(saved.GetMeasurementLayer(Id(7, 3).ToString()).GetReferenceObjects().Count,
+					saved.GetMeasurementLayer(app.Proj.Msrmnts2d().Rows[before]["MSRMNTGID"].ToString()).GetReferenceObjects().Count);
 
 				tl.FocusedNode = Msrmnt(tl, 3);
 				List<string> d6 = OnDialog<WBSSelectFrm>(f => Choose(f, Id(2, 6)));
