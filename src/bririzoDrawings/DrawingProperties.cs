@@ -1,6 +1,6 @@
 // Plain stand-in for the application's drawing-properties subsystem: a dialog of the drawing's
 // title and unit and of the sheet's title and read-only flag, written back to the project's
-// Drawings and Sheets rows (the views are told that the data changed).
+// Drawings and Sheets rows (the views are told that the data changed and refresh).
 using System;
 using System.Data;
 using System.Linq;
@@ -65,6 +65,7 @@ namespace bririzoDrawings
 				}
 			}
 			NotificationsManager.SendNotification(new ProjectDomainNotificationMessage(ProjectDomainNotificationCode.DataHasChanged, proj.ProjGID, null));
+			NotificationsManager.SendNotification(new ProjectViewNotificationMessage(ProjectViewNotificationCode.RefreshViews, proj.ProjGID, new pncRefreshViewsInfo(true)));
 		}
 
 		private static TextBox AddText(TableLayoutPanel tbl, string caption, DataRow row, string column)

@@ -189,6 +189,7 @@ namespace norriVel.Tests
 				Ok(f);
 			});
 			Assert.Equal("Ground floor", App.Proj.Sheets.Select("SheetGID = '" + Sheet + "'")[0]["SheetTitle"]);
+			Assert.Equal("Ground floor", TestApp.NodeByKey(Tl, Sheet).GetValue("Descr"));
 		}
 
 		[Fact]
