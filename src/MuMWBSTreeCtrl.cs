@@ -130,9 +130,11 @@ namespace norriVel
             }
             else if (sccMainTree.SplitterPosition == 0) sccMainTree.SplitterPosition = dist;
             
-            // Focusing the first visible row raises FocusedNodeChanged, which loads that row's
-            // text.
+            // The first visible row is focused and its text loaded again: the navigation above
+            // cleared the text the row got when the tree was filled, and a row already focused
+            // raises no FocusedNodeChanged.
             tlMain.SetFocusedNode(tlMain.GetNodeByVisibleIndex(0));
+            DoFocusedNode(tlMain.FocusedNode);
         }
 
 
@@ -201,11 +203,13 @@ namespace norriVel
         public void SetTextView()
         {
             // This toggles between the two views. While the floating form is visible the tree
-            // fills the control, and when it is hidden the docked browser panel is shown again.
+            // fills the control, and when it is hidden the docked browser panel is shown again
+            // with the focused item's text.
             if (MuMTextFrm.Visible)
             {
                 HideTextFrm(true, false);
                 sccMainTree.PanelVisibility = SplitPanelVisibility.Both;
+                DoFocusedNode(tlMain.FocusedNode);
             }
             else
             {

@@ -19,14 +19,16 @@ namespace norriVel.Tests
 	/// <summary>
 	/// Stands in the tests for the browser engine that Mono lacks (its WebBrowser drops the page):
 	/// every object of the engine keeps the properties set on it, so DocumentText reads back the
-	/// HTML that BrowserCtrl.UpdateBrowser gave.
+	/// HTML that BrowserCtrl.UpdateBrowser gave, until a navigation (BrowserCtrl.Navigate) drops the page.
 	/// </summary>
 	internal class PageKeeper : RealProxy
 	{
 		private readonly Dictionary<string, object> m_Props = new Dictionary<string, object>();
+		private readonly PageKeeper m_Root;
 
-		private PageKeeper(Type t) : base(t)
+		private PageKeeper(Type t, PageKeeper root) : base(t)
 		{
+			m_Root = root ?? this;
 		}
 
 		public override IMessage Invoke(IMessage msg)
@@ -35,10 +37,12 @@ namespace norriVel.Tests
 			MethodInfo m = (MethodInfo)call.MethodBase;
 			string prop = m.Name.Substring(m.Name.IndexOf('_') + 1);
 			object ret = null;
-			if (m.Name.StartsWith("set_"))
+			if (m.Name == "Go")
+				m_Root.m_Props.Remove("Document");
+			else if (m.Name.StartsWith("set_"))
 				m_Props[prop] = call.Args[0];
 			else if (m.Name.StartsWith("get_") && !m_Props.TryGetValue(prop, out ret) && m.ReturnType.IsInterface)
-				ret = m_Props[prop] = new PageKeeper(m.ReturnType).GetTransparentProxy();
+				ret = m_Props[prop] = new PageKeeper(m.ReturnType, m_Root).GetTransparentProxy();
 			else if (ret == null && m.ReturnType.IsValueType && m.ReturnType != typeof(void))
 				ret = Activator.CreateInstance(m.ReturnType);
 			return new ReturnMessage(ret, null, 0, call.LogicalCallContext, call);
@@ -48,7 +52,7 @@ namespace norriVel.Tests
 		{
 			WebBrowser wb = TestApp.Find<WebBrowser>(b);
 			FieldInfo host = typeof(WebBrowserBase).GetField("webHost", BindingFlags.Instance | BindingFlags.NonPublic);
-			host.SetValue(wb, new PageKeeper(host.FieldType).GetTransparentProxy());
+			host.SetValue(wb, new PageKeeper(host.FieldType, null).GetTransparentProxy());
 			return wb;
 		}
 	}
@@ -71,11 +75,13 @@ namespace norriVel.Tests
 		{
 			using (TestApp app = new TestApp())
 			{
+				// The page is kept from before the panel loads: at start it is focused row 0's (no text).
+				WebBrowser docked = null;
+				app.Panels.ControlAdded += (s, e) => docked = PageKeeper.Into(TestApp.Find<BrowserCtrl>(e.Control));
 				MuMWBSTreeCtrl mum = app.Panel<MuMWBSTreeCtrl>(ProjMdtrActions.FILLMUMWBSTREE);
 				TreeList tl = TestApp.Find<TreeList>(mum);
 				SplitContainerControl split = TestApp.Find<SplitContainerControl>(mum);
-				// The panel came up with Mono's engine-less browser (AfterLoad showed row 0); from here a kept page is read back.
-				WebBrowser docked = PageKeeper.Into(TestApp.Find<BrowserCtrl>(mum));
+				Assert.Contains("<title>0</title>", docked.DocumentText);
 
 				// The sample's one long text (work item A.1, position 01.001) as an HTML page.
 				tl.FocusedNode = TestApp.NodeByKey(tl, ModelTests.Id(2, 2));
@@ -103,9 +109,11 @@ namespace norriVel.Tests
 				NotificationsManager.SendNotification(new ProjectViewNotificationMessage(ProjectViewNotificationCode.DsgnbleCtrlWasRemoved, app.Proj.ProjGID, "MuM"));
 				Assert.True(frm.Visible);
 
-				// Dock again with the button, undock, then close the floating window: the docked browser is back.
+				// Move to a measurement, dock again with the button (its empty page is docked), undock, then close the floating window: the docked browser is back.
+				tl.FocusedNode = tl.FocusedNode.Nodes[0];
 				mum.GetType().GetMethod("bb_ItemClick", All).Invoke(mum, new object[] { mum, new ItemClickEventArgs(dock) });
 				Assert.False(frm.Visible);
+				Assert.DoesNotContain("<p>", docked.DocumentText);
 				Assert.Equal(SplitPanelVisibility.Both, split.PanelVisibility);
 				mum.GetType().GetMethod("bb_ItemClick", All).Invoke(mum, new object[] { mum, new ItemClickEventArgs(dock) });
 				Application.DoEvents();
