@@ -68,7 +68,8 @@ namespace ILVSLib
 		/// </summary>
 		protected virtual void HandleDXItemOnClick(object sender, EventArgs args)
 		{
-			if ((sender as ToolStripItem)?.Name == "ResetLayout")
+			ToolStripItem item = sender as ToolStripItem;
+			if (item != null && item.Name == "ResetLayout")
 				FixColmnsVisibility();
 		}
 

@@ -71,7 +71,8 @@ namespace ILVSLib
 			Regex rx = new Regex(regEx);
 			foreach (Control c in root.Controls)
 			{
-				if (c is TextEdit te && c.Name.EndsWith("Num", StringComparison.Ordinal))
+				TextEdit te = c as TextEdit;
+				if (te != null && c.Name.EndsWith("Num", StringComparison.Ordinal))
 				{
 					te.Properties.Mask.EditMask = regEx;
 					// The caller's handler sets Cancel outright, so the pattern check runs after it.
@@ -79,7 +80,7 @@ namespace ILVSLib
 						te.EditValueChanging += changing;
 					te.EditValueChanging += (s, e) =>
 					{
-						if (e.NewValue is string text && !rx.IsMatch(text))
+						if (e.NewValue is string && !rx.IsMatch((string)e.NewValue))
 							e.Cancel = true;
 					};
 				}
@@ -94,10 +95,13 @@ namespace ILVSLib
 		/// </summary>
 		public static Control GetClickedControl(Form frm, object sender)
 		{
-			object tag = sender is BarItem bi ? bi.Tag : sender is ToolStripItem ti ? ti.Tag : null;
-			if (tag is Control c && frm.Contains(c))
+			object tag = sender is BarItem ? ((BarItem)sender).Tag : sender is ToolStripItem ? ((ToolStripItem)sender).Tag : null;
+			Control c = tag as Control;
+			if (c != null && frm.Contains(c))
 				return c;
-			if (sender is ToolStripItem item && item.Owner is ContextMenuStrip cms && cms.SourceControl != null)
+			ToolStripItem item = sender as ToolStripItem;
+			ContextMenuStrip cms = item == null ? null : item.Owner as ContextMenuStrip;
+			if (cms != null && cms.SourceControl != null)
 				return cms.SourceControl;
 			return frm.ActiveControl;
 		}
@@ -223,27 +227,33 @@ namespace ILVSLib
 			if (bm != null)
 			{
 				foreach (BarItem item in bm.Items)
-					if (item is BarEditItem be && !IsNull(be.EditValue))
+				{
+					BarEditItem be = item as BarEditItem;
+					if (be != null && !IsNull(be.EditValue))
 					{
 						xls.SetCellValue(row, 1, be.Caption);
 						xls.SetCellFormat(row, 1, headFmt);
 						object v = LookupText(be.Edit, be.EditValue);
-						xls.SetCellValue(row++, 2, v is Color col ? (object)col.Name : v);
+						xls.SetCellValue(row++, 2, v is Color ? (object)((Color)v).Name : v);
 					}
+				}
 				row++;
 			}
 			foreach (Control c in AllControls(frm))
 			{
 				List<string> captions = null;
 				List<object[]> rows = new List<object[]>();
-				if (c is GridControl gc && gc.MainView is GridView view)
+				GridControl gc = c as GridControl;
+				GridView view = gc == null ? null : gc.MainView as GridView;
+				TreeList tl = c as TreeList;
+				if (view != null)
 				{
 					List<GridColumn> cols = VisibleColumns(view);
 					captions = cols.Select(x => x.Caption).ToList();
 					for (int r = 0; r < view.RowCount; r++)
 						rows.Add(cols.Select(x => LookupText(x.ColumnEdit, view.GetRowCellValue(r, x))).ToArray());
 				}
-				else if (c is TreeList tl)
+				else if (tl != null)
 				{
 					List<TreeListColumn> cols = tl.VisibleColumns;
 					captions = cols.Select(x => x.Caption).ToList();

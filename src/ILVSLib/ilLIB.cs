@@ -129,7 +129,7 @@ namespace ILVSLib
 		{
 			if (IsNull(v))
 				return "";
-			double d = v is string s ? s2d(s) : Convert.ToDouble(v, CultureInfo.InvariantCulture);
+			double d = v is string ? s2d((string)v) : Convert.ToDouble(v, CultureInfo.InvariantCulture);
 			string f = ReadToken("F", fmt, ";");
 			return d.ToString(f == "" ? "G" : f, CultureInfo.CurrentCulture);
 		}
@@ -166,10 +166,10 @@ namespace ILVSLib
 		{
 			if (IsNull(v))
 				return dflt;
-			if (v is string s)
+			if (v is string)
 			{
 				int i;
-				return int.TryParse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : dflt;
+				return int.TryParse(((string)v).Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : dflt;
 			}
 			try
 			{

@@ -38,7 +38,7 @@ namespace bririzoDrawings
 				TextBox sheetTitle = AddText(tbl, "Sheet title", sheet, "SheetTitle");
 				TextBox file = AddText(tbl, "Sheet file", sheet, "SheetFile");
 				file.ReadOnly = true;
-				CheckBox readOnly = new CheckBox { Text = "Sheet is read-only", AutoSize = true, Enabled = sheet != null, Checked = sheet != null && sheet["SheetReadOnly"] is bool ro && ro };
+				CheckBox readOnly = new CheckBox { Text = "Sheet is read-only", AutoSize = true, Enabled = sheet != null, Checked = sheet != null && sheet["SheetReadOnly"] is bool && (bool)sheet["SheetReadOnly"] };
 				tbl.Controls.Add(readOnly);
 				tbl.SetColumnSpan(readOnly, 2);
 				FlowLayoutPanel buttons = new FlowLayoutPanel { AutoSize = true, FlowDirection = FlowDirection.RightToLeft, Anchor = AnchorStyles.Right };

@@ -79,7 +79,7 @@ namespace bririzoDrawings
 				res.SheetOpRes = SheetOpRes.SheetNotFound;
 				return res;
 			}
-			Guid drawingGID = s[0]["DRNGDrawingGID"] is Guid g ? g : Guid.Empty;
+			Guid drawingGID = s[0]["DRNGDrawingGID"] is Guid ? (Guid)s[0]["DRNGDrawingGID"] : Guid.Empty;
 			if (m_Proj.Services.GetObjectMode(DataItem.DrawingObject, m_Proj.Services.DocCode(m_Proj.ProjGID, drawingGID, sheetId)) != ObjectUseMode.ForEdit)
 			{
 				res.SheetOpRes = SheetOpRes.SheetIsLocked;

@@ -60,7 +60,7 @@ namespace exnLib
 			AddRow("Transparency", teTransparencyNum, ref y, 24);
 			Controls.Add(rgLineMode);
 			// Widths and transparencies are never negative.
-			ilLIB.SetNumRegEx(this, "", (s, e) => e.Cancel = e.NewValue is string t && t.Contains("-"));
+			ilLIB.SetNumRegEx(this, "", (s, e) => e.Cancel = e.NewValue is string && ((string)e.NewValue).Contains("-"));
 
 			VisibleChanged += (s, e) =>
 			{
@@ -80,7 +80,7 @@ namespace exnLib
 
 		private LineMode SelectedMode
 		{
-			get { return rgLineMode.EditValue is LineMode m ? m : LineMode.PredefinedFixed; }
+			get { return rgLineMode.EditValue is LineMode ? (LineMode)rgLineMode.EditValue : LineMode.PredefinedFixed; }
 		}
 
 		private void EnableEditors()

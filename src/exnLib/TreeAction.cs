@@ -141,7 +141,7 @@ namespace exnLib
 
 		public Guid? CategId
 		{
-			get { return m_chkCateg.Checked && m_cbCateg.SelectedValue is Guid g ? g : (Guid?)null; }
+			get { return m_chkCateg.Checked && m_cbCateg.SelectedValue is Guid ? (Guid)m_cbCateg.SelectedValue : (Guid?)null; }
 		}
 
 		public Color? NewColor

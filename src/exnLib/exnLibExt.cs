@@ -42,7 +42,8 @@ namespace exnLib
 		/// <summary>The value of an extended property as text; "" when the object or the property is missing.</summary>
 		public static string XPropValStr(vdPrimary obj, string name)
 		{
-			object v = obj == null ? null : obj.XProperties.FindName(name)?.Value;
+			vdXProperty p = obj == null ? null : obj.XProperties.FindName(name);
+			object v = p == null ? null : p.Value;
 			return v == null ? "" : Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}

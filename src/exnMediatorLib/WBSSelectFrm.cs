@@ -111,7 +111,7 @@ namespace exnMediatorLib
 			{
 				TreeNode parent;
 				TreeNode n = nodes[(Guid)r["WPGID"]];
-				if (r["ObjParentGID"] is Guid p && nodes.TryGetValue(p, out parent))
+				if (r["ObjParentGID"] is Guid && nodes.TryGetValue((Guid)r["ObjParentGID"], out parent))
 					parent.Nodes.Add(n);
 				else
 					m_Tree.Nodes.Add(n);

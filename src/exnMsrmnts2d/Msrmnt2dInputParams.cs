@@ -37,8 +37,10 @@ namespace exnMsrmnts2d
 			if (EqualityComparer<T>.Default.Equals(field, value))
 				return;
 			field = value;
-			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
-			changed?.Invoke(this, EventArgs.Empty);
+			if (PropertyChanged != null)
+				PropertyChanged(this, new PropertyChangedEventArgs(name));
+			if (changed != null)
+				changed(this, EventArgs.Empty);
 		}
 
 		/// <summary>The drawing unit the values are in.</summary>

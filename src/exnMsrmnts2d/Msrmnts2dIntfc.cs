@@ -98,20 +98,20 @@ namespace exnMsrmnts2d
 				t.Rows.Add(r);
 				if (!exnLibUtils.IsWIRow(w["ObjType"] as string))
 					continue;
-				double price = w["WPPrice"] is double p ? p : 0;
+				double price = w["WPPrice"] is double ? (double)w["WPPrice"] : 0;
 				double qnt = 0;
 				foreach (DataRow l in links.Select(string.Format("WPGID = '{0}'", w["WPGID"])))
 				{
 					DataRow[] m = msrmnts.Select(string.Format("MSRMNTGID = '{0}'", l["MSRMNTGID"]));
 					if (m.Length != 1)
 						continue;
-					double v = l["Value"] is double d ? d : 0;
+					double v = l["Value"] is double ? (double)l["Value"] : 0;
 					qnt += v;
 					DataRow mr = t.NewRow();
 					mr["WPGID"] = RowKey((Guid)w["WPGID"], (Guid)l["MSRMNTGID"]);
 					mr["ObjParentGID"] = w["WPGID"];
 					mr["ObjType"] = exnLibUtils.MeasurementRow;
-					mr["ObjPos"] = w["ObjPos"] + "." + ((m[0]["MSRMNTPos"] is int pos) ? pos : 0).ToString("D5");
+					mr["ObjPos"] = w["ObjPos"] + "." + (m[0]["MSRMNTPos"] is int ? (int)m[0]["MSRMNTPos"] : 0).ToString("D5");
 					mr["WPDescr"] = m[0]["MSRMNTDescr"];
 					mr["WPUnit"] = "";
 					mr["SheetGID"] = m[0]["MSRMNTDRNGGID"];
@@ -134,7 +134,7 @@ namespace exnMsrmnts2d
 			{
 				double cost = 0;
 				foreach (DataRow c in t.Select(string.Format("ObjParentGID = '{0}' AND ObjType <> '{1}'", g["WPGID"], exnLibUtils.MeasurementRow)))
-					cost += c["Cost"] is double d ? d : 0;
+					cost += c["Cost"] is double ? (double)c["Cost"] : 0;
 				g["Cost"] = cost;
 			}
 			t.AcceptChanges();
@@ -167,26 +167,26 @@ namespace exnMsrmnts2d
 					Pos = ++pos, Descr = d["DRNGTitle"] as string, Unit = d["DRNGUnit"] as string, MsrmntType = -1, Visible = 1 });
 			foreach (DataRow s in p.Sheets.Select("", "SheetPos"))
 				nodes.Add(new Msrmnt2dTreeNode { Id = (Guid)s["SheetGID"], ParentId = (Guid)s["DRNGDrawingGID"], NodeType = (int)MsrmntNodeType.Sheet,
-					Pos = s["SheetPos"] is int sp ? sp : 0, Descr = s["SheetTitle"] as string, MsrmntType = -1, Visible = 1 });
+					Pos = s["SheetPos"] is int ? (int)s["SheetPos"] : 0, Descr = s["SheetTitle"] as string, MsrmntType = -1, Visible = 1 });
 			foreach (DataRow m in Msrmnts2d(proj).Select("", "MSRMNTPos"))
 				nodes.Add(new Msrmnt2dTreeNode
 				{
 					Id = (Guid)m["MSRMNTGID"],
-					ParentId = m["MSRMNTDRNGGID"] is Guid g ? g : Guid.Empty,
+					ParentId = m["MSRMNTDRNGGID"] is Guid ? (Guid)m["MSRMNTDRNGGID"] : Guid.Empty,
 					NodeType = (int)MsrmntNodeType.Measurement,
-					Pos = m["MSRMNTPos"] is int mp ? mp : 0,
+					Pos = m["MSRMNTPos"] is int ? (int)m["MSRMNTPos"] : 0,
 					Descr = m["MSRMNTDescr"] as string,
 					Label = m["MSRMNTLabel"] as string,
-					MsrmntType = m["MSRMNTType"] is int mt ? mt : -1,
-					Value = m["MSRMNTValue"] is double v ? v : 0,
+					MsrmntType = m["MSRMNTType"] is int ? (int)m["MSRMNTType"] : -1,
+					Value = m["MSRMNTValue"] is double ? (double)m["MSRMNTValue"] : 0,
 					Unit = m["MSRMNTUnit"] as string,
-					Clr = m["MSRMNTColor"] is int c ? c : 0,
+					Clr = m["MSRMNTColor"] is int ? (int)m["MSRMNTColor"] : 0,
 					Visible = 1,
-					CategId = m["MSRMNTMCGID"] is Guid cg ? cg : Guid.Empty,
-					Count = m["MSRMNTCount"] is double cn ? cn : 0,
-					Length = m["MSRMNTLength"] is double ln ? ln : 0,
-					Area = m["MSRMNTArea"] is double ar ? ar : 0,
-					Volume = m["MSRMNTVolume"] is double vo ? vo : 0,
+					CategId = m["MSRMNTMCGID"] is Guid ? (Guid)m["MSRMNTMCGID"] : Guid.Empty,
+					Count = m["MSRMNTCount"] is double ? (double)m["MSRMNTCount"] : 0,
+					Length = m["MSRMNTLength"] is double ? (double)m["MSRMNTLength"] : 0,
+					Area = m["MSRMNTArea"] is double ? (double)m["MSRMNTArea"] : 0,
+					Volume = m["MSRMNTVolume"] is double ? (double)m["MSRMNTVolume"] : 0,
 					Expression = m["MSRMNTExpr"] as string,
 					Comments = m["MSRMNTComments"] as string,
 				});

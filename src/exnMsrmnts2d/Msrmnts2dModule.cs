@@ -33,7 +33,11 @@ namespace exnMsrmnts2d
 
 		public vdDocument CurDoc
 		{
-			get { return MsrmntsBaseUIIntfc.CurDocCtrl?.vdDoc; }
+			get
+			{
+				DocCtrl docCtrl = MsrmntsBaseUIIntfc.CurDocCtrl;
+				return docCtrl == null ? null : docCtrl.vdDoc;
+			}
 		}
 
 		/// <summary>A sheet is shown, it was not opened read-only and its drawing objects may be edited.</summary>
@@ -46,7 +50,7 @@ namespace exnMsrmnts2d
 					return false;
 				Guid sheetGID = new Guid(docCtrl.SheetGID);
 				DataRow[] s = m_Proj.Sheets.Select(string.Format("SheetGID = '{0}'", sheetGID));
-				Guid drawingGID = s.Length == 1 && s[0]["DRNGDrawingGID"] is Guid g ? g : Guid.Empty;
+				Guid drawingGID = s.Length == 1 && s[0]["DRNGDrawingGID"] is Guid ? (Guid)s[0]["DRNGDrawingGID"] : Guid.Empty;
 				return m_Proj.Services.GetObjectMode(DataItem.DrawingObject,
 					m_Proj.Services.DocCode(m_Proj.ProjGID, drawingGID, sheetGID)) == ObjectUseMode.ForEdit;
 			}
@@ -137,9 +141,9 @@ namespace exnMsrmnts2d
 			double sum = 0;
 			int count = 0;
 			foreach (DataRow r in tbl.Rows)
-				if (r["MSRMNTGID"] is Guid id && visible.Contains(id) && r[column] is double v)
+				if (r["MSRMNTGID"] is Guid && visible.Contains((Guid)r["MSRMNTGID"]) && r[column] is double)
 				{
-					sum += v;
+					sum += (double)r[column];
 					count++;
 				}
 			ilLIB.MsgBox(string.Format("{0} visible measurements, sum {1}", count, ilLIB.Double2Str(sum, "")));

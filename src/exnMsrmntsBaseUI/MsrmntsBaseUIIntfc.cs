@@ -44,7 +44,8 @@ namespace exnMsrmntsBaseUI
 				return;
 			CurDocCtrl = docCtrl;
 			CurOperationModeBase = operationMode;
-			CurDocChanged?.Invoke(null, EventArgs.Empty);
+			if (CurDocChanged != null)
+				CurDocChanged(null, EventArgs.Empty);
 		}
 
 		/// <summary>
