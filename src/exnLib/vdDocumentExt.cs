@@ -384,12 +384,17 @@ namespace exnLib
 			return fig.SidesNo() > 0;
 		}
 
-		/// <summary>The segment lengths of a polyline ("Length" values of its figure data when it has them for each segment).</summary>
+		/// <summary>
+		/// The segment lengths of a polyline ("Length" values of its figure data when it has them for
+		/// each segment); figData null stands for the polyline's own FigData, given back.
+		/// </summary>
 		public static string[] GetFigureData(this vdPolyline pl, ref string figData, ref bool useLength)
 		{
 			int n = pl.SidesNo();
 			string[] res = new string[n];
-			string[] given = ilLIB.ReadToken("Length", figData ?? "", ";").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+			if (figData == null)
+				figData = pl.GetXPropStr("FigData");
+			string[] given = ilLIB.ReadToken("Length", figData, ";").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 			useLength = given.Length == n && n > 0;
 			for (int i = 0; i < n; i++)
 			{

@@ -137,21 +137,43 @@ namespace exnMsrmnts2d
 				{
 					if (FigInstance(f) != id || f.XProperties.FindName("ParamFig") != null)
 						continue;
-					vdCurve c = f as vdCurve;
-					if (kind == MsrmntFigKind.Marks)
-						cnt++;
-					else if (c != null && kind == MsrmntFigKind.Lines)
-					{
-						len += c.Length();
-						ar += NodeHeightsArea(c as vdPolyline);
-					}
-					else if (c != null)
-						ar += c.Area();
+					double fc, fl, fa;
+					FigMeasures(f, kind, out fc, out fl, out fa);
+					cnt += fc;
+					len += fl;
+					ar += fa;
 				}
 				r["MICount"] = cnt;
 				r["MILength"] = Math.Round(len, DecimalsNo);
 				r["MIArea"] = Math.Round(ar, DecimalsNo);
 			}
+		}
+
+		/// <summary>
+		/// A figure's count, length and area as its kind takes them: a mark counts 1; a line gives
+		/// its length (its stored segment lengths, FigData "Length=l1/l2/...", when it has one a side)
+		/// and the area of its node heights; a closed figure its area.
+		/// </summary>
+		private static void FigMeasures(vdFigure f, MsrmntFigKind kind, out double cnt, out double len, out double ar)
+		{
+			cnt = len = ar = 0;
+			vdCurve c = f as vdCurve;
+			if (kind == MsrmntFigKind.Marks)
+				cnt = 1;
+			else if (c != null && kind == MsrmntFigKind.Lines)
+			{
+				vdPolyline pl = c as vdPolyline;
+				string data = null;
+				bool given = false;
+				string[] lengths = pl == null ? new string[0] : pl.GetFigureData(ref data, ref given);
+				len = given ? 0 : c.Length();
+				if (given)
+					foreach (string l in lengths)
+						len += l.s2d();
+				ar = NodeHeightsArea(pl);
+			}
+			else if (c != null)
+				ar = c.Area();
 		}
 
 		/// <summary>

@@ -8,6 +8,10 @@ using exnLib;
 using exnLib.exnServices;
 using exnMsrmntsBase;
 using exnProject;
+using ILVSLib;
+using VectorDraw.Professional.vdFigures;
+using VectorDraw.Professional.vdObjects;
+using VectorDraw.Professional.vdPrimaries;
 
 namespace exnMsrmnts2d
 {
@@ -325,16 +329,58 @@ namespace exnMsrmnts2d
 		}
 
 		/// <summary>
-		/// The quantity of one instance from its figures' count, length and area, by measurement
-		/// type and job type (the values asked for in MIData).
+		/// An instance's data with a figure's own values (its FigData) over it, as GetFigureData
+		/// gives them: node heights ("Height=h1/h2/...") give one height, for a line its node-heights
+		/// area over its length, for another figure their mean; other value lists (segment lengths)
+		/// are in the figure's length already.
+		/// </summary>
+		private static string FigValueData(vdFigure f, MsrmntFigKind kind, string data, double length, double area)
+		{
+			foreach (string token in f.GetXPropStr("FigData").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] nv = token.Split(new[] { '=' }, 2);
+				if (nv.Length != 2 || (nv[1].Contains("/") && nv[0] != "Height"))
+					continue;
+				string[] h = nv[1].Split('/');
+				double sum = 0;
+				foreach (string v in h)
+					sum += v.s2d();
+				if (h.Length > 1)
+					nv[1] = (kind == MsrmntFigKind.Lines ? (length > 0 ? area / length : 0) : sum / h.Length).d2s();
+				data = ILVSLib.ilLIB.WriteToken(nv[0], data, nv[1], ";");
+			}
+			return data;
+		}
+
+		/// <summary>
+		/// The quantity of one instance: in the drawing (the measurement's layer at hand), the sum of
+		/// its figures' quantities, each from the figure's count, length and area and the instance's
+		/// data with the figure's own over it (an extra length counts once an instance); without it,
+		/// from the instance's count, length and area.
 		/// </summary>
 		private double InstanceValue(DataRow inst)
 		{
 			int job = inst["MIJobType"] is int j ? j : 0;
 			string data = inst["MIData"] as string ?? "";
-			double count = inst["MICount"] is double c ? c : 0;
-			double length = inst["MILength"] is double l ? l : 0;
-			double area = inst["MIArea"] is double a ? a : 0;
+			vdLayer layer = MSRMNTLayer;
+			if (layer == null)
+				return Value(job, data, inst["MICount"] is double c ? c : 0, inst["MILength"] is double l ? l : 0, inst["MIArea"] is double a ? a : 0);
+			MsrmntFigKind kind = FigKind(MSRMNTType, job);
+			string figsData = ILStandardLIB.ilStandardLIB.RemoveToken("ExtraLen", data, ";");
+			double sum = Token(data, "ExtraLen");
+			foreach (vdFigure f in layer.GetReferenceObjects())
+				if (FigInstance(f) == (int)inst["InstanceId"] && f.XProperties.FindName("ParamFig") == null)
+				{
+					double count, length, area;
+					FigMeasures(f, kind, out count, out length, out area);
+					sum += Value(job, FigValueData(f, kind, figsData, length, area), count, length, area);
+				}
+			return sum;
+		}
+
+		/// <summary>A quantity from a count, length and area by measurement type and job type (the values asked for in data).</summary>
+		private double Value(int job, string data, double count, double length, double area)
+		{
 			switch ((eMsrmntBase)MSRMNTType)
 			{
 				case eMsrmntBase.Count:
