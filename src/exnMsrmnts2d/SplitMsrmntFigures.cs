@@ -1,7 +1,8 @@
 // Plain stand-in for the application's figure-splitting subsystem: every open polyline of a
 // measurement that has more than one side is replaced by one figure per side (same layer,
-// instance and figure data), so each side can be edited, moved or deleted on its own. The
-// measured length stays the same; the measurement is recalculated as one undo step.
+// instance and figure data, the values of its own nodes or side), so each side can be edited,
+// moved or deleted on its own. The measured length stays the same; the measurement is
+// recalculated as one undo step.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,6 +42,10 @@ namespace exnMsrmnts2d
 			IAction act = new Msrmnt2dEditFigureAction(new MsrmntActionParams { Info = msrmnt, ParentActionsList = m_DocCtrl.m_ActionsList });
 			foreach (vdPolyline pl in plines)
 			{
+				// Values a node (Height=h1/h2/...) or a side (Length=l1/l2/...): each part keeps its own.
+				string data = pl.GetXPropStr("FigData");
+				string name = data.Split('=')[0];
+				string[] values = ILVSLib.ilLIB.ReadToken(name, data, ";").Split('/');
 				for (int i = 0; i + 1 < pl.VertexList.Count; i++)
 				{
 					vdPolyline part = (vdPolyline)pl.Clone(doc);
@@ -48,6 +53,10 @@ namespace exnMsrmnts2d
 					v.Add(pl.VertexList[i].VertexPoint, pl.VertexList[i].Bulge);
 					v.Add(pl.VertexList[i + 1].VertexPoint, 0);
 					part.VertexList = v;
+					if (values.Length == pl.VertexList.Count)
+						part.SetXProp("FigData", name + "=" + values[i] + "/" + values[i + 1]);
+					else if (values.Length == pl.VertexList.Count - 1)
+						part.SetXProp("FigData", name + "=" + values[i]);
 					doc.Model.Entities.AddItem(part);
 					AlcMultilineAction.DoExpand(m_Proj, msrmnt, part);
 				}
