@@ -335,11 +335,11 @@ namespace norriVel
       set;
     }
     /// <summary>
-    /// The name is the text before the first "=" in FigData.
+    /// The name is the text before the first "=" in the figure's data (its instance's when it has none).
     /// </summary>
     private string Param {
       get {
-        string data = m_Fig.GetXPropStr("FigData");
+        string data = Msrmnt2d.GetFigureData(m_DocCtrl.OperationId, m_DocCtrl.Proj, m_Fig, true);
         return ILStandardLIB.ilStandardLIB.StrUpToToken(ref data, "=");
       }
     }
@@ -385,7 +385,7 @@ namespace norriVel
     private void Init() {
       Text = ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc(Param);
       lblValue.Text = ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc(Param);
-      m_Value = ilLIB.s2d(ilLIB.ReadToken(Param, m_Fig.GetXPropStr("FigData"), ";"));
+      m_Value = ilLIB.s2d(ilLIB.ReadToken(Param, Msrmnt2d.GetFigureData(m_DocCtrl.OperationId, m_DocCtrl.Proj, m_Fig, true), ";"));
       ilLIB.SetNumRegEx(this, "");
       teValueNum.DataBindings.Add("Text", this, "m_Value");
     }
