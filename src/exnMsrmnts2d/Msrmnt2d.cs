@@ -463,7 +463,10 @@ namespace exnMsrmnts2d
 				{
 					DataRow inst = MeasurementInstanceRow((int)l["InstanceId"], false);
 					if (inst != null)
+					{
 						l["Value"] = (inst["MISign"] is int s && s != 1 ? -1 : 1) * (double)inst["MIValue"];
+						l["Params"] = inst["MIParams"];
+					}
 				}
 			}
 			if (save)

@@ -254,6 +254,19 @@ namespace exnMsrmnts2d
 				}
 			}
 			inst["MIData"] = data;
+			// The new instance is linked to each work item of the measurement, as the stored instances are.
+			foreach (DataRow wp in m.TblMeasurementWPs.Select())
+			{
+				DataRow link = m.TblMeasurementInstancesWPs.NewRow();
+				link["ProjGID"] = m.MSRMNTProjGID;
+				link["MSRMNTGID"] = m.MSRMNTGID;
+				link["InstanceId"] = inst["InstanceId"];
+				link["WPGID"] = wp["WPGID"];
+				link["Value"] = 0.0;
+				link["Params"] = inst["MIParams"];
+				link["Func"] = "";
+				m.TblMeasurementInstancesWPs.Rows.Add(link);
+			}
 			m.Calculate(true, true, true, true, act);
 			Ctrl.SaveDoc();
 			Ctrl.DocDraw(false);
