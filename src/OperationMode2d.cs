@@ -933,6 +933,7 @@ namespace norriVel
       if (okPressed)
       {
         m.Calculate(true, true, true, true, act);     
+        m_DocCtrl.SaveDoc();
       }
     }
 
