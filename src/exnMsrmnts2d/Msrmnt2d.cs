@@ -56,7 +56,7 @@ namespace exnMsrmnts2d
 		// The sheet document the measurement was loaded with (null when none).
 		private readonly object m_Doc;
 		// The source's layer of a copy that is to get its own layer (Duplicate with AddLayer), until saved.
-		private VectorDraw.Professional.vdObjects.vdLayer m_DupFrom;
+		private vdLayer m_DupFrom;
 
 		private Msrmnt2d(Guid operationId, IProjectDomainExt proj, DataRow row, object doc) : base(operationId, proj)
 		{
@@ -504,13 +504,13 @@ namespace exnMsrmnts2d
 				throw new InvalidOperationException("The measurement type is not set");
 			if (prms != null && prms.SaveMeasurementDoc && m_DupFrom != null && MSRMNTLayer == null)
 			{
-				VectorDraw.Professional.vdObjects.vdLayer l = AddMSRMNTLayer();
+				vdLayer l = AddMSRMNTLayer();
 				foreach (var p in m_DupFrom.XProperties)
 					if (!ILVSLib.ilLIB.IsEqual(p.Name, "MSRMNTGID"))
 						l.SetXProp(p.Name, p.Value);
 				foreach (var f in m_DupFrom.GetReferenceObjects())
 				{
-					var c = (VectorDraw.Professional.vdPrimaries.vdFigure)f.Clone(SheetDoc);
+					var c = (vdFigure)f.Clone(SheetDoc);
 					c.Layer = l;
 					SheetDoc.Model.Entities.AddItem(c);
 				}
