@@ -667,6 +667,7 @@ namespace norriVel
       if (DrngMsrmnt)
       {
         int nJobType = Msrmnt.MIJobType(m_MsrmntNextInstncId - 1);
+        m_Msrmnt2DInputParams.BlockVal2d = ReadValue(Msrmnt.MSRMNTType == 2 ? "Length" : Msrmnt.MSRMNTType == 3 ? "Area" : "Volume");
         switch (Msrmnt.MSRMNTType)
         {
           case 1:
@@ -674,7 +675,7 @@ namespace norriVel
             break;
           case 2:
             // Reverses the mapping in MIJobType. Job types 4 and 5 both come from method 1, and
-            // 8..11 all mean method 5. The count type itself is not restored here.
+            // 8..11 all mean method 5 with count types 1..4.
             if (nJobType == 4 || nJobType == 5)
               rgLinear.EditValue = 1;
             else if (nJobType == 6)
@@ -685,6 +686,8 @@ namespace norriVel
               rgLinear.EditValue = 5;
             else
               rgLinear.EditValue = nJobType;
+            if (nJobType >= 8 && nJobType <= 11)
+              CountType = nJobType - 7;
             cbExtraLength.Enabled = (int)rgLinear.EditValue == 1;
             cbExtraLength.Checked = nJobType == 4;
             cbManualLength.Checked = nJobType == 5 || nJobType == 6;
@@ -709,6 +712,8 @@ namespace norriVel
               for (int j = 0; j < m_MeasurementTypesNo; j++)
                 if (nJobType == m_avJobType[i, j])
                 {
+                  if (i == 2)
+                    CountType = j + 1;
                   if (Msrmnt.MSRMNTType == 3)
                   {
                     rgAreaDirection.EditValue = i + 1;

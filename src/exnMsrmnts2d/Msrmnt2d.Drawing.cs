@@ -61,13 +61,13 @@ namespace exnMsrmnts2d
 			return p == null ? Guid.Empty : ilLIB.GetGuid(Convert.ToString(p.Value));
 		}
 
-		/// <summary>The measurement's layer, made when it has none: named after the id, in the measurement's colour.</summary>
+		/// <summary>The measurement's layer, made when it has none: named after the description, in the measurement's colour.</summary>
 		public vdLayer AddMSRMNTLayer()
 		{
 			vdLayer l = MSRMNTLayer;
 			if (l == null)
 			{
-				l = SheetDoc.GetLayer(MSRMNTGID.ToString("D"), true);
+				l = SheetDoc.GetLayer(MSRMNTDescr, true);
 				l.XProperties.Add("MSRMNTGID").Value = MSRMNTGID.ToString("D");
 			}
 			l.PenColor = new vdColor(System.Drawing.Color.FromArgb(MSRMNTColor));

@@ -89,7 +89,7 @@ namespace exnMsrmnts2d
 						continue;
 					Msrmnt2d copy = msrmnt.Duplicate(new MsrmntDuplicateInfo { ParentId = sheetGID, AddLayer = true }) as Msrmnt2d;
 					string gid = copy.MSRMNTGID.ToString("D");
-					vdLayer layer = doc.GetLayer(gid, true);
+					vdLayer layer = doc.GetLayer(copy.MSRMNTDescr, true);
 					layer.XProperties.Add(MsrmntGIDProp).Value = gid;
 					layer.PenColor = src.PenColor;
 					foreach (vdFigure fig in src.GetReferenceObjects())

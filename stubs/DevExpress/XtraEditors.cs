@@ -169,6 +169,9 @@ namespace DevExpress.XtraEditors
 		protected override void OnCreateControl()
 		{
 			base.OnCreateControl();
+			// Shown again (its handle made anew), the editor has its buttons already.
+			if (Controls.Count > 1)
+				return;
 			foreach (EditorButton b in Properties.Buttons)
 			{
 				if (b.Kind == ButtonPredefines.Combo && m_Inner is ComboBox)
@@ -350,6 +353,8 @@ namespace DevExpress.XtraEditors
 				return;
 			pc.Parent?.Controls.Remove(pc);
 			pc.Visible = true;
+			if (pc.AutoSize)
+				pc.Size = pc.GetPreferredSize(Size.Empty);
 			if (pc.Width < Width)
 				pc.Width = Width;
 			ToolStripControlHost host = new ToolStripControlHost(pc) { AutoSize = false, Size = pc.Size, Margin = Padding.Empty, Padding = Padding.Empty };

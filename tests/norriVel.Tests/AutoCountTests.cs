@@ -28,7 +28,7 @@ namespace norriVel.Tests
 		{
 			Assert.NotEqual(OpeningSheetResult.Failed, MsrmntsBaseUIIntfc.OpenSheet(app.Proj, ModelTests.Id(5, 1).ToString(), false, DrawingOperationMode.Measurements));
 			DocCtrl doc = MsrmntsBaseUIIntfc.CurDocCtrl;
-			vdLayer l = doc.vdDoc.Layers.FindName(ModelTests.Id(7, 1).ToString());
+			vdLayer l = doc.vdDoc.GetMeasurementLayer(ModelTests.Id(7, 1).ToString());
 			l.SetXProp("MSRMNTBlock4Count", "Cross");
 			doc.vdDoc.ActiveLayer = l;
 			return doc;

@@ -205,7 +205,7 @@ namespace norriVel.Tests
 				Assert.Equal(new[] { "Circle", "Cross", "Square", "Triangle" }, blocks);
 				DataRow r = Msrmnts2dIntfc.Msrmnts2d(app.Proj).Select("MSRMNTDescr = 'Sockets'").Single();
 				Assert.Equal(2.0, Convert.ToDouble(r["MSRMNTValue"]));
-				VectorDraw.Professional.vdObjects.vdLayer l = MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.Layers.FindName(r["MSRMNTGID"].ToString());
+				VectorDraw.Professional.vdObjects.vdLayer l = MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.GetMeasurementLayer(r["MSRMNTGID"].ToString());
 				Assert.Equal("Square", l.XProperties.FindName("MSRMNTBlock4Count").Value);
 				Assert.Equal(new[] { "Square", "Square" }, l.GetReferenceObjects().Cast<VectorDraw.Professional.vdFigures.vdInsert>().Select(x => x.Block.Name));
 			}
@@ -218,7 +218,7 @@ namespace norriVel.Tests
 		[InlineData(3, "rgAreaDirection=2;teHeightNum=3", "", 3, "Height=3;BaseOffset=")]
 		[InlineData(4, "rgVolumeDirection=2;teWidthNum=0.3;teHeightNum=0.5", "", 3, "Width=0.3;Height=0.5;BaseOffset=")]
 		[InlineData(1, "teDescr=", "EmptyDescription", 0, null)]
-		[InlineData(1, "teDescr=77777777-0000-4000-8000-000000000001", "MeasurementExists", 0, null)]
+		[InlineData(1, "teDescr=Roof", "MeasurementExists", 0, null)]
 		[InlineData(3, "teSlope=abc", "ErrorInSlope", 0, null)]
 		[InlineData(3, "rgAreaDirection=3;rgCount=3", "NoCommonAreaDefined", 0, null)]
 		[InlineData(4, "rgVolumeDirection=2;teHeightNum=0.5", "NoWidthDefined", 0, null)]
@@ -319,6 +319,7 @@ namespace norriVel.Tests
 					{
 						// Shown again with the measured length: activated (as the window manager does), it takes the value.
 						typeof(Form).GetMethod("OnActivated", All).Invoke(x, new object[] { EventArgs.Empty });
+						Assert.Single(F<ButtonEdit>(x, "beWP").Controls.OfType<Button>());
 						Ok(x);
 					}, x => x.ParamValue != 0);
 					Call(f, "riMeasureInDrawing_ButtonClick", null, null);
@@ -327,6 +328,46 @@ namespace norriVel.Tests
 				Assert.Null(editorOnT);
 				Assert.NotNull(editorOnH);
 				Assert.Equal("H=3;T=0.3", Instance(app, 3, 2)["MIParams"]);
+			}
+		}
+
+		[Fact]
+		public void EditShowsTheCountTypeAndCommonAreaOfTheLastInstance()
+		{
+			using (TestApp app = new TestApp())
+			{
+				OperationModeBase om = OpenSheet(app);
+				// Walls ground floor: its last instance counted by blocks (job type 7), 1.89 each.
+				app.Proj.Data.Tables[exnProject.ProjectDomain.TblMeasurementInstances].Select(string.Format("MSRMNTGID = '{0}' AND InstanceId = 2", ModelTests.Id(7, 3))).Single()["MIJobType"] = 7;
+				string shown = null;
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					shown = F<int>(f, "CountType") + "|" + F<TextEdit>(f, "teBlockValNum").Text;
+					f.DialogResult = DialogResult.Cancel;
+				});
+				Run(() => om.EditMeasurement(ModelTests.Id(7, 3).ToString()));
+				Assert.Equal("3|1.89", shown);
+			}
+		}
+
+		[Fact]
+		public void LineTypePopupShowsAllItsChoices()
+		{
+			using (TestApp app = new TestApp())
+			{
+				OperationModeBase om = OpenSheet(app);
+				Size popup = Size.Empty, choices = Size.Empty;
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					F<PopupContainerEdit>(f, "ppceLineType").Controls.OfType<Button>().Single().PerformClick();
+					LineTypeCtrl lt = F<LineTypeCtrl>(f, "m_LineTypeCtrl");
+					popup = lt.Parent.ClientSize;
+					choices = lt.Size;
+					((ToolStripDropDown)lt.Parent.Parent).Close();
+					f.DialogResult = DialogResult.Cancel;
+				});
+				Run(() => om.EditMeasurement(ModelTests.Id(7, 5).ToString()));
+				Assert.True(popup.Width >= choices.Width && popup.Height >= choices.Height, popup + " " + choices);
 			}
 		}
 

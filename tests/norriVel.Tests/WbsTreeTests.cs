@@ -479,7 +479,7 @@ namespace norriVel.Tests
 				WBSTreeCtrl w = Panel(app, out tl, 3);
 				var doc = MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc;
 				Func<int, object> visible = n => Msrmnt(tl, n).GetValue("MeasurementVisible");
-				Func<int, bool> frozen = n => doc.Layers.FindName(Id(7, n).ToString()).Frozen;
+				Func<int, bool> frozen = n => doc.GetMeasurementLayer(Id(7, n).ToString()).Frozen;
 				Assert.False(frozen(3));
 				Assert.True(frozen(1));                                 // only the work item's measurements
 				Assert.Equal(0, visible(1));                            // and their boxes say so
