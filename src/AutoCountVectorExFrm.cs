@@ -162,8 +162,10 @@ namespace norriVel
                 if (fig != null)
                 {
                     // If the counted figure's box lies inside the marker box, the marker is zoomed
-                    // to and highlighted instead, so the whole marker stays in view.
-                    if (fig.BoundingBox.BoxInBox(info.Object4Mark.BoundingBox))
+                    // to and highlighted instead, so the whole marker stays in view. So it is for
+                    // a figure inside a block, whose box is in the block's coordinates and so does
+                    // not hold the match's point.
+                    if (fig.BoundingBox.BoxInBox(info.Object4Mark.BoundingBox) || !fig.BoundingBox.PointInBox(info.pt))
                         fig = info.Object4Mark;
 
                     ResizeFigure(fig, resetZoom);
@@ -572,7 +574,7 @@ namespace norriVel
 
         private void teSearchText_EditValueChanged(object sender, EventArgs e)
         {
-            if (this.bbiAutoSearch.Down)
+            if (this.bbiAutoSearch.Down || string.IsNullOrEmpty(this.teSearchText.Text))
             {
                 // Typing search text turns auto search off, and clearing the text turns it back
                 // on. The search button is enabled because it is otherwise disabled while auto

@@ -328,10 +328,17 @@ namespace DevExpress.XtraBars
 	public class BarEditItem : BarItem
 	{
 		private object m_EditValue;
+		private RepositoryItem m_Edit;
 		private readonly List<BaseEdit> m_Editors = new List<BaseEdit>();
 
 		public event EventHandler EditValueChanged;
-		public RepositoryItem Edit { get; set; }
+
+		/// <summary>Set after the links are made (as the Designer does), it gives them its editor.</summary>
+		public RepositoryItem Edit
+		{
+			get { return m_Edit; }
+			set { m_Edit = value; UpdateUI(); }
+		}
 		public int EditWidth { get; set; } = 100;
 
 		public object EditValue
@@ -350,30 +357,40 @@ namespace DevExpress.XtraBars
 
 		protected override ToolStripItem CreateToolItem(BarItemLink link, bool inMenu)
 		{
-			BaseEdit editor = (Edit ?? new RepositoryItemTextEdit()).CreateEditor();
-			editor.EditValue = m_EditValue;
-			editor.EditValueChanged += (s, e) => EditValue = editor.EditValue;
-			m_Editors.Add(editor);
 			Label label = new Label { AutoSize = true, Location = new Point(0, 4) };
 			Panel panel = new Panel { Margin = new Padding(2, 1, 2, 1) };
-			panel.Controls.Add(editor);
 			panel.Controls.Add(label);
 			ToolStripControlHost host = new ToolStripControlHost(panel);
-			host.Disposed += (s, e) => m_Editors.Remove(editor);
+			host.Disposed += (s, e) => m_Editors.RemoveAll(ed => ed.IsDisposed);
 			return host;
 		}
 
-		/// <summary>The caption goes into the label before the editor; the host is as wide as both.</summary>
+		/// <summary>
+		/// The editor of Edit (made anew when Edit changes) follows the caption's label; the host is
+		/// as wide as both.
+		/// </summary>
 		protected override void Apply(ToolStripItem t, bool inMenu)
 		{
 			Control panel = ((ToolStripControlHost)t).Control;
-			Label label = (Label)panel.Controls[1];
+			Label label = (Label)panel.Controls[0];
+			if (panel.Controls.Count == 1 || panel.Tag != m_Edit)
+			{
+				if (panel.Controls.Count > 1)
+					panel.Controls[1].Dispose();
+				m_Editors.RemoveAll(ed => ed.IsDisposed);
+				BaseEdit editor = (m_Edit ?? new RepositoryItemTextEdit()).CreateEditor();
+				editor.EditValue = m_EditValue;
+				editor.EditValueChanged += (s, e) => EditValue = editor.EditValue;
+				m_Editors.Add(editor);
+				panel.Controls.Add(editor);
+				panel.Tag = m_Edit;
+			}
 			label.Text = Caption;
 			label.Visible = Caption != "" && PaintStyle != BarItemPaintStyle.Standard;
 			t.Enabled = Enabled;
 			t.Available = Visibility != BarItemVisibility.Never;
 			int x = label.Visible ? label.PreferredWidth + 4 : 0;
-			panel.Controls[0].Bounds = new Rectangle(x, 0, EditWidth, 22);
+			panel.Controls[1].Bounds = new Rectangle(x, 0, EditWidth, 22);
 			panel.Size = new Size(x + EditWidth, 22);
 		}
 	}

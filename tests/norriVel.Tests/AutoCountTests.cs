@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Linq;
@@ -23,14 +24,12 @@ namespace norriVel.Tests
 	/// </summary>
 	public class AutoCountTests
 	{
-		/// <summary>The sample's sheet opened as the start opens it, and the count layer made the active one with a mark block.</summary>
+		/// <summary>The sample's sheet opened as the start opens it, and the count layer (with its mark block) made the active one.</summary>
 		private static DocCtrl OpenSheet(TestApp app)
 		{
 			Assert.NotEqual(OpeningSheetResult.Failed, MsrmntsBaseUIIntfc.OpenSheet(app.Proj, ModelTests.Id(5, 1).ToString(), false, DrawingOperationMode.Measurements));
 			DocCtrl doc = MsrmntsBaseUIIntfc.CurDocCtrl;
-			vdLayer l = doc.vdDoc.GetMeasurementLayer(ModelTests.Id(7, 1).ToString());
-			l.SetXProp("MSRMNTBlock4Count", "Cross");
-			doc.vdDoc.ActiveLayer = l;
+			doc.vdDoc.ActiveLayer = doc.vdDoc.GetMeasurementLayer(ModelTests.Id(7, 1).ToString());
 			return doc;
 		}
 
@@ -143,6 +142,60 @@ namespace norriVel.Tests
 				Call(frm, "bbiDeleteX__Selected_ItemClick", null, null);
 				Assert.Equal(3, frm.ObjectsLocated.Count);
 				Assert.Equal("Objects : 1/3", Caption(frm));
+			}
+		}
+
+		[Fact]
+		public void NestedMatchIsFocusedWhereItStands()
+		{
+			using (TestApp app = new TestApp())
+			{
+				// A Bath block holding a Sink, inserted at 6,6 in the plan.
+				string plan = System.IO.Path.Combine(app.Folder, "Plan1.vdml");
+				System.IO.File.WriteAllText(plan, System.IO.File.ReadAllText(plan)
+					.Replace("  </Blocks>", "<vdBlock Handle=\"90\" Name=\"Bath\"><vdInsert Handle=\"91\" Layer=\"0\" Block=\"Sink\" InsertionPoint=\"1 1 0\" Xscale=\"1\" Yscale=\"1\" Rotation=\"0\" /></vdBlock></Blocks>")
+					.Replace("  </Model>", "<vdInsert Handle=\"92\" Layer=\"Furniture\" Block=\"Bath\" InsertionPoint=\"6 6 0\" Xscale=\"1\" Yscale=\"1\" Rotation=\"0\" /></Model>"));
+				using (AutoCountVectorExFrm frm = ShowForm(app))
+				{
+					Choose(frm, "Sink");
+					Assert.Equal(3, frm.ObjectsLocated.Count);
+					Call(frm, "bbiNext_ItemClick", null, null);   // the second nearest to the origin: the nested one
+					vdDocument doc = Field<vdControls.vdFramedControl>(frm, "vfcAutoCountVector").BaseControl.ActiveDocument;
+					vdRect mark = doc.Layers.FindName("CurrentObject").GetReferenceObjects().OfType<vdRect>().Single();
+					Assert.True(mark.BoundingBox.PointInBox(new gPoint(7.3, 7.2)), mark.BoundingBox.MidPoint.ToString());
+				}
+			}
+		}
+
+		[Fact]
+		public void ClearingTheSearchTextTurnsAutoSearchBackOn()
+		{
+			using (TestApp app = new TestApp())
+			using (AutoCountVectorExFrm frm = ShowForm(app))
+			{
+				DevExpress.XtraEditors.TextEdit te = Field<DevExpress.XtraEditors.TextEdit>(frm, "teSearchText");
+				DevExpress.XtraBars.BarButtonItem auto = Field<DevExpress.XtraBars.BarButtonItem>(frm, "bbiAutoSearch");
+				te.Text = "wc";
+				Assert.False(auto.Down);
+				te.Text = "";
+				Assert.True(auto.Down);
+			}
+		}
+
+		[Fact]
+		public void FigureColorEditorGivesTheMarkerColour()
+		{
+			using (TestApp app = new TestApp())
+			using (AutoCountVectorExFrm frm = ShowForm(app))
+			{
+				Choose(frm, "Door");
+				Func<Control, IEnumerable<Control>> all = null;
+				all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+				DevExpress.XtraEditors.ColorEdit ce = all(frm).OfType<ToolStrip>().SelectMany(s => s.Items.OfType<ToolStripControlHost>()).Select(h => TestApp.Find<DevExpress.XtraEditors.ColorEdit>(h.Control)).Single(c => c != null);
+				ce.Color = Color.Green;
+				Assert.Equal(Color.Green, frm.Color4Mark);
+				vdDocument doc = Field<vdControls.vdFramedControl>(frm, "vfcAutoCountVector").BaseControl.ActiveDocument;
+				Assert.Equal(Color.Green.ToArgb(), doc.Layers.FindName("Objects").PenColor.AsSystemColor().ToArgb());
 			}
 		}
 
