@@ -162,9 +162,9 @@ namespace norriVel
                 if (fig != null)
                 {
                     // If the counted figure's box lies inside the marker box, the marker is zoomed
-                    // to and highlighted instead, so the whole marker stays in view. So it is for
-                    // a figure inside a block, whose box is in the block's coordinates and so does
-                    // not hold the match's point.
+                    // to and highlighted instead, so the whole marker stays in view. The marker is
+                    // taken too for a figure inside a block: its box is in the block's coordinates,
+                    // so it does not hold the match's point.
                     if (fig.BoundingBox.BoxInBox(info.Object4Mark.BoundingBox) || !fig.BoundingBox.PointInBox(info.pt))
                         fig = info.Object4Mark;
 
