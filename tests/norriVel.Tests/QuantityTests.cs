@@ -83,7 +83,7 @@ namespace norriVel.Tests
 		public void AFiguresOwnHeightCountsForItself()
 		{
 			vdCircle c = new vdCircle(m_Ctrl.vdDoc, new gPoint(5, 4), 1);
-			c.Layer = m_Ctrl.vdDoc.Layers.FindName(ModelTests.Id(7, 5).ToString());
+			c.Layer = exnLib.vdDocumentExt.GetMeasurementLayer(m_Ctrl.vdDoc, ModelTests.Id(7, 5).ToString());
 			c.XProperties.Add("FigMINo").Value = 1;
 			c.XProperties.Add("FigData").Value = "Height=0.4";
 			m_Ctrl.vdDoc.Model.Entities.AddItem(c);
