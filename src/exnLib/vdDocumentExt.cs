@@ -78,7 +78,7 @@ namespace exnLib
 		{
 			DataRow[] s = proj.Sheets.Select(string.Format("SheetGID = '{0}'", sheetGID));
 			m_Sheets.Remove(doc);
-			m_Sheets.Add(doc, new SheetInfo { Proj = proj, SheetGID = sheetGID, DrawingGID = s.Length == 1 && s[0]["DRNGDrawingGID"] is Guid g ? g : Guid.Empty });
+			m_Sheets.Add(doc, new SheetInfo { Proj = proj, SheetGID = sheetGID, DrawingGID = s.Length == 1 && s[0]["DRNGDrawingGID"] is Guid ? (Guid)s[0]["DRNGDrawingGID"] : Guid.Empty });
 		}
 
 		private static SheetInfo Sheet(vdDocument doc)

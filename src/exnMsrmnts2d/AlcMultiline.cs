@@ -85,7 +85,9 @@ namespace exnMsrmnts2d
 		public static void ChangeDirection(IProjectDomainExt proj, vdFigure fig)
 		{
 			vdFigure main = GetMainFig(fig);
-			if (main is vdPolyline pl)
+			vdPolyline pl = main as vdPolyline;
+			vdLine ln = main as vdLine;
+			if (pl != null)
 			{
 				// The bulge of a segment is kept by its start vertex: reversed, segment j is the old
 				// segment n-2-j run backwards (bulge negated).
@@ -95,7 +97,7 @@ namespace exnMsrmnts2d
 					v.Add(pl.VertexList[n - 1 - j].VertexPoint, j < n - 1 ? -pl.VertexList[n - 2 - j].Bulge : 0);
 				pl.VertexList = v;
 			}
-			else if (main is vdLine ln)
+			else if (ln != null)
 			{
 				gPoint s = ln.StartPoint;
 				ln.StartPoint = ln.EndPoint;
@@ -156,9 +158,11 @@ namespace exnMsrmnts2d
 		/// <summary>The points of an open line figure (null for other figures).</summary>
 		private static List<gPoint> Points(vdFigure fig)
 		{
-			if (fig is vdLine ln)
+			vdLine ln = fig as vdLine;
+			vdPolyline pl = fig as vdPolyline;
+			if (ln != null)
 				return new List<gPoint> { ln.StartPoint, ln.EndPoint };
-			if (fig is vdPolyline pl && !pl.IsClosed && pl.VertexList.Count > 1)
+			if (pl != null && !pl.IsClosed && pl.VertexList.Count > 1)
 				return pl.VertexList.Select(v => v.VertexPoint).ToList();
 			return null;
 		}

@@ -100,15 +100,18 @@ namespace exnMsrmnts2d
 		internal static List<gPoint[]> Sides(vdFigure fig)
 		{
 			List<gPoint> pts;
-			if (fig is vdLine ln)
+			vdLine ln = fig as vdLine;
+			vdPolyline pl = fig as vdPolyline;
+			vdRect r = fig as vdRect;
+			if (ln != null)
 				pts = new List<gPoint> { ln.StartPoint, ln.EndPoint };
-			else if (fig is vdPolyline pl)
+			else if (pl != null)
 			{
 				pts = pl.VertexList.Select(v => v.VertexPoint).ToList();
 				if (pl.IsClosed && pts.Count > 2)
 					pts.Add(pts[0]);
 			}
-			else if (fig is vdRect r)
+			else if (r != null)
 			{
 				gPoint u = new gPoint(Math.Cos(r.Rotation), Math.Sin(r.Rotation)), v = new gPoint(-u.y, u.x), p = r.InsertionPoint;
 				pts = new List<gPoint> { p, p + u * r.Width, p + u * r.Width + v * r.Height, p + v * r.Height, p };
@@ -151,7 +154,8 @@ namespace exnMsrmnts2d
 		/// </summary>
 		private static bool MoveSide(vdFigure fig, int sideNo, double dx, double dy)
 		{
-			if (fig is vdPolyline pl && !pl.IsClosed)
+			vdPolyline pl = fig as vdPolyline;
+			if (pl != null && !pl.IsClosed)
 			{
 				Vertexes v = new Vertexes();
 				for (int i = 0; i < pl.VertexList.Count; i++)

@@ -132,7 +132,7 @@ namespace exnMsrmnts2d
 				name = ilLIB.o2s(r["MSRMNTDescr"]);
 			string text = name;
 			if (ShowValue)
-				text += " = " + (r["MSRMNTValue"] is double v ? v : 0).ToStr() + " " + ilLIB.o2s(r["MSRMNTUnit"]);
+				text += " = " + (r["MSRMNTValue"] is double ? (double)r["MSRMNTValue"] : 0).ToStr() + " " + ilLIB.o2s(r["MSRMNTUnit"]);
 			lbl.XProperties.Add("MarkName").Value = name;
 			foreach (vdAttrib a in lbl.Attributes)
 				if (a.TagString == LabelTag)

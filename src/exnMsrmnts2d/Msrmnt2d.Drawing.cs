@@ -131,7 +131,7 @@ namespace exnMsrmnts2d
 				if (r.RowState == DataRowState.Deleted)
 					continue;
 				int id = (int)r["InstanceId"];
-				MsrmntFigKind kind = FigKind(MSRMNTType, r["MIJobType"] is int j ? j : 0);
+				MsrmntFigKind kind = FigKind(MSRMNTType, r["MIJobType"] is int ? (int)r["MIJobType"] : 0);
 				double cnt = 0, len = 0, ar = 0;
 				foreach (vdFigure f in figs)
 				{

@@ -124,14 +124,14 @@ namespace exnMsrmnts2d
 		private static int NextPos(DataTable msrmnts)
 		{
 			object max = msrmnts.Compute("MAX(MSRMNTPos)", "");
-			return max is int i ? i + 1 : 1;
+			return max is int ? (int)max + 1 : 1;
 		}
 
 		#region fields
 		private T Get<T>(string column, T dflt)
 		{
 			object v = m_Row[column];
-			return v is T t ? t : dflt;
+			return v is T ? (T)v : dflt;
 		}
 
 		public Guid MSRMNTGID { get { return (Guid)m_Row["MSRMNTGID"]; } }
@@ -220,7 +220,7 @@ namespace exnMsrmnts2d
 		public int MIJobType(int instanceNo)
 		{
 			DataRow r = MeasurementInstanceRow(instanceNo, false);
-			return r != null && r["MIJobType"] is int j ? j : 0;
+			return r != null && r["MIJobType"] is int ? (int)r["MIJobType"] : 0;
 		}
 
 		/// <summary>The data of an instance: ';'-separated Name=value tokens ("" when it has none).</summary>
@@ -362,11 +362,11 @@ namespace exnMsrmnts2d
 		/// </summary>
 		private double InstanceValue(DataRow inst)
 		{
-			int job = inst["MIJobType"] is int j ? j : 0;
+			int job = inst["MIJobType"] is int ? (int)inst["MIJobType"] : 0;
 			string data = inst["MIData"] as string ?? "";
 			vdLayer layer = MSRMNTLayer;
 			if (layer == null)
-				return Value(job, data, inst["MICount"] is double c ? c : 0, inst["MILength"] is double l ? l : 0, inst["MIArea"] is double a ? a : 0);
+				return Value(job, data, inst["MICount"] is double ? (double)inst["MICount"] : 0, inst["MILength"] is double ? (double)inst["MILength"] : 0, inst["MIArea"] is double ? (double)inst["MIArea"] : 0);
 			MsrmntFigKind kind = FigKind(MSRMNTType, job);
 			string figsData = ILStandardLIB.ilStandardLIB.RemoveToken("ExtraLen", data, ";");
 			double sum = Token(data, "ExtraLen");
@@ -397,7 +397,8 @@ namespace exnMsrmnts2d
 						return area > 0 && !ILVSLib.ilLIB.TokenExists("Height", data, ";") ? area : length * Token(data, "Height");
 					if (IsCounting(job))
 						return count * Token(data, "Area");
-					double slope = (ILVSLib.ilLIB.ReadToken("Slope", data, ";") is string s && s != "?") ? s.GetSlope() : 0;
+					string slopeText = ILVSLib.ilLIB.ReadToken("Slope", data, ";");
+					double slope = slopeText != "?" ? slopeText.GetSlope() : 0;
 					return area * Math.Sqrt(1 + slope * slope);
 				case eMsrmntBase.Volume:
 					if (IsPerpendicular(job))
@@ -431,11 +432,11 @@ namespace exnMsrmnts2d
 				{
 					double v = Math.Round(InstanceValue(r), DecimalsNo);
 					r["MIValue"] = v;
-					int sign = r["MISign"] is int s && s != 1 ? -1 : 1;
+					int sign = r["MISign"] is int && (int)r["MISign"] != 1 ? -1 : 1;
 					sum += sign * v;
-					cnt += sign * (r["MICount"] is double c ? c : 0);
-					len += sign * (r["MILength"] is double l ? l : 0);
-					ar += sign * (r["MIArea"] is double a ? a : 0);
+					cnt += sign * (r["MICount"] is double ? (double)r["MICount"] : 0);
+					len += sign * (r["MILength"] is double ? (double)r["MILength"] : 0);
+					ar += sign * (r["MIArea"] is double ? (double)r["MIArea"] : 0);
 					expr.Append(sign < 0 ? "-" : (expr.Length > 0 ? "+" : "")).Append(Num(v));
 				}
 				double value;
@@ -460,13 +461,13 @@ namespace exnMsrmnts2d
 			if (wps)
 			{
 				foreach (DataRow l in TblMeasurementWPs.Select())
-					l["Value"] = Math.Round(MSRMNTValue * (l["ConvertToWPUnit"] is double k ? k : 1.0), DecimalsNo);
+					l["Value"] = Math.Round(MSRMNTValue * (l["ConvertToWPUnit"] is double ? (double)l["ConvertToWPUnit"] : 1.0), DecimalsNo);
 				foreach (DataRow l in TblMeasurementInstancesWPs.Select())
 				{
 					DataRow inst = MeasurementInstanceRow((int)l["InstanceId"], false);
 					if (inst != null)
 					{
-						l["Value"] = (inst["MISign"] is int s && s != 1 ? -1 : 1) * (double)inst["MIValue"];
+						l["Value"] = (inst["MISign"] is int && (int)inst["MISign"] != 1 ? -1 : 1) * (double)inst["MIValue"];
 						l["Params"] = inst["MIParams"];
 					}
 				}

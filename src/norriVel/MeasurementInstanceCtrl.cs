@@ -59,7 +59,7 @@ namespace norriVel
 			{
 				Id = instanceNo,
 				Descr = row["MIDescr"] as string ?? "",
-				Sign = row["MISign"] is int sign ? sign : 1,
+				Sign = row["MISign"] is int ? (int)row["MISign"] : 1,
 				Data = row["MIData"] as string ?? "",
 				Params = row["MIParams"] as string ?? "",
 			};
@@ -71,7 +71,7 @@ namespace norriVel
 			ShowValues();
 			Height = m_Top + 4;
 			// Negative numbers are refused except for the base offset.
-			ilLIB.SetNumRegEx(this, "", (s, e) => e.Cancel = s != teBaseOffsetNum && e.NewValue is string t && t.Contains("-"));
+			ilLIB.SetNumRegEx(this, "", (s, e) => e.Cancel = s != teBaseOffsetNum && e.NewValue is string && ((string)e.NewValue).Contains("-"));
 			teSlope.Validating += teSlope_Validating;
 			HandleCreated += (s, e) => SetInstanceFigures(CurrentInstanceId, true);
 		}
@@ -188,7 +188,7 @@ namespace norriVel
 				slope = m_Edit.SlopeAngle;
 			}
 			m_Edit.Descr = teDescr.Text.Trim();
-			m_Edit.Sign = rgSign.EditValue is int sign ? sign : 1;
+			m_Edit.Sign = rgSign.EditValue is int ? (int)rgSign.EditValue : 1;
 			m_Edit.Height = TextNum(teHeightNum);
 			m_Edit.BlockVal = TextNum(teBlockValNum);
 			m_Edit.Width = TextNum(teWidthNum);
@@ -224,7 +224,8 @@ namespace norriVel
 			foreach (vdFigure fig in layer.GetReferenceObjects())
 				if (!fig.Deleted)
 					fig.HighLight = show && exnLibExt.XPropValStr(fig, "FigMINo") == no;
-			layer.Document?.Redraw(true);
+			if (layer.Document != null)
+				layer.Document.Redraw(true);
 		}
 	}
 }
