@@ -1,3 +1,5 @@
+// Plain stand-in for the application's label-properties dialog: the text height of new labels and
+// whether their value and unit are shown, kept by MlLabelSheet for the labels it makes.
 using System;
 using System.Windows.Forms;
 
