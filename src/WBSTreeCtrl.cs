@@ -481,7 +481,7 @@ namespace norriVel
 					SetButtons();
 					return;
 				}
-				CurOperationModeBase.AddMeasurement(mfrm.MeasurementType, mfrm.CustomMeasurementGID, Guid.Empty);
+				CurOperationModeBase.AddMeasurement(mfrm.MeasurementType, mfrm.CustomMeasurementGID);
 			}
 		}
 		private void ExportWPs()

@@ -385,8 +385,8 @@ namespace norriVel
                     case 1:
                         // A settings file beside the executable can override the columns exported
                         // for case 1. Each FieldName is looked up as the column named "tlc" +
-                        // FieldName, else as the column bound to that field. A name that matches
-                        // neither leaves a null entry, and the header loop skips it.
+                        // FieldName. A name that does not match leaves a null entry, and the
+                        // header loop skips it.
                         string csXLSSpecFilename = ILStandardLIB.ilStandardLIB.ExecutingAssemblyFolder + @"\Settings\WBSXlsSpec.xml";
                         if (System.IO.File.Exists(csXLSSpecFilename))
                         {
@@ -399,8 +399,7 @@ namespace norriVel
                             for (int i = 0; i < TLCols.Length; i++)
                                 TLCols[i] =
                                     tlWPs.Columns.ColumnByName("tlc" +
-                                                                XLSCols.Rows[i]["FieldName"].ToString()) ??
-                                    tlWPs.Columns[XLSCols.Rows[i]["FieldName"].ToString()];
+                                                                XLSCols.Rows[i]["FieldName"].ToString());
                         }
                         else
                         {

@@ -130,8 +130,6 @@ namespace exnMsrmnts2d
 
 		public Guid MSRMNTGID { get { return (Guid)m_Row["MSRMNTGID"]; } }
 		public Guid MSRMNTProjGID { get { return (Guid)m_Row["MSRMNTProjGID"]; } }
-		/// <summary>The sheet the measurement is drawn on; Guid.Empty for a non-drawing measurement.</summary>
-		public Guid MSRMNTDRNGGID { get { return Get("MSRMNTDRNGGID", Guid.Empty); } }
 		public Guid MSRMNTMCGID { get { return Get("MSRMNTMCGID", Guid.Empty); } set { m_Row["MSRMNTMCGID"] = value; } }
 		/// <summary>The custom measurement definition (ExnAppServices.Lib.Measurements) as text; Guid.Empty when none.</summary>
 		public string MSRMNTCustomMeasurementGID

@@ -9,14 +9,8 @@ namespace exnMsrmntsBaseUI
 	/// <summary>An undo list of the drawing mode: the actions recorded in it, undone last first.</summary>
 	public interface IActionsList
 	{
-		/// <summary>True when there is an action to undo.</summary>
-		bool HasItems { get; }
-
 		/// <summary>Records a done action, with the layer it changed (null when none).</summary>
 		void Add(IAction action, vdLayer layer);
-
-		/// <summary>Undoes the last recorded action and drops it from the list.</summary>
-		void UndoLast();
 	}
 }
 

@@ -27,19 +27,6 @@ namespace exnProject
 		private readonly ProjectServices m_Services;
 		private readonly Guid m_OperationId = Guid.NewGuid();
 
-		/// <summary>A new, empty project.</summary>
-		public ProjectDomain() : this(CreateDataSet())
-		{
-			DataRow r = m_Data.Tables[TblProject].NewRow();
-			r["ProjGID"] = Guid.NewGuid();
-			r["ProjTitle"] = "";
-			r["ProjType"] = (int)ProjectType.Relative;
-			r["MSRMNTOwnerGID"] = r["ProjGID"];
-			r["WBSRootGID"] = Guid.Empty;
-			m_Data.Tables[TblProject].Rows.Add(r);
-			m_Data.AcceptChanges();
-		}
-
 		private ProjectDomain(DataSet data)
 		{
 			m_Data = data;

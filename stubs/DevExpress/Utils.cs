@@ -286,16 +286,6 @@ namespace DevExpress.Utils
 			using (SolidBrush b = new SolidBrush(BackColor.IsEmpty ? SystemColors.Window : BackColor))
 				cache.Graphics.FillRectangle(b, bounds);
 		}
-
-		internal AppearanceObject Clone()
-		{
-			AppearanceObject a = new AppearanceObject();
-			a.m_BackColor = m_BackColor;
-			a.ForeColor = ForeColor;
-			a.m_Font = m_Font;
-			a.TextOptions.HAlignment = TextOptions.HAlignment;
-			return a;
-		}
 	}
 
 	public class SerializableAppearanceObject : AppearanceObject
@@ -305,14 +295,6 @@ namespace DevExpress.Utils
 	/// <summary>Holds the tool tip appearance a bar manager shows its hints with.</summary>
 	public class ToolTipController : Component
 	{
-		public ToolTipController()
-		{
-		}
-
-		public ToolTipController(IContainer container)
-		{
-			container?.Add(this);
-		}
 
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
 	}

@@ -454,19 +454,9 @@ namespace DevExpress.XtraBars
 		private readonly BarLinks m_Links = new BarLinks(() => { });
 		private ContextMenuStrip m_Menu;
 
-		public PopupMenu()
-		{
-		}
-
-		public PopupMenu(IContainer container)
-		{
-			container?.Add(this);
-		}
-
 		public event CancelEventHandler BeforePopup;
 		public BarManager Manager { get; set; }
 		public BarItemLinkCollection ItemLinks => m_Links.ItemLinks;
-		public DxCollection<LinkPersistInfo> LinksPersistInfo => m_Links.LinksPersistInfo;
 
 		public BarItemLink AddItem(BarItem item)
 		{

@@ -426,17 +426,6 @@ namespace DevExpress.XtraEditors
 		public RepositoryItemRadioGroup Properties => (RepositoryItemRadioGroup)m_Properties;
 		public event EventHandler SelectedIndexChanged;
 
-		public int SelectedIndex
-		{
-			get
-			{
-				for (int i = 0; i < Properties.Items.Count; i++)
-					if (Equals(Properties.Items[i].Value, EditValue))
-						return i;
-				return -1;
-			}
-		}
-
 		protected override Control CreateInner()
 		{
 			return new Panel();

@@ -801,11 +801,6 @@ namespace DevExpress.XtraTreeList
 			return res;
 		}
 
-		private int IndentOf(TreeListNode node)
-		{
-			return node.Level * TreeLevelWidth + 14 + (SelectImageList != null ? 18 : 0);
-		}
-
 		protected override void OnPaint(PaintEventArgs pe)
 		{
 			UpdateRows();

@@ -440,7 +440,6 @@ namespace vdControls
 		}
 
 		public VectorDrawBaseControl BaseControl { get; }
-		public TextBox CommandLine => m_CommandLine;
 		public bool DisplayPolarCoord { get; set; }
 		public uint HistoryLines { get; set; }
 		public uint PropertyGridWidth { get; set; }

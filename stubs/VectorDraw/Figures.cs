@@ -344,12 +344,6 @@ namespace VectorDraw.Professional.vdFigures
 			set { Set(ref m_Center, value, "Center"); }
 		}
 
-		public double Radius
-		{
-			get { return m_Radius; }
-			set { Set(ref m_Radius, value, "Radius"); }
-		}
-
 		protected override string GeometryProperty => "Center";
 
 		public override double Length()
@@ -386,38 +380,10 @@ namespace VectorDraw.Professional.vdFigures
 		gPoint m_Center = new gPoint();
 		double m_Radius, m_Start, m_End;
 
-		public vdArc()
-		{
-		}
-
-		public vdArc(vdDocument doc, gPoint center, double radius, double startAngle, double endAngle)
-		{
-			SetUnRegisterDocument(doc);
-			m_Center = new gPoint(center); m_Radius = radius; m_Start = startAngle; m_End = endAngle;
-		}
-
 		public gPoint Center
 		{
 			get { return m_Center; }
 			set { Set(ref m_Center, value, "Center"); }
-		}
-
-		public double Radius
-		{
-			get { return m_Radius; }
-			set { Set(ref m_Radius, value, "Radius"); }
-		}
-
-		public double StartAngle
-		{
-			get { return m_Start; }
-			set { Set(ref m_Start, value, "StartAngle"); }
-		}
-
-		public double EndAngle
-		{
-			get { return m_End; }
-			set { Set(ref m_End, value, "EndAngle"); }
 		}
 
 		double Sweep
@@ -476,24 +442,6 @@ namespace VectorDraw.Professional.vdFigures
 		{
 			get { return m_Center; }
 			set { Set(ref m_Center, value, "Center"); }
-		}
-
-		public double MajorLength
-		{
-			get { return m_Major; }
-			set { Set(ref m_Major, value, "MajorLength"); }
-		}
-
-		public double MinorLength
-		{
-			get { return m_Minor; }
-			set { Set(ref m_Minor, value, "MinorLength"); }
-		}
-
-		public double MajorAngle
-		{
-			get { return m_Angle; }
-			set { Set(ref m_Angle, value, "MajorAngle"); }
 		}
 
 		protected override string GeometryProperty => "Center";

@@ -102,7 +102,6 @@ namespace VectorDraw.Professional.vdObjects
 			m_Default = defaultValue;
 		}
 
-		public int Count => m_Stack.Count;
 		public bool Value => m_Stack.Count > 0 ? m_Stack.Peek() : m_Default;
 
 		public void Push(bool value)
@@ -120,8 +119,6 @@ namespace VectorDraw.Professional.vdObjects
 	public class vdUndoHistory
 	{
 		readonly vdFreezeStack m_Enable = new vdFreezeStack(true);
-
-		public bool Enabled => m_Enable.Value;
 
 		public void PushEnable(bool enable)
 		{

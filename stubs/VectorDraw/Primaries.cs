@@ -297,16 +297,6 @@ namespace VectorDraw.Professional.vdCollections
 			return m_Items.Remove(item);
 		}
 
-		public void RemoveAt(int index)
-		{
-			m_Items.RemoveAt(index);
-		}
-
-		public void Insert(int index, T item)
-		{
-			m_Items.Insert(index, item);
-		}
-
 		public int IndexOf(T item)
 		{
 			return m_Items.IndexOf(item);
@@ -345,10 +335,6 @@ namespace VectorDraw.Professional.vdCollections
 			base.Add(item);
 		}
 
-		public void AddItem(T item)
-		{
-			Add(item);
-		}
 	}
 
 	public interface INamed
@@ -412,11 +398,6 @@ namespace VectorDraw.Professional.vdCollections
 			Add(fig);
 		}
 
-		public void RemoveItem(vdFigure fig)
-		{
-			Remove(fig);
-		}
-
 		/// <summary>toBack true draws the figure first (behind the others), false last (in front).</summary>
 		public void ChangeOrder(vdFigure fig, bool toBack)
 		{
@@ -445,12 +426,6 @@ namespace VectorDraw.Professional.vdCollections
 	/// <summary>A selection set of figures.</summary>
 	public class vdSelection : vdCollection<vdFigure>
 	{
-		public vdSelection()
-		{
-		}
-
-		public string Name { get; set; }
-
 		public override void Add(vdFigure fig)
 		{
 			if (fig != null && !m_Items.Contains(fig)) base.Add(fig);

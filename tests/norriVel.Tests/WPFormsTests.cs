@@ -171,7 +171,7 @@ namespace norriVel.Tests
 		/// </summary>
 		[Theory]
 		[InlineData("bbiExportWPs_ItemClick", null, "ObjPos;WPDescr;Unit;Price;Qnt;Cost")]
-		[InlineData("bbiExportWPs_ItemClick", "ObjPos;WPDescr;WPUnit;Price", "ObjPos;WPDescr;Unit;Price")]
+		[InlineData("bbiExportWPs_ItemClick", "ObjPos;WPDescr;Unit;Price", "ObjPos;WPDescr;Unit;Price")]
 		[InlineData("bbiExportWPMeasurements_ItemClick", null, "ObjPos;WPDescr;SheetGID;Unit;Qnt;Expr;Comments;Formula;InstanceParams;FormulaNoSymbols")]
 		[InlineData("bbiExportFrm_ItemClick", null, null)]
 		[InlineData("bmExportWPMeasurements2_ItemClick", null, "ObjPos;WPDescr;Unit;Qnt")]
@@ -183,7 +183,7 @@ namespace norriVel.Tests
 				{
 					if (spec != null)
 					{
-						// The column spec beside the program: suffixes of column names and field names.
+						// The column spec beside the program: suffixes of column names.
 						DataTable t = new DataTable("Columns");
 						t.Columns.Add("FieldName");
 						foreach (string f in spec.Split(';'))

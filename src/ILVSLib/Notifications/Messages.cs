@@ -4,8 +4,6 @@ namespace ILVSLib
 {
 	public interface INotificationMessage
 	{
-		Guid ProjId { get; }
-		object Data { get; }
 		/// <summary>What a client answers to a message that asks for data.</summary>
 		object RetData { get; set; }
 	}
@@ -13,7 +11,7 @@ namespace ILVSLib
 	public enum ProjectViewNotificationCode
 	{
 		RefreshViews, RefreshViewsData, RefreshPage, UpdateRepositoryItems, LookupSourceChanged, WBSItemsIsValid,
-		SheetsAdded, FocusNode, FocusedNodeChanged, SetMeasurementVisibility, GetSelectedData, GetSelectedObjGIDs,
+		SheetsAdded, FocusNode, FocusedNodeChanged, SetMeasurementVisibility, GetSelectedData,
 		MeasurementSelectionExpand, EditMeasurement, aboutToBeRpldByDsgnbleCtrl, DsgnbleCtrlWasRemoved,
 		SkipFocusTree_Start_FocusTextTreeCtrl, SkipFocusTree_End_FocusTextTreeCtrl
 	}

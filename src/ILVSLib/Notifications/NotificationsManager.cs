@@ -6,7 +6,6 @@ namespace ILVSLib.Notifications
 	/// <summary>A panel or service that takes the application's notifications.</summary>
 	public interface INotificationClient
 	{
-		Guid NtfctnClientId { get; }
 		bool HandleNotification(INotificationMessage message);
 	}
 
