@@ -10,9 +10,9 @@ using System.Windows.Forms;
 namespace DevExpress.Utils
 {
 	public enum DefaultBoolean { Default, True, False }
-	public enum HorzAlignment { Default, Near, Center, Far }
-	public enum FormatType { None, Numeric, DateTime, Custom }
-	public enum ToolTipAnchor { Default, Object, Cursor }
+	public enum HorzAlignment { Default, Center, Far }
+	public enum FormatType { None, Numeric }
+	public enum ToolTipAnchor { Default }
 
 	/// <summary>The collections of the stand-in: AddRange, Add returning the index, lookup by name, and a change callback for the owner.</summary>
 	public class DxCollection<T> : Collection<T> where T : class
@@ -382,11 +382,11 @@ namespace DevExpress.Utils.Drawing
 
 namespace DevExpress.Data
 {
-	public enum UnboundColumnType { Bound, Integer, Decimal, DateTime, String, Boolean, Object }
+	public enum UnboundColumnType { Bound, String }
 	public enum ColumnSortOrder { None, Ascending, Descending }
 }
 
 namespace DevExpress.Export
 {
-	public enum ExportType { Default, DataAware, WYSIWYG }
+	public enum ExportType { Default, DataAware }
 }

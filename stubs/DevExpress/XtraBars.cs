@@ -14,12 +14,12 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraBars
 {
-	public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
-	public enum BarDockStyle { None, Left, Top, Right, Bottom, Standalone }
+	public enum BarItemVisibility { Always, Never }
+	public enum BarDockStyle { None, Left, Top, Right, Bottom }
 	[Flags]
-	public enum BarCanDockStyle { Floating = 1, Left = 2, Top = 4, Right = 8, Bottom = 16, Standalone = 32, All = 63 }
-	public enum BarItemPaintStyle { Standard, Caption, CaptionInMenu, CaptionGlyph }
-	public enum BarButtonStyle { Default, Check, DropDown, CheckDropDown }
+	public enum BarCanDockStyle { Bottom = 16, All = 63 }
+	public enum BarItemPaintStyle { Standard, Caption, CaptionGlyph }
+	public enum BarButtonStyle { Default, Check, CheckDropDown }
 
 	public class ItemClickEventArgs : EventArgs
 	{

@@ -12,8 +12,8 @@ namespace DevExpress.XtraEditors.Controls
 {
 	public enum ButtonPredefines { Glyph, Ellipsis, Combo }
 	public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
-	public enum BorderStyles { Default, NoBorder, Simple }
-	public enum CameraMenuItemVisibility { Auto, Always, Never }
+	public enum BorderStyles { Default, NoBorder }
+	public enum CameraMenuItemVisibility { Auto }
 	public enum ColorText { Native, Integer }
 
 	public class EditorButtonImageOptions

@@ -30,12 +30,9 @@ namespace VectorDraw.Professional.Constants
 	/// <summary>Line weights in hundredths of a millimetre.</summary>
 	public enum VdConstLineWeight
 	{
-		LW_BYLAYER = -1,
 		LW_0 = 0,
-		LW_25 = 25,
 		LW_50 = 50,
 		LW_100 = 100,
-		LW_200 = 200,
 	}
 }
 
