@@ -15,18 +15,14 @@ namespace ILStandardLIB
 	}
 
 	/// <summary>
-	/// Other spellings of units mapped to their base code ("m", "m2", "m3", "cm", "ft2", "pcs" ...).
+	/// The shown spellings of units ("m²", "cm³" ...) mapped to their base code ("m2", "cm3").
 	/// A unit that is no alias is its own base code.
 	/// </summary>
 	public class UnitAliases
 	{
 		private readonly Dictionary<string, string> m_Aliases = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
 		{
-			{ "m²", "m2" }, { "m³", "m3" }, { "sq m", "m2" }, { "cu m", "m3" }, { "sqm", "m2" }, { "cbm", "m3" },
-			{ "μ", "m" }, { "τ.μ.", "m2" }, { "κ.μ.", "m3" }, { "τμ", "m2" }, { "κμ", "m3" },
-			{ "cm²", "cm2" }, { "cm³", "cm3" }, { "mm²", "mm2" }, { "mm³", "mm3" },
-			{ "ft²", "ft2" }, { "ft³", "ft3" }, { "sf", "ft2" }, { "cf", "ft3" }, { "cy", "yd3" }, { "sy", "yd2" },
-			{ "τεμ", "pcs" }, { "τεμ.", "pcs" }, { "ea", "pcs" }, { "pc", "pcs" }, { "no", "pcs" }, { "nr", "pcs" },
+			{ "m²", "m2" }, { "m³", "m3" }, { "cm²", "cm2" }, { "cm³", "cm3" }, { "mm²", "mm2" }, { "mm³", "mm3" },
 		};
 
 		public string Base(string unit)
@@ -57,7 +53,6 @@ namespace ILStandardLIB
 		private static readonly Dictionary<string, double> m_Linear = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase)
 		{
 			{ "mm", 0.001 }, { "cm", 0.01 }, { "dm", 0.1 }, { "m", 1 }, { "km", 1000 },
-			{ "in", 0.0254 }, { "ft", 0.3048 }, { "yd", 0.9144 },
 		};
 
 		private const string CountUnit = "pcs";

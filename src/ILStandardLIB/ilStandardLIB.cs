@@ -92,14 +92,7 @@ namespace ILStandardLIB
 		{
 			if (string.IsNullOrWhiteSpace(uri))
 				return;
-			try
-			{
-				Process.Start(new ProcessStartInfo(uri) { UseShellExecute = true });
-			}
-			catch (Exception ex)
-			{
-				MessageBox.Show(ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-			}
+			Process.Start(new ProcessStartInfo(uri) { UseShellExecute = true });
 		}
 
 		/// <summary>

@@ -42,9 +42,9 @@ namespace exnLib
 					// The work item's take-off: its links to measurements, with value and formula.
 					t = Select(m_Data.Tables["MeasurementWPs"], string.Format("WPGID = '{0}'", new Guid(keys[0].ToString())));
 				}
-				else if (item == DataItem.ProjMeasurementsLight)
+				else
 				{
-					// The project's measurements linked to the work item, without their instances.
+					// ProjMeasurementsLight: the project's measurements linked to the work item, without their instances.
 					DataTable links = m_Data.Tables["MeasurementWPs"];
 					DataTable msrmnts = m_Data.Tables["Msrmnts2d"];
 					t = msrmnts.Clone();
@@ -52,8 +52,6 @@ namespace exnLib
 						foreach (DataRow m in msrmnts.Select(string.Format("MSRMNTGID = '{0}'", l["MSRMNTGID"])))
 							t.ImportRow(m);
 				}
-				else
-					throw new ArgumentException("Data item " + item + " cannot be loaded");
 				t.TableName = item.ToString();
 				ds.Tables.Add(t);
 			}
@@ -123,8 +121,6 @@ namespace exnLib
 			{
 				string name = c.Trim();
 				DataColumn src = m_Proj.Sheets.Columns.Contains(name) ? m_Proj.Sheets.Columns[name] : drawings.Columns[name];
-				if (src == null)
-					throw new ArgumentException("Unknown drawing column " + name);
 				res.Columns.Add(name, src.DataType);
 				names.Add(name);
 			}

@@ -22,23 +22,28 @@ namespace exnMsrmnts2d
 
 		protected MeasurementAnalysisFrm(IProjectDomainExt proj, IEnumerable<Guid> msrmntIds, string caption)
 		{
-			Text = caption;
-			StartPosition = FormStartPosition.CenterParent;
-			Size = new System.Drawing.Size(760, 460);
-			ShowInTaskbar = false;
-			DataGridView grid = new DataGridView
+			SetUpGrid(this, caption, AnalysisTable(proj, msrmntIds));
+			Button close = new Button { Text = "Close", DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom };
+			Controls.Add(close);
+			CancelButton = close;
+		}
+
+		/// <summary>The window of a read-only grid of the rows given (this screen and the measurement images screen).</summary>
+		internal static void SetUpGrid(Form frm, string caption, object rows)
+		{
+			frm.Text = caption;
+			frm.StartPosition = FormStartPosition.CenterParent;
+			frm.Size = new System.Drawing.Size(760, 460);
+			frm.ShowInTaskbar = false;
+			frm.Controls.Add(new DataGridView
 			{
 				Dock = DockStyle.Fill,
 				ReadOnly = true,
 				AllowUserToAddRows = false,
 				AllowUserToDeleteRows = false,
 				AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells,
-				DataSource = AnalysisTable(proj, msrmntIds),
-			};
-			Button close = new Button { Text = "Close", DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom };
-			Controls.Add(grid);
-			Controls.Add(close);
-			CancelButton = close;
+				DataSource = rows,
+			});
 		}
 
 		private static IEnumerable<Guid> WPMeasurements(IProjectDomainExt proj, Guid wpGID)

@@ -11,19 +11,7 @@ namespace exnMsrmnts2d
 	{
 		public MeasurementsImagesFrm(IProjectDomainExt proj, MeasurementsToXLS analysis)
 		{
-			Text = "Measurements analysis";
-			StartPosition = FormStartPosition.CenterParent;
-			Size = new System.Drawing.Size(760, 460);
-			ShowInTaskbar = false;
-			DataGridView grid = new DataGridView
-			{
-				Dock = DockStyle.Fill,
-				ReadOnly = true,
-				AllowUserToAddRows = false,
-				AllowUserToDeleteRows = false,
-				AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells,
-				DataSource = analysis.Result,
-			};
+			MeasurementAnalysisFrm.SetUpGrid(this, "Measurements analysis", analysis.Result);
 			FlowLayoutPanel bottom = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
 			Button close = new Button { Text = "Close", DialogResult = DialogResult.Cancel };
 			Button open = new Button { Text = "Open workbook", AutoSize = true, Enabled = !string.IsNullOrEmpty(analysis.ResultFile) };
@@ -31,7 +19,6 @@ namespace exnMsrmnts2d
 			bottom.Controls.Add(close);
 			bottom.Controls.Add(open);
 			bottom.Controls.Add(new Label { Text = analysis.ResultFile ?? "", AutoSize = true, Padding = new Padding(0, 6, 0, 0) });
-			Controls.Add(grid);
 			Controls.Add(bottom);
 			CancelButton = close;
 		}

@@ -1,8 +1,8 @@
 // Plain stand-in for the application's analysis-to-Excel subsystem: the measurements (or, with
 // regions, the measurements' figures inside each region of a sheet) are written as rows to a copy
 // of an Excel template. The template's first worksheet names in its first row the columns to fill
-// (any of Region, Sheet, Label, Measurement, Unit, Count, Length, Area, Value, matched ignoring
-// case); with no captions there, all are written with their captions. Rows start below the captions.
+// (any of Region, Sheet, Label, Measurement, Unit, Count, Length, Area, Value). Rows start below
+// the captions.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -28,14 +28,12 @@ namespace exnMsrmnts2d
 
 		private readonly IProjectDomainExt m_Proj;
 		private readonly string m_Template;
-		private readonly bool m_ByRegions;
 
-		/// <summary>byRegions: the rows are per region (AnalyzeRegions); their Region column is written when the template names none.</summary>
+		/// <summary>byRegions: the rows are per region (AnalyzeRegions).</summary>
 		public MeasurementsToXLS(IProjectDomainExt proj, string templateFile, bool byRegions)
 		{
 			m_Proj = proj;
 			m_Template = templateFile;
-			m_ByRegions = byRegions;
 			Result = NewResult();
 		}
 
@@ -191,15 +189,6 @@ namespace exnMsrmnts2d
 				foreach (IXLCell cell in ws.Row(1).CellsUsed())
 					if (Result.Columns.Contains(cell.GetString().Trim()))
 						cols[cell.Address.ColumnNumber] = Result.Columns[cell.GetString().Trim()];
-				if (cols.Count == 0)
-					foreach (DataColumn c in Result.Columns)
-						if (m_ByRegions || c.ColumnName != "Region")
-						{
-							int n = cols.Count + 1;
-							cols[n] = c;
-							ws.Cell(1, n).Value = c.ColumnName;
-							ws.Cell(1, n).Style.Font.Bold = true;
-						}
 				int row = 2;
 				foreach (DataRow r in Result.Rows)
 				{

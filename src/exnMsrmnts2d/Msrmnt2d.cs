@@ -443,8 +443,6 @@ namespace exnMsrmnts2d
 		/// <summary>Calculates the measurement and writes it, its links and its instances to the project.</summary>
 		public void Save(MsrmntSaveParams prms)
 		{
-			if (MSRMNTType < 0)
-				throw new InvalidOperationException("The measurement type is not set");
 			Calculate(true, true, false, false, null);
 			RemoveFromProject();
 			DataTable[] own;

@@ -1,8 +1,8 @@
 // Plain stand-in for the application's 2-D tables subsystem: a table of the measurements drawn on
 // a sheet, written as texts (one per cell, with grid lines) into a block placed on the sheet's
-// "Tables" layer. The table specification (DSId) "WI" lists the measurements by work item (one row
-// per link, with the link's value in the work item's unit); any other lists each measurement with
-// its label, value and unit. A table can be split in two and rebuilt with the current values.
+// "Tables" layer. The table lists the measurements by work item (one row per link, with the link's
+// value in the work item's unit), as the specification "WI" does. A table can be split in two and
+// rebuilt with the current values.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -136,10 +136,9 @@ namespace exnMsrmnts2d
 			vdDocument doc = table.Document;
 			string tag = Prop(table, "M2dTblSpec");
 			DataRow spec = ExnAppServices.Lib.Msrmnt2dTablesSpecs.Select().FirstOrDefault(r => Convert.ToString(r["DSId"]) == tag);
-			bool byWI = tag == "WI";
-			List<Row> rows = new List<Row> { new Row { Cells = new[] { byWI ? "Work item" : "Label", "Measurement", "Value", "Unit" } } };
+			List<Row> rows = new List<Row> { new Row { Cells = new[] { "Work item", "Measurement", "Value", "Unit" } } };
 			DataTable msrmnts = proj.Msrmnts2d();
-			DataTable links = byWI ? (DataTable)proj.MdtrExec(ProjMdtrActions.GetMsrmntWPs, null) : null;
+			DataTable links = (DataTable)proj.MdtrExec(ProjMdtrActions.GetMsrmntWPs, null);
 			List<Guid> listed = new List<Guid>();
 			foreach (Guid id in ids)
 			{
@@ -148,11 +147,6 @@ namespace exnMsrmnts2d
 					continue;
 				listed.Add(id);
 				string descr = ilLIB.o2s(m["MSRMNTDescr"]);
-				if (!byWI)
-				{
-					rows.Add(new Row { Cells = new[] { ilLIB.o2s(m["MSRMNTLabel"]), descr, Value(m["MSRMNTValue"]), ilLIB.o2s(m["MSRMNTUnit"]) }, MsrmntId = id });
-					continue;
-				}
 				foreach (DataRow l in links.Select(string.Format("MSRMNTGID = '{0}'", id)))
 				{
 					DataRow wi = proj.WBS.Select(string.Format("WPGID = '{0}'", l["WPGID"])).FirstOrDefault();

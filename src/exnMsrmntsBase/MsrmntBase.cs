@@ -31,12 +31,6 @@ namespace exnMsrmntsBase
 		public static MsrmntBase AddMeasurement(Guid operationId, IProjectDomainExt proj, Guid drawingGID, Guid sheetGID,
 			MsrmntClassType type, string actionCode, object doc, object layer)
 		{
-			if (sheetGID != Guid.Empty)
-			{
-				DataRow[] sheet = proj.Sheets.Select(string.Format("SheetGID = '{0}'", sheetGID));
-				if (sheet.Length != 1 || (drawingGID != Guid.Empty && !drawingGID.Equals(sheet[0]["DRNGDrawingGID"])))
-					throw new ArgumentException("The sheet " + sheetGID + " is not in the project's drawing " + drawingGID);
-			}
 			return Msrmnt2d.CreateNew(operationId, proj, sheetGID, doc);
 		}
 

@@ -39,8 +39,6 @@ namespace exnProject
 			DataSet ds = CreateDataSet();
 			// The schema is built here, so the file's own schema is not needed to read it.
 			ds.ReadXml(fileName, XmlReadMode.IgnoreSchema);
-			if (ds.Tables[TblProject].Rows.Count != 1)
-				throw new InvalidDataException("The project file must hold one Project row: " + fileName);
 			ds.AcceptChanges();
 			ProjectDomain proj = new ProjectDomain(ds);
 			proj.FileName = Path.GetFullPath(fileName);
@@ -119,8 +117,6 @@ namespace exnProject
 					SetHyperlink(WBS, "WPGID", "WPHyperlink", (HyperlinkPrms)prms);
 					return null;
 			}
-			if (MdtrHandler == null)
-				throw new InvalidOperationException("No mediator is set for " + action);
 			return MdtrHandler(action, prms, b);
 		}
 
@@ -142,8 +138,6 @@ namespace exnProject
 		private static void SetHyperlink(DataTable tbl, string keyColumn, string linkColumn, HyperlinkPrms prms)
 		{
 			DataRow r = FindRow(tbl, keyColumn, prms.Id);
-			if (r == null)
-				throw new ArgumentException("No row with id " + prms.Id + " in " + tbl.TableName);
 			r[linkColumn] = prms.Uri ?? "";
 		}
 

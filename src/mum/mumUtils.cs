@@ -11,7 +11,7 @@ namespace mum
 		/// <summary>
 		/// The HTML page of a work item's long text: the text's paragraphs (P), line breaks (BR) and
 		/// bold, italic and underlined runs (B, I, U), under the item's position. Empty text gives an
-		/// empty page; text that is not XML is shown as plain lines.
+		/// empty page.
 		/// </summary>
 		public static string Convert_TextLongXML2HTML(string textLongXml, string objPos)
 		{
@@ -21,21 +21,10 @@ namespace mum
 			{
 				body.Append("<h1>").Append(WebUtility.HtmlEncode(objPos ?? "")).Append("</h1>\n");
 				XmlDocument doc = new XmlDocument();
-				try
-				{
-					doc.LoadXml(text);
-					AppendNodes(doc.DocumentElement.ChildNodes, body);
-				}
-				catch (XmlException)
-				{
-					foreach (string line in text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None))
-						body.Append("<p>").Append(WebUtility.HtmlEncode(line)).Append("</p>\n");
-				}
+				doc.LoadXml(text);
+				AppendNodes(doc.DocumentElement.ChildNodes, body);
 			}
-			return "<!DOCTYPE html>\n<html>\n<head>\n<meta charset=\"utf-8\">\n<title>" + WebUtility.HtmlEncode(objPos ?? "") +
-				"</title>\n<style>body { font-family: Tahoma, Arial, sans-serif; font-size: 9pt; margin: 6px; } " +
-				"h1 { font-size: 10pt; margin: 0 0 6px 0; } p { margin: 0 0 6px 0; }</style>\n</head>\n<body>\n" +
-				body + "</body>\n</html>\n";
+			return "<html>\n<body>\n" + body + "</body>\n</html>\n";
 		}
 
 		private static void AppendNodes(XmlNodeList nodes, StringBuilder html)

@@ -110,8 +110,6 @@ namespace FlexCel.XlsAdapter
 
 		private IXLCell Cell(int row, int col)
 		{
-			if (m_Sheet == null)
-				throw new InvalidOperationException("NewFile must be called before cells are written.");
 			return m_Sheet.Cell(row, col);
 		}
 
