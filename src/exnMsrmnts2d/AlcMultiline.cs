@@ -76,7 +76,8 @@ namespace exnMsrmnts2d
 			vdFigure main = GetMainFig(fig);
 			if (main == null)
 				return;
-			main.XProperties.Add(OffsetSideProp).Value = (AlcMultilineAction.OffsetSide(proj, main) + 1) % 3;
+			int side = (AlcMultilineAction.OffsetSide(proj, main) + 1) % 3;
+			main.XProperties.Add(OffsetSideProp).Value = side;
 			AlcMultilineAction.DoExpand(proj, null, main);
 			main.Document.Redraw(true);
 		}

@@ -61,7 +61,8 @@ namespace DevExpress.XtraPrinting
 			using (PrintDocument doc = new PrintDocument())
 			using (PrintPreviewDialog dlg = new PrintPreviewDialog { Document = doc, Width = 800, Height = 600 })
 			{
-				control.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+				using (Graphics g = Graphics.FromImage(bmp))
+					Paint(control, g);
 				doc.PrintPage += (s, e) =>
 				{
 					Rectangle m = e.MarginBounds;
@@ -69,6 +70,28 @@ namespace DevExpress.XtraPrinting
 					e.Graphics.DrawImage(bmp, m.X, m.Y, bmp.Width * scale, bmp.Height * scale);
 				};
 				dlg.ShowDialog(control.FindForm());
+			}
+		}
+
+		/// <summary>
+		/// Paints the control and, over it, its visible children at their places (Mono's DrawToBitmap
+		/// paints the control alone, so a grid inside a panel came out blank).
+		/// </summary>
+		private static void Paint(Control control, Graphics g)
+		{
+			PaintEventArgs e = new PaintEventArgs(g, new Rectangle(Point.Empty, control.Size));
+			foreach (string m in new[] { "OnPaintBackground", "OnPaint" })
+				typeof(Control).GetMethod(m, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { e });
+			for (int i = control.Controls.Count - 1; i >= 0; i--)
+			{
+				Control c = control.Controls[i];
+				if (!c.Visible)
+					continue;
+				System.Drawing.Drawing2D.GraphicsState state = g.Save();
+				g.TranslateTransform(c.Left, c.Top);
+				g.IntersectClip(new Rectangle(Point.Empty, c.Size));
+				Paint(c, g);
+				g.Restore(state);
 			}
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -195,7 +196,9 @@ namespace norriVel.Tests
 		public void EditOpensTheMeasurementDialog()
 		{
 			Focus(Walls);
-			Assert.StartsWith("Msrmnt2dFrm:", Assert.Single(Dialogs(() => Click(BarMngrItem.EditMsrmnt))));
+			Guid shown = Guid.Empty;
+			Dialogs(() => Click(BarMngrItem.EditMsrmnt), f => shown = ((Msrmnt2dFrm)f).Msrmnt.MSRMNTGID);
+			Assert.Equal(Walls, shown);
 		}
 
 		[Fact]
@@ -404,10 +407,24 @@ namespace norriVel.Tests
 		[Fact]
 		public void PrintPreviewShowsTheList()
 		{
-			List<string> seen = null;
-			WithList((f, v) => seen = Dialogs(() => ClickItem(f, "bbiPrint")));
-			// Mono also says when no printer is installed; the preview opens all the same.
-			Assert.Contains(seen, d => d.StartsWith("PrintPreviewDialog"));
+			// The preview's page, drawn again here on a bitmap (no printer is installed), shows the list.
+			int ink = 0;
+			Action<Form> page = d =>
+			{
+				PrintPreviewDialog p = (PrintPreviewDialog)d;
+				using (Bitmap b = new Bitmap(850, 1100))
+				using (Graphics g = Graphics.FromImage(b))
+				{
+					g.Clear(Color.White);
+					Call(p.Document, "OnPrintPage", new PrintPageEventArgs(g, new Rectangle(50, 50, 750, 1000), new Rectangle(0, 0, 850, 1100), null));
+					for (int x = 0; x < b.Width; x += 4)
+						for (int y = 0; y < b.Height; y += 4)
+							if (b.GetPixel(x, y).GetBrightness() < 0.5)
+								ink++;
+				}
+			};
+			WithList((f, v) => Dialogs(() => ClickItem(f, "bbiPrint"), page));
+			Assert.True(ink > 100);
 		}
 
 		[Fact]

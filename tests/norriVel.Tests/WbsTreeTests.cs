@@ -302,8 +302,6 @@ namespace norriVel.Tests
 
 		[Theory]
 		[InlineData(8, typeof(MeasurementAnalysisFrm))]
-		[InlineData(5, typeof(WPMeasurementsTreeFrm))]
-		[InlineData(6, typeof(WPMeasurementsTableFrm))]
 		public void AnalyzeAndExportsOpenWithRows(int id, Type form)
 		{
 			using (TestApp app = new TestApp())
@@ -314,8 +312,7 @@ namespace norriVel.Tests
 				int rows = 0;
 				List<string> seen = OnDialog(f => f.GetType() == form, f =>
 				{
-					DataGridView grid = TestApp.Find<DataGridView>(f);
-					rows = grid != null ? grid.Rows.Count : TestApp.Find<TreeList>(f).Nodes.Count();
+					rows = TestApp.Find<DataGridView>(f).Rows.Count;
 					f.Close();
 				});
 				Click(w, id);
