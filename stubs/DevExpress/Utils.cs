@@ -10,9 +10,9 @@ using System.Windows.Forms;
 namespace DevExpress.Utils
 {
 	public enum DefaultBoolean { Default, True, False }
-	public enum HorzAlignment { Default, Near, Center, Far }
-	public enum FormatType { None, Numeric, DateTime, Custom }
-	public enum ToolTipAnchor { Default, Object, Cursor }
+	public enum HorzAlignment { Default, Center, Far }
+	public enum FormatType { None, Numeric }
+	public enum ToolTipAnchor { Default }
 
 	/// <summary>The collections of the stand-in: AddRange, Add returning the index, lookup by name, and a change callback for the owner.</summary>
 	public class DxCollection<T> : Collection<T> where T : class
@@ -286,16 +286,6 @@ namespace DevExpress.Utils
 			using (SolidBrush b = new SolidBrush(BackColor.IsEmpty ? SystemColors.Window : BackColor))
 				cache.Graphics.FillRectangle(b, bounds);
 		}
-
-		internal AppearanceObject Clone()
-		{
-			AppearanceObject a = new AppearanceObject();
-			a.m_BackColor = m_BackColor;
-			a.ForeColor = ForeColor;
-			a.m_Font = m_Font;
-			a.TextOptions.HAlignment = TextOptions.HAlignment;
-			return a;
-		}
 	}
 
 	public class SerializableAppearanceObject : AppearanceObject
@@ -305,14 +295,6 @@ namespace DevExpress.Utils
 	/// <summary>Holds the tool tip appearance a bar manager shows its hints with.</summary>
 	public class ToolTipController : Component
 	{
-		public ToolTipController()
-		{
-		}
-
-		public ToolTipController(IContainer container)
-		{
-			container?.Add(this);
-		}
 
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
 	}
@@ -400,11 +382,11 @@ namespace DevExpress.Utils.Drawing
 
 namespace DevExpress.Data
 {
-	public enum UnboundColumnType { Bound, Integer, Decimal, DateTime, String, Boolean, Object }
+	public enum UnboundColumnType { Bound, String }
 	public enum ColumnSortOrder { None, Ascending, Descending }
 }
 
 namespace DevExpress.Export
 {
-	public enum ExportType { Default, DataAware, WYSIWYG }
+	public enum ExportType { Default, DataAware }
 }

@@ -14,12 +14,12 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraBars
 {
-	public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
-	public enum BarDockStyle { None, Left, Top, Right, Bottom, Standalone }
+	public enum BarItemVisibility { Always, Never }
+	public enum BarDockStyle { None, Left, Top, Right, Bottom }
 	[Flags]
-	public enum BarCanDockStyle { Floating = 1, Left = 2, Top = 4, Right = 8, Bottom = 16, Standalone = 32, All = 63 }
-	public enum BarItemPaintStyle { Standard, Caption, CaptionInMenu, CaptionGlyph }
-	public enum BarButtonStyle { Default, Check, DropDown, CheckDropDown }
+	public enum BarCanDockStyle { Bottom = 16, All = 63 }
+	public enum BarItemPaintStyle { Standard, Caption, CaptionGlyph }
+	public enum BarButtonStyle { Default, Check, CheckDropDown }
 
 	public class ItemClickEventArgs : EventArgs
 	{
@@ -471,19 +471,9 @@ namespace DevExpress.XtraBars
 		private readonly BarLinks m_Links = new BarLinks(() => { });
 		private ContextMenuStrip m_Menu;
 
-		public PopupMenu()
-		{
-		}
-
-		public PopupMenu(IContainer container)
-		{
-			container?.Add(this);
-		}
-
 		public event CancelEventHandler BeforePopup;
 		public BarManager Manager { get; set; }
 		public BarItemLinkCollection ItemLinks => m_Links.ItemLinks;
-		public DxCollection<LinkPersistInfo> LinksPersistInfo => m_Links.LinksPersistInfo;
 
 		public BarItemLink AddItem(BarItem item)
 		{

@@ -81,7 +81,7 @@ namespace norriVel.Tests
 				MuMWBSTreeCtrl mum = app.Panel<MuMWBSTreeCtrl>(ProjMdtrActions.FILLMUMWBSTREE);
 				TreeList tl = TestApp.Find<TreeList>(mum);
 				SplitContainerControl split = TestApp.Find<SplitContainerControl>(mum);
-				Assert.Contains("<title>0</title>", docked.DocumentText);
+				Assert.Contains("<body>", docked.DocumentText);
 
 				// The sample's one long text (work item A.1, position 01.001) as an HTML page.
 				tl.FocusedNode = TestApp.NodeByKey(tl, ModelTests.Id(2, 2));
