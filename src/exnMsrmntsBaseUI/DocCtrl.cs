@@ -420,9 +420,15 @@ namespace exnMsrmntsBaseUI
 		}
 		#endregion document
 
-		/// <summary>Highlights a figure of the sheet on FigureHighLight ("FigId=id;Highlight=True|False").</summary>
+		/// <summary>
+		/// Highlights a figure of the sheet on FigureHighLight ("FigId=id;Highlight=True|False"); the
+		/// shown sheet edits a measurement on EditMeasurement ("MeasurementGid=..;InstanceNo=..").
+		/// </summary>
 		public bool HandleNotification(INotificationMessage message)
 		{
+			ProjectViewNotificationMessage v = message as ProjectViewNotificationMessage;
+			if (v != null && v.Code == ProjectViewNotificationCode.EditMeasurement && v.ProjId == Proj.ProjGID && this == MsrmntsBaseUIIntfc.CurDocCtrl)
+				return OperationMode.EditMeasurement(v.Data.ToString());
 			SheetNotificationMessage m = message as SheetNotificationMessage;
 			if (m == null || m.Code != DrawingNotificationCode.FigureHighLight || m.ProjId != Proj.ProjGID || m.Data == null)
 				return false;
