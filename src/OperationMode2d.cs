@@ -176,6 +176,7 @@ namespace norriVel
         docsOnTable.Add(vdDoc);
       }
       Msrmnts2dTables.BuildTables(Proj, docsOnTable, e.Item.Tag.ToString(), null);
+      m_DocCtrl.SaveDoc();
     }
 
     public override void BaseControl_vdMouseDown(MouseEventArgs e, ref bool cancel)

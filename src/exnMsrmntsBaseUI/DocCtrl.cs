@@ -204,7 +204,10 @@ namespace exnMsrmntsBaseUI
 		#endregion bars
 
 		#region toolbar
-		/// <summary>Runs the handler the operation mode registered for the clicked item; the other items wait meanwhile.</summary>
+		/// <summary>
+		/// Runs the handler the operation mode registered for the clicked item; the other items wait
+		/// meanwhile. What it changed in the drawing is written to the sheet's file.
+		/// </summary>
 		public void HandleOperationModeButton_ItemClick(object sender, ItemClickEventArgs e)
 		{
 			ItemClickEventHandler handler;
@@ -220,7 +223,10 @@ namespace exnMsrmntsBaseUI
 			{
 				m_Busy--;
 				if (!IsDisposed)
+				{
+					SaveDoc();
 					SetButtons();
+				}
 			}
 		}
 
