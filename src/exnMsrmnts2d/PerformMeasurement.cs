@@ -219,6 +219,7 @@ namespace exnMsrmnts2d
 			int job = inst["MIJobType"] is int j ? j : 0;
 			List<vdFigure> added = new List<vdFigure>();
 			ActiveMeasurement = m;
+			Ctrl.SetButtons();
 			try
 			{
 				TakeFigures(m, layer, Msrmnt2d.FigKind(m.MSRMNTType, job), Msrmnt2d.FigMethod(m.MSRMNTType, job), added);
@@ -227,6 +228,7 @@ namespace exnMsrmnts2d
 			{
 				ActiveMeasurement = null;
 				Doc.ToolTipText = "";
+				Ctrl.SetButtons();
 			}
 			if (added.Count == 0)
 			{
