@@ -171,6 +171,15 @@ namespace exnMsrmnts2d
 			for (int c = 0; c < 4; c++)
 				widths[c] = rows.Max(r => r.Cells[c].Length) * 0.6 + 2 * pad;
 			double width = widths.Sum();
+			// The grid goes in first, so that the cells lie over it (a click finds a cell first).
+			for (int i = 0; i <= rows.Count; i++)
+				AddLine(block, doc, new gPoint(0, -i * rowH), new gPoint(width, -i * rowH));
+			double xl = 0;
+			foreach (double w in new[] { 0.0 }.Concat(widths))
+			{
+				xl += w;
+				AddLine(block, doc, new gPoint(xl, 0), new gPoint(xl, -rows.Count * rowH));
+			}
 			AddText(block, spec == null ? tag : ilLIB.o2s(spec["DSDescription"]), new gPoint(0, pad), Guid.Empty, doc);
 			for (int i = 0; i < rows.Count; i++)
 			{
@@ -182,14 +191,6 @@ namespace exnMsrmnts2d
 					cell.XProperties.Add("M2dTblLabelId").Value = label;
 					x += widths[c];
 				}
-			}
-			for (int i = 0; i <= rows.Count; i++)
-				AddLine(block, doc, new gPoint(0, -i * rowH), new gPoint(width, -i * rowH));
-			double xl = 0;
-			foreach (double w in new[] { 0.0 }.Concat(widths))
-			{
-				xl += w;
-				AddLine(block, doc, new gPoint(xl, 0), new gPoint(xl, -rows.Count * rowH));
 			}
 		}
 
