@@ -256,6 +256,8 @@ namespace exnMsrmnts2d
 				}
 			}
 			inst["MIData"] = data;
+			foreach (vdFigure f in added)
+				AlcMultilineAction.DoExpand(Proj, m, f);
 			m.Calculate(true, true, true, true, act);
 			Ctrl.SaveDoc();
 			Ctrl.DocDraw(false);
