@@ -219,7 +219,15 @@ namespace DevExpress.XtraBars
 		protected virtual ToolStripItem CreateToolItem(BarItemLink link, bool inMenu)
 		{
 			ToolStripItem t = inMenu ? (ToolStripItem)new ToolStripMenuItem() : new ToolStripButton();
-			t.Click += (s, e) => OnClick(link);
+			t.Click += (s, e) =>
+			{
+				// A Windows Forms bar raises Click while it still holds the mouse capture: it lets go
+				// first, so that a handler waiting for a click in the drawing gets the first one (a
+				// drop-down, the overflow too, keeps it to close when the mouse is pressed outside).
+				if (!inMenu && !t.IsOnOverflow && t.Owner != null)
+					t.Owner.Capture = false;
+				OnClick(link);
+			};
 			return t;
 		}
 
