@@ -203,6 +203,8 @@ namespace exnMsrmnts2d
 					foreach (vdDimension d in m_ParamDims)
 						AddFigure(d, l);
 				}
+				else if (m.MSRMNTLayer != null)
+					m.MSRMNTLayer.LineWeight = (VdConstLineWeight)frm.LineWeight;
 			}
 			return true;
 		}
@@ -561,8 +563,9 @@ namespace exnMsrmnts2d
 		/// <summary>
 		/// Edits a measurement of the sheet in Msrmnt2dFrm; flag is its id, or
 		/// "MeasurementGid=..;InstanceNo=..". The values of the last instance's data are taken from
-		/// the dialog, the layer gets the measurement's colour, and the measurement is measured
-		/// from its figures and saved as one action of actionsList (the sheet's list when null).
+		/// the dialog, the layer gets the measurement's colour and line weight, and the measurement
+		/// is measured from its figures and saved as one action of actionsList (the sheet's list
+		/// when null); the sheet is written.
 		/// False when the measurement is not found or the dialog is cancelled.
 		/// </summary>
 		public bool EditMsrmnt(string flag, IActionsList actionsList)
@@ -601,7 +604,10 @@ namespace exnMsrmnts2d
 				m.AddMSRMNTLayer();
 			m.Calculate(true, true, true, true, act);
 			if (m.MsrmntDocCtrl != null)
+			{
+				Ctrl.SaveDoc();
 				Ctrl.DocDraw(false);
+			}
 			return true;
 		}
 		#endregion

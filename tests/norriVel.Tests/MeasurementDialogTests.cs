@@ -297,6 +297,23 @@ namespace norriVel.Tests
 		}
 
 		[Fact]
+		public void EditKeepsTheChosenLineWeight()
+		{
+			using (TestApp app = new TestApp())
+			{
+				OperationModeBase om = OpenSheet(app);
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					F<ComboBoxEdit>(F<LineTypeCtrl>(f, "m_LineTypeCtrl"), "cbLineWeight").SelectedIndex = Array.IndexOf(MsrmntLines.LineWeights, 100);
+					Call(f, "ppceLineType_CloseUp", null, null);
+					Ok(f);
+				});
+				Run(() => om.EditMeasurement(ModelTests.Id(7, 1).ToString()));
+				Assert.Equal(VectorDraw.Professional.Constants.VdConstLineWeight.LW_100, om.vdDoc.Layers.FindName(ModelTests.Id(7, 1).ToString()).LineWeight);
+			}
+		}
+
+		[Fact]
 		public void ParameterGridValueIsTypedOrMeasuredInTheDrawing()
 		{
 			using (TestApp app = new TestApp())
