@@ -204,7 +204,10 @@ namespace exnMsrmntsBaseUI
 		#endregion bars
 
 		#region toolbar
-		/// <summary>Runs the handler the operation mode registered for the clicked item; the other items wait meanwhile.</summary>
+		/// <summary>
+		/// Runs the handler the operation mode registered for the clicked item; the other items wait
+		/// meanwhile. What it changed in the drawing is written to the sheet's file.
+		/// </summary>
 		public void HandleOperationModeButton_ItemClick(object sender, ItemClickEventArgs e)
 		{
 			ItemClickEventHandler handler;
@@ -220,7 +223,10 @@ namespace exnMsrmntsBaseUI
 			{
 				m_Busy--;
 				if (!IsDisposed)
+				{
+					SaveDoc();
 					SetButtons();
+				}
 			}
 		}
 
@@ -420,9 +426,15 @@ namespace exnMsrmntsBaseUI
 		}
 		#endregion document
 
-		/// <summary>Highlights a figure of the sheet on FigureHighLight ("FigId=id;Highlight=True|False").</summary>
+		/// <summary>
+		/// Highlights a figure of the sheet on FigureHighLight ("FigId=id;Highlight=True|False"); the
+		/// shown sheet edits a measurement on EditMeasurement ("MeasurementGid=..;InstanceNo=..").
+		/// </summary>
 		public bool HandleNotification(INotificationMessage message)
 		{
+			ProjectViewNotificationMessage v = message as ProjectViewNotificationMessage;
+			if (v != null && v.Code == ProjectViewNotificationCode.EditMeasurement && v.ProjId == Proj.ProjGID && this == MsrmntsBaseUIIntfc.CurDocCtrl)
+				return OperationMode.EditMeasurement(v.Data.ToString());
 			SheetNotificationMessage m = message as SheetNotificationMessage;
 			if (m == null || m.Code != DrawingNotificationCode.FigureHighLight || m.ProjId != Proj.ProjGID || m.Data == null)
 				return false;

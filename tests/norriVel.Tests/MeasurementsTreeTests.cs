@@ -409,10 +409,11 @@ namespace norriVel.Tests
 		public void PrintPreviewShowsTheList()
 		{
 			// The preview's page, drawn again here on a bitmap (no printer is installed), shows the list.
+			// The preview may open its own status window first: the preview is looked up.
 			int ink = 0;
 			Action<Form> page = d =>
 			{
-				PrintPreviewDialog p = (PrintPreviewDialog)d;
+				PrintPreviewDialog p = Application.OpenForms.OfType<PrintPreviewDialog>().First();
 				using (Bitmap b = new Bitmap(850, 1100))
 				using (Graphics g = Graphics.FromImage(b))
 				{
