@@ -84,7 +84,7 @@ namespace exnLib
 				projGID != m_Proj.ProjGID)
 				return ObjectUseMode.ReadOnlyReport;
 			DataRow[] sheet = m_Proj.Sheets.Select(string.Format("SheetGID = '{0}'", sheetGID));
-			if (sheet.Length != 1 || (sheet[0]["SheetReadOnly"] is bool ro && ro))
+			if (sheet.Length != 1 || (sheet[0]["SheetReadOnly"] is bool && (bool)sheet[0]["SheetReadOnly"]))
 				return ObjectUseMode.ReadOnlyReport;
 			return item == DataItem.DrawingObject ? ObjectUseMode.ForEdit : ObjectUseMode.OpenForUse;
 		}
@@ -105,7 +105,7 @@ namespace exnLib
 		/// <summary>The parent value of the top work items.</summary>
 		public Guid WBSRootGID
 		{
-			get { return m_Data.Tables["Project"].Rows[0]["WBSRootGID"] is Guid g ? g : Guid.Empty; }
+			get { return m_Data.Tables["Project"].Rows[0]["WBSRootGID"] is Guid ? (Guid)m_Data.Tables["Project"].Rows[0]["WBSRootGID"] : Guid.Empty; }
 		}
 
 		/// <summary>
@@ -158,7 +158,8 @@ namespace exnLib
 						t.ImportRow(r);
 				export.Tables.Add(t);
 			}
-			string projFile = (m_Proj as exnProject.ProjectDomain)?.FileName;
+			exnProject.ProjectDomain proj = m_Proj as exnProject.ProjectDomain;
+			string projFile = proj == null ? null : proj.FileName;
 			string folder = projFile == null ? Path.GetTempPath() : Path.GetDirectoryName(projFile);
 			export.WriteXml(Path.Combine(folder, "Measurements.Export.xml"), XmlWriteMode.WriteSchema);
 		}

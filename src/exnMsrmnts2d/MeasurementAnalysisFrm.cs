@@ -71,7 +71,7 @@ namespace exnMsrmnts2d
 					continue;
 				string descr = ilLIB.o2s(m["MSRMNTDescr"]), unit = ilLIB.o2s(m["MSRMNTUnit"]);
 				foreach (DataRow i in instances.Select(string.Format("MSRMNTGID = '{0}'", id), "InstanceId"))
-					t.Rows.Add(descr, i["InstanceId"].ToString(), i["MIDescr"], i["MISign"] is int s && s != 1 ? "-" : "+",
+					t.Rows.Add(descr, i["InstanceId"].ToString(), i["MIDescr"], i["MISign"] is int && (int)i["MISign"] != 1 ? "-" : "+",
 						i["MICount"], i["MILength"], i["MIArea"], i["MIValue"], unit);
 				t.Rows.Add(descr, "Total", ilLIB.o2s(m["MSRMNTExpr"]), "", m["MSRMNTCount"], m["MSRMNTLength"], m["MSRMNTArea"], m["MSRMNTValue"], unit);
 			}

@@ -97,7 +97,7 @@ namespace exnMsrmnts2d
 			vdDocument doc = layers[0].Document;
 			DataRow sheet = m_Proj.Sheets.Select(string.Format("SheetGID = '{0}'", ilLIB.GetGuid(sheetGid))).FirstOrDefault();
 			List<gPoint[]> regions = doc.Model.Entities.Where(f => !f.Deleted && f.Layer != null && string.Equals(f.Layer.Name, RegionsLayer, StringComparison.OrdinalIgnoreCase)
-				&& (f is vdRect || f is vdCircle || f is vdEllipse || (f is vdPolyline p && p.IsClosed))).Select(f => f.GetOutline().FirstOrDefault()).Where(o => o != null).ToList();
+				&& (f is vdRect || f is vdCircle || f is vdEllipse || (f is vdPolyline && ((vdPolyline)f).IsClosed))).Select(f => f.GetOutline().FirstOrDefault()).Where(o => o != null).ToList();
 			DataTable instances = ((ProjectDomain)m_Proj).Data.Tables[ProjectDomain.TblMeasurementInstances];
 			for (int r = 0; r < Math.Max(1, regions.Count); r++)
 				foreach (vdLayer l in layers)
@@ -105,7 +105,7 @@ namespace exnMsrmnts2d
 					DataRow m = Measurement(Msrmnt2d.LayerMeasurementGID(l));
 					if (m == null)
 						continue;
-					int type = m["MSRMNTType"] is int t ? t : 0;
+					int type = m["MSRMNTType"] is int ? (int)m["MSRMNTType"] : 0;
 					double cnt = 0, len = 0, ar = 0;
 					// Per instance: the quantity of all its figures and of those in the region.
 					Dictionary<int, double[]> share = new Dictionary<int, double[]>();
@@ -116,7 +116,7 @@ namespace exnMsrmnts2d
 						if (inst == 0 || f.XProperties.FindName("ParamFig") != null)
 							continue;
 						DataRow i = instances.Select(string.Format("MSRMNTGID = '{0}' AND InstanceId = {1}", m["MSRMNTGID"], inst)).FirstOrDefault();
-						MsrmntFigKind kind = Msrmnt2d.FigKind(type, i != null && i["MIJobType"] is int j ? j : 0);
+						MsrmntFigKind kind = Msrmnt2d.FigKind(type, i != null && i["MIJobType"] is int ? (int)i["MIJobType"] : 0);
 						vdCurve c = f as vdCurve;
 						double q = kind == MsrmntFigKind.Marks ? 1 : c == null ? 0 : kind == MsrmntFigKind.Lines ? c.Length() : c.Area();
 						if (!share.ContainsKey(inst))
@@ -126,7 +126,7 @@ namespace exnMsrmnts2d
 							continue;
 						found = true;
 						share[inst][1] += q;
-						int sign = i != null && i["MISign"] is int sg && sg != 1 ? -1 : 1;
+						int sign = i != null && i["MISign"] is int && (int)i["MISign"] != 1 ? -1 : 1;
 						if (kind == MsrmntFigKind.Marks)
 							cnt += sign;
 						else if (kind == MsrmntFigKind.Lines)
@@ -140,11 +140,11 @@ namespace exnMsrmnts2d
 					{
 						DataRow i = instances.Select(string.Format("MSRMNTGID = '{0}' AND InstanceId = {1}", m["MSRMNTGID"], kv.Key)).FirstOrDefault();
 						if (i != null && kv.Value[0] > 0)
-							val += (i["MISign"] is int sg && sg != 1 ? -1 : 1) * (i["MIValue"] is double v ? v : 0) * kv.Value[1] / kv.Value[0];
+							val += (i["MISign"] is int && (int)i["MISign"] != 1 ? -1 : 1) * Num(i["MIValue"]) * kv.Value[1] / kv.Value[0];
 					}
 					if (found)
 						Result.Rows.Add(regions.Count == 0 ? "Sheet" : "Region " + (r + 1), sheet == null ? "" : sheet["SheetTitle"], m["MSRMNTLabel"], m["MSRMNTDescr"], m["MSRMNTUnit"],
-							cnt, Math.Round(len, 3), Math.Round(ar, 3), Math.Round(val * (m["MSRMNTCoef"] is double k ? k : 1), 3));
+							cnt, Math.Round(len, 3), Math.Round(ar, 3), Math.Round(val * (m["MSRMNTCoef"] is double ? (double)m["MSRMNTCoef"] : 1), 3));
 				}
 			return Write();
 		}
@@ -162,7 +162,7 @@ namespace exnMsrmnts2d
 
 		private static double Num(object v)
 		{
-			return v is double d ? d : 0;
+			return v is double ? (double)v : 0;
 		}
 
 		private static bool Inside(gPoint p, gPoint[] pts)
@@ -179,7 +179,8 @@ namespace exnMsrmnts2d
 		{
 			if (Result.Rows.Count == 0 || !File.Exists(m_Template))
 				return false;
-			string projFile = (m_Proj as ProjectDomain)?.FileName;
+			ProjectDomain proj = m_Proj as ProjectDomain;
+			string projFile = proj == null ? null : proj.FileName;
 			string folder = projFile == null ? Path.GetTempPath() : Path.GetDirectoryName(projFile);
 			ResultFile = Path.Combine(folder, Path.GetFileNameWithoutExtension(m_Template) + "." + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".xlsx");
 			using (XLWorkbook wb = new XLWorkbook(m_Template))
@@ -193,8 +194,8 @@ namespace exnMsrmnts2d
 				foreach (DataRow r in Result.Rows)
 				{
 					foreach (KeyValuePair<int, DataColumn> c in cols)
-						if (r[c.Value] is double d)
-							ws.Cell(row, c.Key).Value = d;
+						if (r[c.Value] is double)
+							ws.Cell(row, c.Key).Value = (double)r[c.Value];
 						else
 							ws.Cell(row, c.Key).Value = Convert.ToString(r[c.Value]);
 					row++;

@@ -190,7 +190,7 @@ namespace exnMsrmnts2d
 
 		private static string Value(object v)
 		{
-			return (v is double d ? d : 0).ToStr();
+			return (v is double ? (double)v : 0).ToStr();
 		}
 
 		/// <summary>The LrFigId (handle) of the first label of a measurement in the document ("" when it has none).</summary>

@@ -218,7 +218,7 @@ namespace exnMsrmnts2d
 		{
 			vdLayer layer = m.AddMSRMNTLayer();
 			Doc.ActiveLayer = layer;
-			int job = inst["MIJobType"] is int j ? j : 0;
+			int job = inst["MIJobType"] is int ? (int)inst["MIJobType"] : 0;
 			List<vdFigure> added = new List<vdFigure>();
 			ActiveMeasurement = m;
 			Ctrl.SetButtons();

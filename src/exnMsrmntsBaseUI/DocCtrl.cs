@@ -77,7 +77,7 @@ namespace exnMsrmntsBaseUI
 		private void DataRowDrawing(out Guid drawingGID)
 		{
 			System.Data.DataRow[] s = Proj.Sheets.Select(string.Format("SheetGID = '{0}'", SheetGID));
-			drawingGID = s.Length == 1 && s[0]["DRNGDrawingGID"] is Guid g ? g : Guid.Empty;
+			drawingGID = s.Length == 1 && s[0]["DRNGDrawingGID"] is Guid ? (Guid)s[0]["DRNGDrawingGID"] : Guid.Empty;
 		}
 
 		public IProjectDomainExt Proj { get; private set; }
@@ -326,7 +326,8 @@ namespace exnMsrmntsBaseUI
 					if (hide && vdDoc.ActiveLayer == l)
 						vdDoc.ActiveLayer = vdDoc.Layer0();
 					l.Frozen = hide;
-					OperationMode?.SendVisibility(l.MeasurementGID(), !hide);
+					if (OperationMode != null)
+						OperationMode.SendVisibility(l.MeasurementGID(), !hide);
 				}
 			vdDoc.Redraw(true);
 		}
@@ -340,7 +341,8 @@ namespace exnMsrmntsBaseUI
 			if (!visible && vdDoc.ActiveLayer == l)
 				vdDoc.ActiveLayer = vdDoc.Layer0();
 			l.SetFrozen(!visible, true, false);
-			OperationMode?.SendVisibility(msrmntId, visible);
+			if (OperationMode != null)
+				OperationMode.SendVisibility(msrmntId, visible);
 			return true;
 		}
 
@@ -371,7 +373,8 @@ namespace exnMsrmntsBaseUI
 			vdLayer l = m.MSRMNTLayer;
 			if (l != null)
 			{
-				OperationMode?.DisableCalc();
+				if (OperationMode != null)
+					OperationMode.DisableCalc();
 				try
 				{
 					foreach (vdFigure f in l.GetReferenceObjects())
@@ -379,7 +382,8 @@ namespace exnMsrmntsBaseUI
 				}
 				finally
 				{
-					OperationMode?.EnableCalc();
+					if (OperationMode != null)
+						OperationMode.EnableCalc();
 				}
 				vdDoc.ClearEraseItems();
 			}

@@ -73,12 +73,13 @@ namespace exnMsrmntsBaseUI
 		public bool MeasurementIsLocked(Guid msrmntId)
 		{
 			DataRow[] m = m_Proj.Msrmnts2d().Select(string.Format("MSRMNTGID = '{0}'", msrmntId));
-			if (m.Length != 1 || !(m[0]["MSRMNTDRNGGID"] is Guid sheetGID) || sheetGID == Guid.Empty)
+			Guid sheetGID = m.Length == 1 && m[0]["MSRMNTDRNGGID"] is Guid ? (Guid)m[0]["MSRMNTDRNGGID"] : Guid.Empty;
+			if (sheetGID == Guid.Empty)
 				return false;
 			DataRow[] s = m_Proj.Sheets.Select(string.Format("SheetGID = '{0}'", sheetGID));
 			if (s.Length != 1)
 				return true;
-			Guid drawingGID = s[0]["DRNGDrawingGID"] is Guid g ? g : Guid.Empty;
+			Guid drawingGID = s[0]["DRNGDrawingGID"] is Guid ? (Guid)s[0]["DRNGDrawingGID"] : Guid.Empty;
 			return m_Proj.Services.GetObjectMode(DataItem.DrawingObject,
 				m_Proj.Services.DocCode(m_Proj.ProjGID, drawingGID, sheetGID)) != ObjectUseMode.ForEdit;
 		}
@@ -156,8 +157,11 @@ namespace exnMsrmntsBaseUI
 
 		private void ShowCurrent()
 		{
-			OpenSheetInfo info = m_Sheets.SelectedTab?.Tag as OpenSheetInfo;
-			MsrmntsBaseUIIntfc.SetCurDoc(info?.DocCtrl, info?.OperationMode);
+			OpenSheetInfo info = m_Sheets.SelectedTab == null ? null : m_Sheets.SelectedTab.Tag as OpenSheetInfo;
+			if (info == null)
+				MsrmntsBaseUIIntfc.SetCurDoc(null, null);
+			else
+				MsrmntsBaseUIIntfc.SetCurDoc(info.DocCtrl, info.OperationMode);
 		}
 
 		private class OpenSheetInfo

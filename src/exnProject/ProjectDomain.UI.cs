@@ -8,7 +8,7 @@ namespace exnProject
 	public partial class ProjectDomain
 	{
 		// The projects opened in this run, by ProjGID.
-		private static readonly Dictionary<Guid, ProjectDomain> s_Opened = new Dictionary<Guid, ProjectDomain>();
+		private static readonly Dictionary<Guid, ProjectDomain> m_Opened = new Dictionary<Guid, ProjectDomain>();
 
 		/// <summary>The application's UI of the project (set by the host when it shows the project).</summary>
 		public IProjectUI ProjUI { get; set; }
@@ -23,7 +23,7 @@ namespace exnProject
 		{
 			vdDocument doc = new vdDocument();
 			ProjectDomain proj;
-			if (s_Opened.TryGetValue(projGID, out proj))
+			if (m_Opened.TryGetValue(projGID, out proj))
 				proj.ProjectDrawingsManagement.GetMainDrawing(doc, drawingGID, false);
 			return doc.DrawingPropsOfSheet(proj);
 		}

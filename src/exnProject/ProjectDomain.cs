@@ -42,7 +42,7 @@ namespace exnProject
 			ds.AcceptChanges();
 			ProjectDomain proj = new ProjectDomain(ds);
 			proj.FileName = Path.GetFullPath(fileName);
-			s_Opened[proj.ProjGID] = proj;
+			m_Opened[proj.ProjGID] = proj;
 			return proj;
 		}
 
@@ -74,9 +74,9 @@ namespace exnProject
 
 		public Guid ProjGID { get { return (Guid)ProjRow["ProjGID"]; } }
 		public string ProjTitle { get { return ProjRow["ProjTitle"] as string ?? ""; } }
-		public int ProjType { get { return ProjRow["ProjType"] is int t ? t : 0; } }
+		public int ProjType { get { return ProjRow["ProjType"] is int ? (int)ProjRow["ProjType"] : 0; } }
 		public Guid OperationId { get { return m_OperationId; } }
-		public Guid MSRMNTOwnerGID { get { return ProjRow["MSRMNTOwnerGID"] is Guid g ? g : ProjGID; } }
+		public Guid MSRMNTOwnerGID { get { return ProjRow["MSRMNTOwnerGID"] is Guid ? (Guid)ProjRow["MSRMNTOwnerGID"] : ProjGID; } }
 		public DataTable WBS { get { return m_Data.Tables[TblWBS]; } }
 		public DataTable Sheets { get { return m_Data.Tables[TblSheets]; } }
 		public DataTable Categories { get { return m_Data.Tables[TblCategories]; } }
@@ -144,7 +144,8 @@ namespace exnProject
 		/// <summary>Raises MeasurementsChanged.</summary>
 		public void NotifyMeasurementsChanged(Guid msrmntGID)
 		{
-			MeasurementsChanged?.Invoke(this, msrmntGID);
+			if (MeasurementsChanged != null)
+				MeasurementsChanged(this, msrmntGID);
 		}
 
 		/// <summary>The project's tables and columns.</summary>
