@@ -354,8 +354,7 @@ namespace norriVel.Tests
 			using (TestApp app = new TestApp())
 			{
 				OperationModeBase om = OpenSheet(app);
-				// Walls ground floor: its last instance counted by blocks (job type 7), 1.89 each.
-				app.Proj.Data.Tables[exnProject.ProjectDomain.TblMeasurementInstances].Select(string.Format("MSRMNTGID = '{0}' AND InstanceId = 2", ModelTests.Id(7, 3))).Single()["MIJobType"] = 7;
+				// Walls ground floor: its last instance counts the openings by enclosing them (job type 7), 1.89 each.
 				string shown = null;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
