@@ -934,7 +934,6 @@ namespace norriVel
       if (okPressed)
       {
         m.Calculate(true, true, true, true, act);     
-        m_DocCtrl.SaveDoc();
       }
     }
 

@@ -89,7 +89,6 @@ namespace norriVel.Tests
 			m_Ctrl.vdDoc.Model.Entities.AddItem(c);
 			EditFigData(c, f => ((MsrmntFigDataParamFrm)f).m_Value = 1);
 			Assert.Equal(Math.Round(80 * 0.2 + Math.PI * 1 + 3, 3), Value(5));
-			Assert.Contains("Height=1\"", System.IO.File.ReadAllText(System.IO.Path.Combine(m_App.Folder, "Sheet1.vdml")));
 		}
 
 		[Fact]
