@@ -439,6 +439,13 @@ namespace exnMsrmntsBaseUI
 			ProjectViewNotificationMessage v = message as ProjectViewNotificationMessage;
 			if (v != null && v.Code == ProjectViewNotificationCode.EditMeasurement && v.ProjId == Proj.ProjGID && this == MsrmntsBaseUIIntfc.CurDocCtrl)
 				return OperationMode.EditMeasurement(v.Data.ToString());
+			// The page the sheet is shown on keeps the sheet's title (Drawing properties may rename it).
+			if (v != null && v.Code == ProjectViewNotificationCode.RefreshViews && v.ProjId == Proj.ProjGID && Parent != null)
+			{
+				System.Data.DataRow[] s = Proj.Sheets.Select(string.Format("SheetGID = '{0}'", SheetGID));
+				if (s.Length == 1)
+					Parent.Text = ilLIB.o2s(s[0]["SheetTitle"]);
+			}
 			SheetNotificationMessage m = message as SheetNotificationMessage;
 			if (m == null || m.Code != DrawingNotificationCode.FigureHighLight || m.ProjId != Proj.ProjGID || m.Data == null)
 				return false;

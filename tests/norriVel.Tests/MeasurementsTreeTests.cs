@@ -184,6 +184,7 @@ namespace norriVel.Tests
 		public void DrawingPropertiesRenameTheSheet()
 		{
 			Focus(Walls);
+			MsrmntsBaseUIIntfc.OpenSheet(App.Proj, Sheet.ToString(), false, HostServices.DrawingOperationMode.Measurements);
 			Dialogs(() => Click(BarMngrItem.DrawingProperties), f =>
 			{
 				Find<TextBox>(f, t => t.Text == "Sheet 1").Text = "Ground floor";
@@ -191,6 +192,7 @@ namespace norriVel.Tests
 			});
 			Assert.Equal("Ground floor", App.Proj.Sheets.Select("SheetGID = '" + Sheet + "'")[0]["SheetTitle"]);
 			Assert.Equal("Ground floor", TestApp.NodeByKey(Tl, Sheet).GetValue("Descr"));
+			Assert.Equal("Ground floor", App.Sheets.SelectedTab.Text);
 		}
 
 		[Fact]
