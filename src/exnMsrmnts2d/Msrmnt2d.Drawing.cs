@@ -61,7 +61,7 @@ namespace exnMsrmnts2d
 			return p == null ? Guid.Empty : ilLIB.GetGuid(Convert.ToString(p.Value));
 		}
 
-		/// <summary>The measurement's layer, made when it has none: named after the description, in the measurement's colour.</summary>
+		/// <summary>The measurement's layer, made when it has none: named after the description (also when renamed), in the measurement's colour.</summary>
 		public vdLayer AddMSRMNTLayer()
 		{
 			vdLayer l = MSRMNTLayer;
@@ -70,6 +70,7 @@ namespace exnMsrmnts2d
 				l = SheetDoc.GetLayer(MSRMNTDescr, true);
 				l.XProperties.Add("MSRMNTGID").Value = MSRMNTGID.ToString("D");
 			}
+			l.Name = MSRMNTDescr;
 			l.PenColor = new vdColor(System.Drawing.Color.FromArgb(MSRMNTColor));
 			return l;
 		}
