@@ -22,8 +22,8 @@ namespace exnMsrmnts2d
 	}
 
 	/// <summary>
-	/// The drawing side of a 2-D measurement: its layer in the open sheet (named after and marked
-	/// with its MSRMNTGID), the figures on it (XProps FigMINo = instance number, FigData = figure
+	/// The drawing side of a 2-D measurement: its layer in the open sheet (named after its description,
+	/// marked with its MSRMNTGID), the figures on it (XProps FigMINo = instance number, FigData = figure
 	/// data tokens) and the instance values measured from them.
 	/// </summary>
 	public partial class Msrmnt2d

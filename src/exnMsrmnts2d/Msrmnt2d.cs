@@ -356,7 +356,7 @@ namespace exnMsrmnts2d
 		/// The quantity of one instance: in the drawing (the measurement's layer at hand), the sum of
 		/// its figures' quantities, each from the figure's count, length and area and the instance's
 		/// data with the figure's own over it (an extra length counts once an instance); without it,
-		/// from the instance's count, length and area.
+		/// the value last measured.
 		/// </summary>
 		private double InstanceValue(DataRow inst)
 		{
@@ -364,7 +364,7 @@ namespace exnMsrmnts2d
 			string data = inst["MIData"] as string ?? "";
 			vdLayer layer = MSRMNTLayer;
 			if (layer == null)
-				return Value(job, data, inst["MICount"] is double ? (double)inst["MICount"] : 0, inst["MILength"] is double ? (double)inst["MILength"] : 0, inst["MIArea"] is double ? (double)inst["MIArea"] : 0);
+				return inst["MIValue"] is double ? (double)inst["MIValue"] : 0;
 			MsrmntFigKind kind = FigKind(MSRMNTType, job);
 			string figsData = ILStandardLIB.ilStandardLIB.RemoveToken("ExtraLen", data, ";");
 			double sum = Token(data, "ExtraLen");

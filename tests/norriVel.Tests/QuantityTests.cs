@@ -77,6 +77,9 @@ namespace norriVel.Tests
 					n.NodeVal = 0.25;
 			});
 			Assert.Equal(80 * 0.25 + 20 * 0.3 * 0.5, Value(5));
+			// A panel's save, without the drawing, keeps it.
+			((Msrmnt2d)MsrmntBase.LoadMeasurement(m_App.Proj.OperationId, m_App.Proj, ModelTests.Id(7, 5), MsrmntClassType.Measurement2d)).Save(new MsrmntSaveParams());
+			Assert.Equal(80 * 0.25 + 20 * 0.3 * 0.5, Value(5));
 		}
 
 		[Fact]
