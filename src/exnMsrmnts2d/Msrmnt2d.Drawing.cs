@@ -75,6 +75,22 @@ namespace exnMsrmnts2d
 			return l;
 		}
 
+		/// <summary>The measurement's layer (AddMSRMNTLayer) with the extended properties of src but its id, and copies of src's figures.</summary>
+		public vdLayer AddMSRMNTLayer(vdLayer src)
+		{
+			vdLayer l = AddMSRMNTLayer();
+			foreach (vdXProperty p in src.XProperties)
+				if (!ilLIB.IsEqual(p.Name, "MSRMNTGID"))
+					l.SetXProp(p.Name, p.Value);
+			foreach (vdFigure f in src.GetReferenceObjects())
+			{
+				vdFigure c = (vdFigure)f.Clone(SheetDoc);
+				c.Layer = l;
+				SheetDoc.Model.Entities.AddItem(c);
+			}
+			return l;
+		}
+
 		/// <summary>The figure kind of a job type of a measurement type.</summary>
 		public static MsrmntFigKind FigKind(int msrmntType, int jobType)
 		{

@@ -500,18 +500,7 @@ namespace exnMsrmnts2d
 		public void Save(MsrmntSaveParams prms)
 		{
 			if (prms != null && prms.SaveMeasurementDoc && m_DupFrom != null && MSRMNTLayer == null)
-			{
-				vdLayer l = AddMSRMNTLayer();
-				foreach (var p in m_DupFrom.XProperties)
-					if (!ILVSLib.ilLIB.IsEqual(p.Name, "MSRMNTGID"))
-						l.SetXProp(p.Name, p.Value);
-				foreach (var f in m_DupFrom.GetReferenceObjects())
-				{
-					var c = (vdFigure)f.Clone(SheetDoc);
-					c.Layer = l;
-					SheetDoc.Model.Entities.AddItem(c);
-				}
-			}
+				AddMSRMNTLayer(m_DupFrom);
 			Calculate(true, true, false, false, null);
 			RemoveFromProject();
 			DataTable[] own;

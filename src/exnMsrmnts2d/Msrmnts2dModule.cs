@@ -92,16 +92,7 @@ namespace exnMsrmnts2d
 					if (msrmnt == null || src == null)
 						continue;
 					Msrmnt2d copy = msrmnt.Duplicate(new MsrmntDuplicateInfo { ParentId = sheetGID, AddLayer = true }) as Msrmnt2d;
-					string gid = copy.MSRMNTGID.ToString("D");
-					vdLayer layer = doc.GetLayer(copy.MSRMNTDescr, true);
-					layer.XProperties.Add(MsrmntGIDProp).Value = gid;
-					layer.PenColor = src.PenColor;
-					foreach (vdFigure fig in src.GetReferenceObjects())
-					{
-						vdFigure c = (vdFigure)fig.Clone(doc);
-						c.Layer = layer;
-						doc.Model.Entities.AddItem(c);
-					}
+					copy.AddMSRMNTLayer(src);
 					copy.Save(new MsrmntSaveParams { NotifyAfterSave = true, SaveMeasurementDoc = true });
 				}
 			}

@@ -410,19 +410,10 @@ namespace exnMsrmntsBaseUI
 			Msrmnt2d d = src.Duplicate(new MsrmntDuplicateInfo { ParentId = new Guid(SheetGID), AddLayer = true }) as Msrmnt2d;
 			d.MsrmntDocCtrl = this;
 			IAction act = ActionsList.CreateAction(typeof(Msrmnt2dDuplicateFiguresAction), new MsrmntActionParams { Info = d, ParentActionsList = m_ActionsList });
-			vdLayer l = d.AddMSRMNTLayer();
 			if (srcLayer != null)
-			{
-				foreach (vdXProperty p in srcLayer.XProperties)
-					if (!ilLIB.IsEqual(p.Name, "MSRMNTGID"))
-						l.SetXProp(p.Name, p.Value);
-				foreach (vdFigure f in srcLayer.GetReferenceObjects())
-				{
-					vdFigure c = (vdFigure)f.Clone(vdDoc);
-					c.Layer = l;
-					vdDoc.Model.Entities.AddItem(c);
-				}
-			}
+				d.AddMSRMNTLayer(srcLayer);
+			else
+				d.AddMSRMNTLayer();
 			d.Calculate(true, true, true, true, act);
 			SaveDoc();
 			DocDraw(false);
