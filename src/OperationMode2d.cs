@@ -176,7 +176,6 @@ namespace norriVel
         docsOnTable.Add(vdDoc);
       }
       Msrmnts2dTables.BuildTables(Proj, docsOnTable, e.Item.Tag.ToString(), null);
-      m_DocCtrl.SaveDoc();
     }
 
     public override void BaseControl_vdMouseDown(MouseEventArgs e, ref bool cancel)
@@ -934,6 +933,7 @@ namespace norriVel
       if (okPressed)
       {
         m.Calculate(true, true, true, true, act);     
+        m_DocCtrl.SaveDoc();
       }
     }
 

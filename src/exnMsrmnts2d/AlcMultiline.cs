@@ -70,7 +70,7 @@ namespace exnMsrmnts2d
 				AlcMultilineAction.DoExpand(proj, null, main);
 		}
 
-		/// <summary>Puts the aux figures on the other side: centred, left, right in turn.</summary>
+		/// <summary>Puts the aux figures on the other side: centred, left, right in turn; the sheet is written.</summary>
 		public static void ChangeOffsetSide(IProjectDomainExt proj, vdFigure fig)
 		{
 			vdFigure main = GetMainFig(fig);
@@ -80,9 +80,10 @@ namespace exnMsrmnts2d
 			main.XProperties.Add(OffsetSideProp).Value = side;
 			AlcMultilineAction.DoExpand(proj, null, main);
 			main.Document.Redraw(true);
+			main.Document.SaveAs(main.Document.FileName);
 		}
 
-		/// <summary>Reverses the main figure (its vertices' order), which swaps its left and right sides.</summary>
+		/// <summary>Reverses the main figure (its vertices' order), which swaps its left and right sides; the sheet is written.</summary>
 		public static void ChangeDirection(IProjectDomainExt proj, vdFigure fig)
 		{
 			vdFigure main = GetMainFig(fig);
@@ -108,6 +109,7 @@ namespace exnMsrmnts2d
 				return;
 			AlcMultilineAction.DoExpand(proj, null, main);
 			main.Document.Redraw(true);
+			main.Document.SaveAs(main.Document.FileName);
 		}
 	}
 

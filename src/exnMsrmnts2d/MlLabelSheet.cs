@@ -37,7 +37,7 @@ namespace exnMsrmnts2d
 			m_Proj = proj;
 		}
 
-		/// <summary>Labels the measurement figures of the selection (all of the document's when the selection is empty), replacing their old labels.</summary>
+		/// <summary>Labels the measurement figures of the selection (all of the document's when the selection is empty), replacing their old labels; the sheet is written.</summary>
 		public void SetDocLabels(vdDocument doc, vdSelection sel)
 		{
 			IEnumerable<vdFigure> figs = sel != null && sel.Count > 0 ? sel : (IEnumerable<vdFigure>)doc.Model.Entities;
@@ -52,15 +52,17 @@ namespace exnMsrmnts2d
 				doc.Model.Entities.AddItem(lbl);
 			}
 			doc.ClearEraseItems();
+			doc.SaveAs(doc.FileName);
 		}
 
-		/// <summary>Removes every label of the document.</summary>
+		/// <summary>Removes every label of the document and writes the sheet.</summary>
 		public void ClearDocLabels(vdDocument doc)
 		{
 			foreach (vdFigure f in doc.Model.Entities)
 				if (IsLabel(f))
 					f.Deleted = true;
 			doc.ClearEraseItems();
+			doc.SaveAs(doc.FileName);
 		}
 
 		/// <summary>Brings the labels of the selected figures to their figures' new middle and current values.</summary>

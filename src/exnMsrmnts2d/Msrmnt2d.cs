@@ -493,9 +493,10 @@ namespace exnMsrmnts2d
 		}
 
 		/// <summary>
-		/// Calculates the measurement and writes it, its links and its instances to the project. With
-		/// SaveMeasurementDoc the sheet document is written too, and a copy (Duplicate with AddLayer)
-		/// that has no layer yet first gets its own with copies of the source's figures.
+		/// Calculates the measurement and writes it, its links and its instances to the project, and
+		/// the project to its file. With SaveMeasurementDoc the sheet document is written too, and a
+		/// copy (Duplicate with AddLayer) that has no layer yet first gets its own with copies of the
+		/// source's figures.
 		/// </summary>
 		public void Save(MsrmntSaveParams prms)
 		{
@@ -518,15 +519,17 @@ namespace exnMsrmnts2d
 			}
 			if (prms != null && prms.SaveMeasurementDoc && SheetDoc != null)
 				SheetDoc.SaveAs(SheetDoc.FileName);
+			((ProjectDomain)Proj).Save();
 			OperationMode = MeasurementOpMode.Edit;
 			if (prms != null && prms.NotifyAfterSave)
 				((ProjectDomain)Proj).NotifyMeasurementsChanged(MSRMNTGID);
 		}
 
-		/// <summary>Removes the measurement, its links and its instances from the project.</summary>
+		/// <summary>Removes the measurement, its links and its instances from the project, and writes the project to its file.</summary>
 		public void Delete(bool notify)
 		{
 			RemoveFromProject();
+			((ProjectDomain)Proj).Save();
 			if (notify)
 				((ProjectDomain)Proj).NotifyMeasurementsChanged(MSRMNTGID);
 		}

@@ -36,8 +36,8 @@ namespace exnMsrmnts2d
 	/// <summary>
 	/// An undoable change of one measurement: it keeps, when created, the measurement's stored
 	/// rows (measurement, work-item links, instances and their links) and copies of the figures on
-	/// its layer. Undo puts them back; a measurement that was not stored yet is deleted with its
-	/// figures and layer.
+	/// its layer. Undo puts them back and writes the project; a measurement that was not stored yet
+	/// is deleted with its figures and layer.
 	/// </summary>
 	public abstract class Msrmnt2dAction : IAction
 	{
@@ -134,6 +134,7 @@ namespace exnMsrmnts2d
 				}
 				m_Doc.Redraw(true);
 			}
+			m_Proj.Save();
 			m_Proj.NotifyMeasurementsChanged(m_MsrmntId);
 		}
 	}

@@ -51,7 +51,7 @@ namespace exnMsrmnts2d
 		/// <summary>
 		/// Builds the table of a specification (tag = its DSId) in each document from the measurements
 		/// drawn on it, replacing the document's tables of that specification (the new one takes the
-		/// place of the first of them, or goes to the right of the drawing).
+		/// place of the first of them, or goes to the right of the drawing); each sheet is written.
 		/// </summary>
 		public static void BuildTables(IProjectDomainExt proj, List<vdDocument> docs, string tag, object prms)
 		{
@@ -70,10 +70,11 @@ namespace exnMsrmnts2d
 				doc.ClearEraseItems();
 				AddTable(proj, doc, tag, ids, at, h);
 				doc.Redraw(true);
+				doc.SaveAs(doc.FileName);
 			}
 		}
 
-		/// <summary>Splits a table in two: the second half of its rows goes to a new table to its right.</summary>
+		/// <summary>Splits a table in two: the second half of its rows goes to a new table to its right; the sheet is written.</summary>
 		public static void SplitTable(IProjectDomainExt proj, vdDocument doc, vdAlcTable table)
 		{
 			if (table == null)
@@ -86,15 +87,17 @@ namespace exnMsrmnts2d
 			Box b = table.BoundingBox;
 			AddTable(proj, doc, Prop(table, "M2dTblSpec"), ids.Skip(half).ToList(), new gPoint(b.Right + table.Xscale * 2, table.InsertionPoint.y), table.Xscale);
 			doc.Redraw(true);
+			doc.SaveAs(doc.FileName);
 		}
 
-		/// <summary>Fills a table again with the current values of its measurements (those deleted since are dropped).</summary>
+		/// <summary>Fills a table again with the current values of its measurements (those deleted since are dropped); the sheet is written.</summary>
 		public static void RebuildTable(IProjectDomainExt proj, vdDocument doc, vdAlcTable table)
 		{
 			if (table == null)
 				return;
 			Fill(proj, table, Ids(table));
 			doc.Redraw(true);
+			doc.SaveAs(doc.FileName);
 		}
 
 		private static IEnumerable<vdAlcTable> Tables(vdDocument doc)

@@ -204,10 +204,7 @@ namespace exnMsrmntsBaseUI
 		#endregion bars
 
 		#region toolbar
-		/// <summary>
-		/// Runs the handler the operation mode registered for the clicked item; the other items wait
-		/// meanwhile. What it changed in the drawing is written to the sheet's file.
-		/// </summary>
+		/// <summary>Runs the handler the operation mode registered for the clicked item; the other items wait meanwhile.</summary>
 		public void HandleOperationModeButton_ItemClick(object sender, ItemClickEventArgs e)
 		{
 			ItemClickEventHandler handler;
@@ -223,10 +220,7 @@ namespace exnMsrmntsBaseUI
 			{
 				m_Busy--;
 				if (!IsDisposed)
-				{
-					SaveDoc();
 					SetButtons();
-				}
 			}
 		}
 

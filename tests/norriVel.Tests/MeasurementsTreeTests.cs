@@ -233,6 +233,9 @@ namespace norriVel.Tests
 			Dialogs(() => TestApp.Raise(Tl, "OnKeyDown", new KeyEventArgs(Keys.Delete)), f => f.DialogResult = DialogResult.Yes);
 			Assert.Null(Row(Skirting));
 			Assert.Null(Tl.FindNodeByKeyID(Skirting));
+			// the project file is written as the sheet is, so nothing is left for the close question
+			Assert.False(App.Proj.Data.HasChanges());
+			Assert.Empty(exnProject.ProjectDomain.Open(App.Proj.FileName).Msrmnts2d().Select("MSRMNTGID = '" + Skirting + "'"));
 		}
 
 		[Theory]
