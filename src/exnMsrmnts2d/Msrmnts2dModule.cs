@@ -155,10 +155,11 @@ namespace exnMsrmnts2d
 
 		private static vdLayer MeasurementLayer(vdDocument doc, Guid id)
 		{
+			Guid g;
 			foreach (vdLayer l in doc.Layers)
 			{
 				vdXProperty p = l.XProperties.FindName(MsrmntGIDProp);
-				if (p != null && Guid.TryParse(p.Value as string, out Guid g) && g == id)
+				if (p != null && Guid.TryParse(p.Value as string, out g) && g == id)
 					return l;
 			}
 			return null;

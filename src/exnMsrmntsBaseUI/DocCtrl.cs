@@ -61,7 +61,8 @@ namespace exnMsrmntsBaseUI
 			OperationId = proj.OperationId;
 			SheetGID = sheetGID.ToString();
 			m_FileName = fileName;
-			DataRowDrawing(out Guid drawingGID);
+			Guid drawingGID;
+			DataRowDrawing(out drawingGID);
 			FrmIsReadOnly = readOnly || proj.Services.GetObjectMode(DataItem.DrawingObject, proj.Services.DocCode(proj.ProjGID, drawingGID, sheetGID)) != ObjectUseMode.ForEdit;
 
 			vdfcDoc = new vdFramedControl { Dock = DockStyle.Fill };
@@ -104,8 +105,6 @@ namespace exnMsrmntsBaseUI
 		{
 			get { return Environment.UserName; }
 		}
-
-		public Guid NtfctnClientId { get; } = Guid.NewGuid();
 
 		#region bars
 		private BarButtonItem Item(string name, string caption, BarButtonStyle style = BarButtonStyle.Default)
