@@ -1,7 +1,7 @@
 // Plain stand-in for the application's multiline subsystem: a length measurement drawn with a
 // real width (MSRMNTLineMode UserDefinedVariable, MSRMNTLineWidth > 0) gets, for each of its
 // lines (the main figure), aux polylines along its edge(s): at the width on its left or right, or
-// at half the width on both sides when centred (MSRMNTLinePosition 0 centred, 1 left, 2 right;
+// at half the width on both sides when centred (MSRMNTLinePosition 1 centred, 2 left, 3 right;
 // a figure's own side, changed by ChangeOffsetSide, is its XProp "AlcOffsetSide"). An aux figure
 // carries XProp "AlcMainFig" = the main figure's handle and no instance number, so it is not measured.
 using System;
@@ -76,7 +76,7 @@ namespace exnMsrmnts2d
 			vdFigure main = GetMainFig(fig);
 			if (main == null)
 				return;
-			int side = (AlcMultilineAction.OffsetSide(proj, main) + 1) % 3;
+			int side = AlcMultilineAction.OffsetSide(proj, main) % 3 + 1;
 			main.XProperties.Add(OffsetSideProp).Value = side;
 			AlcMultilineAction.DoExpand(proj, null, main);
 			main.Document.Redraw(true);
@@ -133,7 +133,7 @@ namespace exnMsrmnts2d
 				return;
 			double w = msrmnt.MSRMNTLineWidth;
 			int side = OffsetSide(msrmnt, main);
-			IEnumerable<double> offsets = side == 0 ? new[] { w / 2, -w / 2 } : new[] { side == 1 ? w : -w };
+			IEnumerable<double> offsets = side == 1 ? new[] { w / 2, -w / 2 } : new[] { side == 2 ? w : -w };
 			foreach (double d in offsets)
 			{
 				vdPolyline aux = new vdPolyline(main.Document, Offset(pts, d));
@@ -153,7 +153,7 @@ namespace exnMsrmnts2d
 		{
 			vdXProperty p = main.XProperties.FindName(AlcMultiline.OffsetSideProp);
 			int side = p != null ? ILVSLib.ilLIB.ToInt(p.Value, 0) : msrmnt == null ? 0 : msrmnt.MSRMNTLinePosition;
-			return side >= 0 && side <= 2 ? side : 0;
+			return side >= 1 && side <= 3 ? side : 1;
 		}
 
 		/// <summary>The points of an open line figure (null for other figures).</summary>

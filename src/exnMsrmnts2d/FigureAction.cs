@@ -78,6 +78,11 @@ namespace exnMsrmnts2d
 					ln.setDocumentDefaults();
 					ln.Layer = fig.Layer;
 					ln.XProperties.Add("FigMINo").Value = Msrmnt2d.FigInstance(fig);
+					// Like a split part, the copy keeps the values of the side's two nodes (FigData "Height=h1/h2/...").
+					vdPolyline pl = fig as vdPolyline;
+					string[] h = ILVSLib.ilLIB.ReadToken("Height", fig.GetXPropStr("FigData"), ";").Split('/');
+					if (h.Length == (pl != null ? pl.VertexList.Count : fig is vdLine ? 2 : 0))
+						ln.SetXProp("FigData", "Height=" + h[sideNo] + "/" + h[(sideNo + 1) % h.Length]);
 					doc.Model.Entities.AddItem(ln);
 					changed = ln;
 					break;
