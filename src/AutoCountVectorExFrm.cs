@@ -163,9 +163,9 @@ namespace norriVel
                 {
                     // If the counted figure's box lies inside the marker box, the marker is zoomed
                     // to and highlighted instead, so the whole marker stays in view. The marker is
-                    // taken too for a figure inside a block: its box is in the block's coordinates,
-                    // so it does not hold the match's point.
-                    if (fig.BoundingBox.BoxInBox(info.Object4Mark.BoundingBox) || !fig.BoundingBox.PointInBox(info.pt))
+                    // taken too for a figure inside a block (not among the layout's entities): its
+                    // box is in the block's coordinates.
+                    if (fig.BoundingBox.BoxInBox(info.Object4Mark.BoundingBox) || Doc.ActiveLayOut.Entities.IndexOf(fig) < 0)
                         fig = info.Object4Mark;
 
                     ResizeFigure(fig, resetZoom);
@@ -577,10 +577,10 @@ namespace norriVel
             if (this.bbiAutoSearch.Down || string.IsNullOrEmpty(this.teSearchText.Text))
             {
                 // Typing search text turns auto search off, and clearing the text turns it back
-                // on. The search button is enabled because it is otherwise disabled while auto
-                // search is down.
+                // on. The search button follows, as SetButtons sets it: enabled only while auto
+                // search is up.
                 bbiAutoSearch.Down = string.IsNullOrEmpty(this.teSearchText.Text);
-                this.bbiBinocularsX__Objects.Enabled = true;
+                SetButtons();
                 ClearObjects();
             }
         }

@@ -255,9 +255,9 @@ namespace norriVel
 					if ((ILVSLib.ilLIB.IsEqual(insert.Block.Name, Block2Count.Name) || ILVSLib.ilLIB.IsEqual(insert.GetXPropStr(DYNAMIC_BLOCK_NAME), Block2Count.Name)) && 
 						Block2CountDocId == insert.Document.Id)
 					{
-						var ptIns = insert.BoundingBox.MidPoint;
+						var ptIns = m_Doc.View2WorldMatrix.Transform(render.CurrentMatrix.Transform(insert.BoundingBox.MidPoint));
 						if (SearchRegion != null && !SearchRegion.BoundingBox.PointInBox(ptIns)) return;
-						AddElement(insert, m_Doc.View2WorldMatrix.Transform(render.CurrentMatrix.Transform(ptIns)));
+						AddElement(insert, ptIns);
 					}
 				}
 			}

@@ -464,10 +464,7 @@ namespace exnMsrmnts2d
 				{
 					DataRow inst = MeasurementInstanceRow((int)l["InstanceId"], false);
 					if (inst != null)
-					{
 						l["Value"] = (inst["MISign"] is int && (int)inst["MISign"] != 1 ? -1 : 1) * (double)inst["MIValue"];
-						l["Params"] = inst["MIParams"];
-					}
 				}
 			}
 			if (save)

@@ -258,7 +258,8 @@ namespace exnMsrmnts2d
 				}
 			}
 			inst["MIData"] = data;
-			// The new instance is linked to each work item of the measurement, as the stored instances are.
+			// The new instance is linked to each work item of the measurement, as the stored instances
+			// are; a link takes the instance's parameters here only, and keeps its own after that.
 			foreach (DataRow wp in m.TblMeasurementWPs.Select())
 			{
 				DataRow link = m.TblMeasurementInstancesWPs.NewRow();

@@ -68,6 +68,15 @@ namespace norriVel.Tests
 			return frm.ObjectsLocated.Cast<vdFigure>().Select(f => Convert.ToUInt64(f.XProperties.FindName("OriginalHandleId").Value)).OrderBy(h => h).ToArray();
 		}
 
+		/// <summary>Plan1.vdml with a block Bath, holding an insert of block at 1,1, inserted at the point.</summary>
+		private static void AddBath(TestApp app, string block, string at)
+		{
+			string plan = System.IO.Path.Combine(app.Folder, "Plan1.vdml");
+			System.IO.File.WriteAllText(plan, System.IO.File.ReadAllText(plan)
+				.Replace("  </Blocks>", "<vdBlock Handle=\"90\" Name=\"Bath\"><vdInsert Handle=\"91\" Layer=\"0\" Block=\"" + block + "\" InsertionPoint=\"1 1 0\" Xscale=\"1\" Yscale=\"1\" Rotation=\"0\" /></vdBlock></Blocks>")
+				.Replace("  </Model>", "<vdInsert Handle=\"92\" Layer=\"Furniture\" Block=\"Bath\" InsertionPoint=\"" + at + "\" Xscale=\"1\" Yscale=\"1\" Rotation=\"0\" /></Model>"));
+		}
+
 		[Fact]
 		public void BlockSearchMarksEveryInsertAndStepsThroughThem()
 		{
@@ -115,16 +124,19 @@ namespace norriVel.Tests
 		public void RegionLimitsTheSearchUntilCleared()
 		{
 			using (TestApp app = new TestApp())
-			using (AutoCountVectorExFrm frm = ShowForm(app))
 			{
-				Choose(frm, "Door");
-				vdDocument doc = Field<vdControls.vdFramedControl>(frm, "vfcAutoCountVector").BaseControl.ActiveDocument;
-				doc.ActionUtility.Post(new gPoint(0, 0));
-				doc.ActionUtility.Post(new gPoint(6, 8));
-				Call(frm, "bbiDefineRegion_ItemClick", null, null);
-				Assert.Equal(new ulong[] { 28, 29, 30, 31 }, Located(frm));
-				Call(frm, "bbiClear__SearchRegion_ItemClick", null, null);
-				Assert.Equal(5, frm.ObjectsLocated.Count);
+				AddBath(app, "Door", "5 0 0");   // its door is in view but right of the region, though the block's 1,1 lies in it
+				using (AutoCountVectorExFrm frm = ShowForm(app))
+				{
+					Choose(frm, "Door");
+					vdDocument doc = Field<vdControls.vdFramedControl>(frm, "vfcAutoCountVector").BaseControl.ActiveDocument;
+					doc.ActionUtility.Post(new gPoint(0, 0));
+					doc.ActionUtility.Post(new gPoint(6, 8));
+					Call(frm, "bbiDefineRegion_ItemClick", null, null);
+					Assert.Equal(new ulong[] { 28, 29, 30, 31 }, Located(frm));
+					Call(frm, "bbiClear__SearchRegion_ItemClick", null, null);
+					Assert.Equal(6, frm.ObjectsLocated.Count);
+				}
 			}
 		}
 
@@ -150,11 +162,8 @@ namespace norriVel.Tests
 		{
 			using (TestApp app = new TestApp())
 			{
-				// A Bath block holding a Sink, inserted at 6,6 in the plan.
-				string plan = System.IO.Path.Combine(app.Folder, "Plan1.vdml");
-				System.IO.File.WriteAllText(plan, System.IO.File.ReadAllText(plan)
-					.Replace("  </Blocks>", "<vdBlock Handle=\"90\" Name=\"Bath\"><vdInsert Handle=\"91\" Layer=\"0\" Block=\"Sink\" InsertionPoint=\"1 1 0\" Xscale=\"1\" Yscale=\"1\" Rotation=\"0\" /></vdBlock></Blocks>")
-					.Replace("  </Model>", "<vdInsert Handle=\"92\" Layer=\"Furniture\" Block=\"Bath\" InsertionPoint=\"6 6 0\" Xscale=\"1\" Yscale=\"1\" Rotation=\"0\" /></Model>"));
+				// A Bath block holding a Sink, inserted near the block's own origin.
+				AddBath(app, "Sink", "0.3 0.2 0");
 				using (AutoCountVectorExFrm frm = ShowForm(app))
 				{
 					Choose(frm, "Sink");
@@ -162,7 +171,7 @@ namespace norriVel.Tests
 					Call(frm, "bbiNext_ItemClick", null, null);   // the second nearest to the origin: the nested one
 					vdDocument doc = Field<vdControls.vdFramedControl>(frm, "vfcAutoCountVector").BaseControl.ActiveDocument;
 					vdRect mark = doc.Layers.FindName("CurrentObject").GetReferenceObjects().OfType<vdRect>().Single();
-					Assert.True(mark.BoundingBox.PointInBox(new gPoint(7.3, 7.2)), mark.BoundingBox.MidPoint.ToString());
+					Assert.True(mark.BoundingBox.PointInBox(new gPoint(1.7, 1.5)), mark.BoundingBox.MidPoint.ToString());   // on its marker, not at 1,1 in the block
 				}
 			}
 		}
@@ -175,10 +184,13 @@ namespace norriVel.Tests
 			{
 				DevExpress.XtraEditors.TextEdit te = Field<DevExpress.XtraEditors.TextEdit>(frm, "teSearchText");
 				DevExpress.XtraBars.BarButtonItem auto = Field<DevExpress.XtraBars.BarButtonItem>(frm, "bbiAutoSearch");
+				DevExpress.XtraBars.BarButtonItem find = Field<DevExpress.XtraBars.BarButtonItem>(frm, "bbiBinocularsX__Objects");
 				te.Text = "wc";
 				Assert.False(auto.Down);
+				Assert.True(find.Enabled);
 				te.Text = "";
 				Assert.True(auto.Down);
+				Assert.False(find.Enabled);
 			}
 		}
 

@@ -430,6 +430,29 @@ namespace norriVel.Tests
 		}
 
 		[Fact]
+		public void CopyAndMoveKeepTheInstanceLinksOwnParams()
+		{
+			using (TestApp app = new TestApp())
+			{
+				TreeList tl;
+				WBSTreeCtrl w = Panel(app, out tl);
+				DataTable links = app.Proj.Data.Tables[exnProject.ProjectDomain.TblMeasurementInstancesWPs];
+				Func<Guid, string[]> prms = m => links.Select("MSRMNTGID = '" + m + "'", "InstanceId").Select(r => (string)r["Params"]).ToArray();
+				links.Select("MSRMNTGID = '" + Id(7, 3) + "' AND InstanceId = 1")[0]["Params"] = "H=3";   // walls: the link's own rule,
+				links.Rows.Remove(links.Select("MSRMNTGID = '" + Id(7, 3) + "' AND InstanceId = 2")[0]); // and no link for the opening
+				tl.FocusedNode = Msrmnt(tl, 3);
+				OnDialog<WBSSelectFrm>(f => Choose(f, Id(2, 6)));
+				Click(w, 24);
+				Guid copy = (Guid)app.Proj.Msrmnts2d().AsEnumerable().Last()["MSRMNTGID"];
+				tl.FocusedNode = Msrmnt(tl, 3);
+				OnDialog<WBSSelectFrm>(f => Choose(f, Id(2, 6)));
+				Click(w, 25);
+				Assert.Equal(new[] { "H=3", "" }, prms(copy));
+				Assert.Equal(new[] { "H=3", "" }, prms(Id(7, 3)));
+			}
+		}
+
+		[Fact]
 		public void CopyAndMoveCheckUnitsClearMultipleAndListErrors()
 		{
 			using (TestApp app = new TestApp())
