@@ -198,14 +198,15 @@ namespace exnMsrmnts2d
 		/// <summary>
 		/// A line's area from the heights of its nodes (FigData "Height=h1/h2/...", written by the
 		/// figure-data dialog, or by Copy side on a vdLine): segment by segment, its length times the
-		/// mean of its two heights; 0 for a line without node heights.
+		/// mean of its two heights (a vdLine's one "Height=h", set in the parameter dialog, is both);
+		/// 0 for a line without node heights.
 		/// </summary>
 		private static double NodeHeightsArea(vdCurve c)
 		{
 			vdPolyline pl = c as vdPolyline;
 			string[] h = ilLIB.ReadToken("Height", c.GetXPropStr("FigData"), ";").Split('/');
-			if (c is vdLine && h.Length == 2)
-				return c.Length() * (h[0].s2d() + h[1].s2d()) / 2;
+			if (c is vdLine)
+				return c.Length() * (h[0].s2d() + h[h.Length - 1].s2d()) / 2;
 			if (pl == null || h.Length != pl.VertexList.Count)
 				return 0;
 			double a = 0;
