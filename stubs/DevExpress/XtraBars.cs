@@ -221,11 +221,11 @@ namespace DevExpress.XtraBars
 			ToolStripItem t = inMenu ? (ToolStripItem)new ToolStripMenuItem() : new ToolStripButton();
 			t.Click += (s, e) =>
 			{
-				// A Windows Forms bar raises Click while it still holds the mouse capture: it lets go
-				// first, so that a handler waiting for a click in the drawing gets the first one (a
-				// drop-down, the overflow too, keeps it to close when the mouse is pressed outside).
-				if (!inMenu && !t.IsOnOverflow && t.Owner != null)
-					t.Owner.Capture = false;
+				// A Windows Forms bar, or its overflow, raises Click while it still holds the mouse
+				// capture: it lets go first, so that a handler waiting for a click in the drawing gets
+				// the first one (a menu's drop-down keeps it to close when the mouse is pressed outside).
+				if (!inMenu && t.GetCurrentParent() != null)
+					t.GetCurrentParent().Capture = false;
 				OnClick(link);
 			};
 			return t;
@@ -422,6 +422,20 @@ namespace DevExpress.XtraBars
 		}
 	}
 
+	/// <summary>
+	/// A bar's ToolStrip. Mono's layout gives an item that comes back from the overflow (the strip
+	/// made wider, as a new sheet's is when its page is shown) its place on the strip only in the
+	/// next pass, and leaves it where the overflow had it until then: each layout runs twice.
+	/// </summary>
+	internal class BarStrip : ToolStrip
+	{
+		protected override void OnLayout(LayoutEventArgs e)
+		{
+			base.OnLayout(e);
+			base.OnLayout(e);
+		}
+	}
+
 	/// <summary>A bar: a ToolStrip with a ToolStripItem for each link, placed on the manager's Form where DockStyle says.</summary>
 	public class Bar : Component
 	{
@@ -430,7 +444,7 @@ namespace DevExpress.XtraBars
 
 		public Bar()
 		{
-			Strip = new ToolStrip { GripStyle = ToolStripGripStyle.Hidden, Dock = System.Windows.Forms.DockStyle.Top, CanOverflow = true };
+			Strip = new BarStrip { GripStyle = ToolStripGripStyle.Hidden, Dock = System.Windows.Forms.DockStyle.Top, CanOverflow = true };
 			m_Links = new BarLinks(() => m_Links.Fill(Strip.Items, false));
 		}
 

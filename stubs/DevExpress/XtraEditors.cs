@@ -213,9 +213,30 @@ namespace DevExpress.XtraEditors
 			set { ComboBox.SelectedIndex = value; }
 		}
 
+		/// <summary>Without a text editor the text is the value's: set, it is shown whether the list holds it or not.</summary>
+		public override string Text
+		{
+			get { return Properties.TextEditStyle == TextEditStyles.Standard ? base.Text : Convert.ToString(EditValue); }
+			set
+			{
+				if (Properties.TextEditStyle == TextEditStyles.Standard)
+					base.Text = value;
+				else
+					EditValue = value;
+			}
+		}
+
+		/// <summary>The list draws its box itself, so that a value it does not hold shows there too.</summary>
 		protected override Control CreateInner()
 		{
-			return new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+			ComboBox c = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, DrawMode = DrawMode.OwnerDrawFixed };
+			c.DrawItem += (s, e) =>
+			{
+				e.DrawBackground();
+				string text = e.Index < 0 ? Convert.ToString(EditValue) : Convert.ToString(c.Items[e.Index]);
+				TextRenderer.DrawText(e.Graphics, text, e.Font, e.Bounds, c.Enabled ? e.ForeColor : SystemColors.GrayText, TextFormatFlags.VerticalCenter);
+			};
+			return c;
 		}
 
 		protected override void OnCreateControl()
@@ -230,6 +251,7 @@ namespace DevExpress.XtraEditors
 			Show(() => ComboBox.SelectedIndex = Properties.Items.IndexOf(EditValue));
 			if (ComboBox.SelectedIndex < 0 && ComboBox.DropDownStyle == ComboBoxStyle.DropDown)
 				Show(() => ComboBox.Text = EditValue?.ToString() ?? "");
+			ComboBox.Invalidate();
 		}
 
 		private void FillItems()

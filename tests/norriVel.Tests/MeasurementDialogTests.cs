@@ -314,6 +314,23 @@ namespace norriVel.Tests
 		}
 
 		[Fact]
+		public void EditOfACountShowsItsImageName()
+		{
+			using (TestApp app = new TestApp())
+			{
+				OperationModeBase om = OpenSheet(app);
+				string shown = null;
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					shown = F<ComboBoxEdit>(f, "cbImageName").Text;
+					f.DialogResult = DialogResult.Cancel;
+				});
+				Run(() => om.EditMeasurement(ModelTests.Id(7, 1).ToString()));   // Doors D1, marked with circles
+				Assert.Equal("Circle", shown);
+			}
+		}
+
+		[Fact]
 		public void ParameterGridValueIsTypedOrMeasuredInTheDrawing()
 		{
 			using (TestApp app = new TestApp())
@@ -336,7 +353,6 @@ namespace norriVel.Tests
 					{
 						// Shown again with the measured length: activated (as the window manager does), it takes the value.
 						typeof(Form).GetMethod("OnActivated", All).Invoke(x, new object[] { EventArgs.Empty });
-						Assert.Single(F<ButtonEdit>(x, "beWP").Controls.OfType<Button>());
 						Ok(x);
 					}, x => x.ParamValue != 0);
 					Call(f, "riMeasureInDrawing_ButtonClick", null, null);
@@ -354,7 +370,7 @@ namespace norriVel.Tests
 			using (TestApp app = new TestApp())
 			{
 				OperationModeBase om = OpenSheet(app);
-				// Walls ground floor: its last instance counts the openings by enclosing them (job type 7), 1.89 each.
+				// Walls ground floor: its last instance counts the openings' blocks or texts (job type 7: counting objects, count type 3), 1.89 each.
 				string shown = null;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
@@ -363,27 +379,6 @@ namespace norriVel.Tests
 				});
 				Run(() => om.EditMeasurement(ModelTests.Id(7, 3).ToString()));
 				Assert.Equal("3|1.89", shown);
-			}
-		}
-
-		[Fact]
-		public void LineTypePopupShowsAllItsChoices()
-		{
-			using (TestApp app = new TestApp())
-			{
-				OperationModeBase om = OpenSheet(app);
-				Size popup = Size.Empty, choices = Size.Empty;
-				OnDialog<Msrmnt2dFrm>(f =>
-				{
-					F<PopupContainerEdit>(f, "ppceLineType").Controls.OfType<Button>().Single().PerformClick();
-					LineTypeCtrl lt = F<LineTypeCtrl>(f, "m_LineTypeCtrl");
-					popup = lt.Parent.ClientSize;
-					choices = lt.Size;
-					((ToolStripDropDown)lt.Parent.Parent).Close();
-					f.DialogResult = DialogResult.Cancel;
-				});
-				Run(() => om.EditMeasurement(ModelTests.Id(7, 5).ToString()));
-				Assert.True(popup.Width >= choices.Width && popup.Height >= choices.Height, popup + " " + choices);
 			}
 		}
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
-using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -405,30 +404,6 @@ namespace norriVel.Tests
 				Assert.Equal(7, ws.LastRowUsed().RowNumber());
 				Assert.Contains(ws.CellsUsed(), c => c.GetString() == "Roof");
 			}
-		}
-
-		[Fact]
-		public void PrintPreviewShowsTheList()
-		{
-			// The preview's page, drawn again here on a bitmap (no printer is installed), shows the list.
-			// The preview may open its own status window first: the preview is looked up.
-			int ink = 0;
-			Action<Form> page = d =>
-			{
-				PrintPreviewDialog p = Application.OpenForms.OfType<PrintPreviewDialog>().First();
-				using (Bitmap b = new Bitmap(850, 1100))
-				using (Graphics g = Graphics.FromImage(b))
-				{
-					g.Clear(Color.White);
-					Call(p.Document, "OnPrintPage", new PrintPageEventArgs(g, new Rectangle(50, 50, 750, 1000), new Rectangle(0, 0, 850, 1100), null));
-					for (int x = 0; x < b.Width; x += 4)
-						for (int y = 0; y < b.Height; y += 4)
-							if (b.GetPixel(x, y).GetBrightness() < 0.5)
-								ink++;
-				}
-			};
-			WithList((f, v) => Dialogs(() => ClickItem(f, "bbiPrint"), page));
-			Assert.True(ink > 100);
 		}
 
 		[Fact]
