@@ -78,11 +78,11 @@ namespace exnMsrmnts2d
 					ln.setDocumentDefaults();
 					ln.Layer = fig.Layer;
 					ln.XProperties.Add("FigMINo").Value = Msrmnt2d.FigInstance(fig);
-					// Like a split part, the copy keeps the values of the side's two nodes (FigData "Height=h1/h2/...").
+					// A vdLine takes one height (FigData "Height=h"): the mean of the side's two node heights (a line's own), so its area is the side's.
 					vdPolyline pl = fig as vdPolyline;
 					string[] h = ILVSLib.ilLIB.ReadToken("Height", fig.GetXPropStr("FigData"), ";").Split('/');
-					if (h.Length == (pl != null ? pl.VertexList.Count : fig is vdLine ? 2 : 0))
-						ln.SetXProp("FigData", "Height=" + h[sideNo] + "/" + h[(sideNo + 1) % h.Length]);
+					if (h.Length == (pl != null ? pl.VertexList.Count : fig is vdLine ? 1 : 0) && h[0] != "")
+						ln.SetXProp("FigData", "Height=" + ILVSLib.ilLIB.d2s((ILVSLib.ilLIB.s2d(h[sideNo]) + ILVSLib.ilLIB.s2d(h[(sideNo + 1) % h.Length])) / 2));
 					doc.Model.Entities.AddItem(ln);
 					changed = ln;
 					break;

@@ -169,7 +169,7 @@ namespace exnMsrmnts2d
 		/// <summary>
 		/// A figure's count, length and area as its kind takes them: a mark counts 1; a line gives
 		/// its length (its stored segment lengths, FigData "Length=l1/l2/...", when it has one a side;
-		/// a vdLine's "Length=l" when it has one) and the area of its node heights; a closed figure its area.
+		/// a vdLine's "Length=l" when it has one, 0 being none) and the area of its node heights; a closed figure its area.
 		/// </summary>
 		private static void FigMeasures(vdFigure f, MsrmntFigKind kind, out double cnt, out double len, out double ar)
 		{
@@ -184,7 +184,7 @@ namespace exnMsrmnts2d
 				bool given = false;
 				string[] lengths = pl == null ? new[] { ilLIB.ReadToken("Length", c.GetXPropStr("FigData"), ";") } : pl.GetFigureData(ref data, ref given);
 				if (c is vdLine)
-					given = lengths[0] != "";
+					given = lengths[0].s2d() != 0;
 				len = given ? 0 : c.Length();
 				if (given)
 					foreach (string l in lengths)
@@ -197,8 +197,8 @@ namespace exnMsrmnts2d
 
 		/// <summary>
 		/// A line's area from the heights of its nodes (FigData "Height=h1/h2/...", written by the
-		/// figure-data dialog, or by Copy side on a vdLine): segment by segment, its length times the
-		/// mean of its two heights (a vdLine's one "Height=h", set in the parameter dialog, is both);
+		/// figure-data dialog): segment by segment, its length times the mean of its two heights; a
+		/// vdLine's one "Height=h" (set in the parameter dialog or by Copy side) times its length;
 		/// 0 for a line without node heights.
 		/// </summary>
 		private static double NodeHeightsArea(vdCurve c)
@@ -206,7 +206,7 @@ namespace exnMsrmnts2d
 			vdPolyline pl = c as vdPolyline;
 			string[] h = ilLIB.ReadToken("Height", c.GetXPropStr("FigData"), ";").Split('/');
 			if (c is vdLine)
-				return c.Length() * (h[0].s2d() + h[h.Length - 1].s2d()) / 2;
+				return c.Length() * h[0].s2d();
 			if (pl == null || h.Length != pl.VertexList.Count)
 				return 0;
 			double a = 0;

@@ -36,8 +36,8 @@ namespace exnMsrmnts2d
 	/// <summary>
 	/// An undoable change of one measurement: it keeps, when created, the measurement's stored
 	/// rows (measurement, work-item links, instances and their links) and copies of the figures on
-	/// its layer. Undo puts them back and writes the project; a measurement that was not stored yet
-	/// is deleted with its figures and layer.
+	/// its layer, and the layer. Undo puts them back (the layer too, where it was removed) and writes
+	/// the project; a measurement that was not stored yet is deleted with its figures and layer.
 	/// </summary>
 	public abstract class Msrmnt2dAction : IAction
 	{
@@ -48,7 +48,7 @@ namespace exnMsrmnts2d
 		private readonly vdDocument m_Doc;
 		private readonly List<DataRow[]> m_Rows = new List<DataRow[]>();
 		private readonly List<vdFigure> m_Figures = new List<vdFigure>();
-		private readonly bool m_HadLayer;
+		private readonly vdLayer m_Layer;
 
 		protected Msrmnt2dAction(MsrmntActionParams prms)
 		{
@@ -74,8 +74,7 @@ namespace exnMsrmnts2d
 					copy.ImportRow(r);
 				m_Rows.Add(copy.Select());
 			}
-			vdLayer l = Layer;
-			m_HadLayer = l != null;
+			vdLayer l = m_Layer = Layer;
 			if (l != null)
 				foreach (vdFigure f in l.GetReferenceObjects())
 					m_Figures.Add((vdFigure)f.Clone(m_Doc));
@@ -111,6 +110,8 @@ namespace exnMsrmnts2d
 					t.ImportRow(r);
 			}
 			vdLayer l = Layer;
+			if (l == null && m_Layer != null)
+				m_Doc.Layers.Add(l = m_Layer);
 			if (l != null)
 			{
 				m_Doc.FreezeModifyEvents.Push(true);
@@ -121,7 +122,7 @@ namespace exnMsrmnts2d
 					m_Doc.ClearEraseItems();
 					foreach (vdFigure f in m_Figures)
 						m_Doc.Model.Entities.AddItem((vdFigure)f.Clone(m_Doc));
-					if (!m_HadLayer)
+					if (m_Layer == null)
 					{
 						if (m_Doc.ActiveLayer == l)
 							m_Doc.ActiveLayer = m_Doc.Layers.FindName("0");

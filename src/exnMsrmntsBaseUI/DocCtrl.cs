@@ -351,7 +351,7 @@ namespace exnMsrmntsBaseUI
 
 		/// <summary>
 		/// Deletes a measurement of the sheet with its figures, after the user confirms the question of
-		/// rsrcKey; it can be undone (its layer stays, empty). True when deleted.
+		/// rsrcKey, and its layer; it can be undone (the action keeps the layer). True when deleted.
 		/// </summary>
 		public bool DeleteMeasurement(Guid msrmntId, string rsrcKey)
 		{
@@ -379,6 +379,9 @@ namespace exnMsrmntsBaseUI
 						OperationMode.EnableCalc();
 				}
 				vdDoc.ClearEraseItems();
+				if (vdDoc.ActiveLayer == l)
+					vdDoc.ActiveLayer = vdDoc.Layer0();
+				vdDoc.Layers.Remove(l);
 			}
 			m.Delete(true);
 			m_ActionsList.Add(act, l);

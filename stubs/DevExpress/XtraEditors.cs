@@ -89,10 +89,20 @@ namespace DevExpress.XtraEditors
 
 		protected TextEdit(RepositoryItem properties) : base(properties)
 		{
+			// the box as a key finds it: a change that EditValueChanging refuses leaves it so, caret and selection too
+			TextBox box = m_Inner as TextBox;
+			string before = null;
+			int start = 0, length = 0;
+			if (box != null)
+				box.KeyDown += (s, e) => { before = box.Text; start = box.SelectionStart; length = box.SelectionLength; };
 			m_Inner.TextChanged += (s, e) =>
 			{
-				if (m_Inner is TextBox)
-					ValueFromUI(m_Inner.Text);
+				if (box != null)
+				{
+					ValueFromUI(box.Text);
+					if (!m_Showing && box.Text == before)
+						box.Select(start, length);
+				}
 				OnTextChanged(e);
 			};
 		}

@@ -211,6 +211,31 @@ namespace norriVel.Tests
 			}
 		}
 
+		[Fact]
+		public void RefusedMinusLeavesTheNumberAsItWas()
+		{
+			using (TestApp app = new TestApp())
+			{
+				OperationModeBase om = OpenSheet(app);
+				string text = null;
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					TextBox box = TestApp.Find<TextBox>(F<TextEdit>(f, "teMarkBlockSizeNum"));
+					box.Focus();
+					box.SelectAll();
+					foreach (char c in "-0.4")
+					{
+						TestApp.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.None));
+						box.SelectedText = c.ToString();
+					}
+					text = box.Text;
+					f.DialogResult = DialogResult.Cancel;
+				});
+				Run(() => om.AddMeasurement(1, Guid.Empty, Guid.Empty));
+				Assert.Equal("0.4", text);
+			}
+		}
+
 		/// <summary>The results PerformMeasurement reads (MIJobType, MIData) for the choices of a new drawing measurement, and the first failed check.</summary>
 		[Theory]
 		[InlineData(2, "rgLinear=1;cbExtraLength=1", "", 4, "ExtraLen=?")]

@@ -229,12 +229,21 @@ namespace norriVel.Tests
 		public void DeleteKeyDeletesTheMeasurementAfterConfirmation()
 		{
 			Focus(Skirting, true);
+			int figures = Doc.GetMeasurementLayer(Skirting.ToString()).GetReferenceObjects().Count;
 			Dialogs(() => TestApp.Raise(Tl, "OnKeyDown", new KeyEventArgs(Keys.Delete)), f => f.DialogResult = DialogResult.Yes);
 			Assert.Null(Row(Skirting));
 			Assert.Null(Tl.FindNodeByKeyID(Skirting));
 			// the project file is written as the sheet is, so nothing is left for the close question
 			Assert.False(App.Proj.Data.HasChanges());
 			Assert.Empty(exnProject.ProjectDomain.Open(App.Proj.FileName).Msrmnts2d().Select("MSRMNTGID = '" + Skirting + "'"));
+			// its layer goes too, from the sheet file as well, so its name is free; undo brings it back with its figures
+			vdDocument saved = new vdDocument();
+			saved.Open(Doc.FileName);
+			Assert.Null(saved.GetMeasurementLayer(Skirting.ToString()));
+			Assert.Null(Doc.GetMeasurementLayer(Skirting.ToString()));
+			Call(MsrmntsBaseUIIntfc.CurDocCtrl.bbiUndo, "OnClick", (object)null);
+			Assert.NotNull(Row(Skirting));
+			Assert.Equal(figures, Doc.GetMeasurementLayer(Skirting.ToString()).GetReferenceObjects().Count);
 		}
 
 		[Theory]
