@@ -170,6 +170,8 @@ namespace exnMsrmntsBaseUI
 		private void CurDocChanged(object sender, EventArgs e)
 		{
 			DrawingSelectedPageChanged();
+			// The Visible cells follow the layers of the sheet now shown (a frozen one is hidden).
+			SetMsrmntVisibility(null, true);
 			SetVisibilityColumnFocus(tlMain.FocusedNode);
 			SetButtons();
 		}

@@ -224,9 +224,12 @@ namespace DevExpress.XtraBars
 				// A Windows Forms bar, or its overflow, raises Click while it still holds the mouse
 				// capture: it lets go first, so that a handler waiting for a click in the drawing gets
 				// the first one (a menu's drop-down keeps it to close when the mouse is pressed outside).
-				if (!inMenu && t.GetCurrentParent() != null)
-					t.GetCurrentParent().Capture = false;
+				ToolStrip parent = t.GetCurrentParent();
+				if (!inMenu && parent != null)
+					parent.Capture = false;
 				OnClick(link);
+				// The overflow closes after any of its items, also one that the handler disables.
+				(parent as ToolStripOverflow)?.Close();
 			};
 			return t;
 		}

@@ -109,11 +109,20 @@ namespace VectorDraw.Professional.ActionUtilities
 				{
 					ctl.SetPrompt(prompt);
 					ctl.Invalidate();
+					// The drawing takes the keyboard (unless its command line has it), so that Escape cancels the pick at once.
+					if (!ctl.Parent.ContainsFocus) ctl.Focus();
+					// Closing the window that holds the drawing cancels the pick; the window closes after it, in the
+					// application's own loop (under Mono, Application.Run does not end for a main window closed in this one).
+					Form form = ctl.FindForm();
+					var close = new CloseFilter { Window = form.Handle };
+					Application.AddMessageFilter(close);
 					while (m_Result == null)
 					{
 						Application.DoEvents();
-						if (ctl.IsDisposed || !ctl.Visible) m_Result = StatusCode.Cancel; else Thread.Sleep(10);
+						if (close.Seen || ctl.IsDisposed || !ctl.Visible) m_Result = StatusCode.Cancel; else Thread.Sleep(10);
 					}
+					Application.RemoveMessageFilter(close);
+					if (close.Seen) form.BeginInvoke(new Action(form.Close));
 				}
 			}
 			finally
@@ -136,6 +145,19 @@ namespace VectorDraw.Professional.ActionUtilities
 			m_Doc.FilterPoint(action, ref pt);
 			action.MouseLocation = pt;
 			return StatusCode.Success;
+		}
+	}
+
+	/// <summary>Holds back the close message (WM_CLOSE) of a window, and notes it.</summary>
+	class CloseFilter : IMessageFilter
+	{
+		public IntPtr Window;
+		public bool Seen;
+
+		public bool PreFilterMessage(ref Message m)
+		{
+			if (m.Msg != 0x10 || m.HWnd != Window) return false;
+			return Seen = true;
 		}
 	}
 }

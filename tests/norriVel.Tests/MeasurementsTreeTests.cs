@@ -170,6 +170,18 @@ namespace norriVel.Tests
 		}
 
 		[Fact]
+		public void ASheetOpenedByDoubleClickShowsItsFrozenLayersUnchecked()
+		{
+			string file = Path.Combine(App.Folder, "Sheet1.vdml");
+			File.WriteAllText(file, File.ReadAllText(file).Replace("Name=\"Roof\"", "Name=\"Roof\" Frozen=\"1\""));
+			Focus(Skirting);
+			TestApp.Raise(Tl, "OnDoubleClick", EventArgs.Empty);
+			Assert.Equal(0, TestApp.NodeByKey(Tl, Roof).GetValue("Visible"));
+			Assert.Equal(1, TestApp.NodeByKey(Tl, Walls).GetValue("Visible"));
+			Assert.Equal(1, TestApp.NodeByKey(Tl, Skirting).GetValue("Visible"));
+		}
+
+		[Fact]
 		public void GoToSheetOpensTheSheetAndEnablesItsCommands()
 		{
 			Focus(Doors);
