@@ -295,7 +295,6 @@ namespace DevExpress.Utils
 	/// <summary>Holds the tool tip appearance a bar manager shows its hints with.</summary>
 	public class ToolTipController : Component
 	{
-
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
 	}
 

@@ -331,7 +331,6 @@ namespace VectorDraw.Professional.vdCollections
 			if (m_Doc != null) item.Register(m_Doc);
 			base.Add(item);
 		}
-
 	}
 
 	public interface INamed
