@@ -118,8 +118,12 @@ namespace norriVel
                     }
                 }
 
-                PrevVal = m_Value;
-                RetStr = String.Format("{0}={1}", DataStr, ilLIB.Num2Calc(m_Value.ToString()));
+                // Closed without OK (the window's close box), nothing is returned.
+                if (DialogResult == DialogResult.OK)
+                {
+                    PrevVal = m_Value;
+                    RetStr = String.Format("{0}={1}", DataStr, ilLIB.Num2Calc(m_Value.ToString()));
+                }
             }
             finally
             {

@@ -451,7 +451,7 @@ namespace norriVel
 
     /// <summary>
     /// Images are keyed "img" plus the line weight; a user-defined line uses "img0". An unknown
-    /// weight is reset to the maximum weight, except for the non-visible line id.
+    /// weight is reset to the maximum weight, except for the non-visible line id, which has no image.
     /// </summary>
     private void UpdateLineType()
     {
@@ -463,12 +463,12 @@ namespace norriVel
       // IndexOf returns -1 for a missing key, which the range test below catches.
       ind = m_ImageCollection.Images.Keys.IndexOf("img" + ind.ToString());
 
-      if ((ind < 0 || ind >= m_ImageCollection.Images.Count) && ind != vdLayerExt.NonVisibleLineTypeId)
+      if ((ind < 0 || ind >= m_ImageCollection.Images.Count) && m_Msrmnt2DInputParams.LineWeight != vdLayerExt.NonVisibleLineTypeId)
       {
         m_Msrmnt2DInputParams.LineWeight = MsrmntLines.GetMaxLineWidth();
         ind = m_ImageCollection.Images.Keys.IndexOf("img" + m_Msrmnt2DInputParams.LineWeight.ToString());
       }
-      peLineType.Image = m_ImageCollection.Images[ind];
+      peLineType.Image = ind >= 0 ? m_ImageCollection.Images[ind] : null;
     }
 
     private void SetEvents()
@@ -1118,7 +1118,7 @@ namespace norriVel
       if (IsMeasurementDescr)
         Msrmnt.MSRMNTDescr = MeasurementDescr;
 
-      Msrmnt.MSRMNTMCGID = ilLIB.IsGuid(luMeasurementCateg.EditValue.ToString()) ? new Guid(luMeasurementCateg.EditValue.ToString()) : Guid.Empty;
+      Msrmnt.MSRMNTMCGID = ilLIB.IsGuid(Convert.ToString(luMeasurementCateg.EditValue)) ? new Guid(luMeasurementCateg.EditValue.ToString()) : Guid.Empty;
       Msrmnt.MSRMNTColor = ceColor.Color.ToArgb();
       Msrmnt.MSRMNTUnit = teUnit.Text.Trim();
       Msrmnt.MSRMNTLabel = teLabel.Text.Trim();
@@ -1273,8 +1273,9 @@ namespace norriVel
     }
 
     /// <summary>
-    /// Extra and manual length apply only to method 1 and are cleared for any other method. Method
-    /// 5 shows the count panel instead of both checkboxes.
+    /// Extra length applies only to method 1, manual length to methods 1 and 2 (job types 5 and
+    /// 6); each is cleared for any other method. Method 5 shows the count panel instead of both
+    /// checkboxes.
     /// </summary>
     private void SetLength()
     {
@@ -1284,12 +1285,11 @@ namespace norriVel
         return;
       bool e = (int)rgLinear.EditValue == 1;
       cbExtraLength.Enabled = e;
-      cbManualLength.Enabled = e;
+      cbManualLength.Enabled = e || (int)rgLinear.EditValue == 2;
       if (!e)
-      {
         cbExtraLength.Checked = false;
+      if (!cbManualLength.Enabled)
         cbManualLength.Checked = false;
-      }
       e = (int)rgLinear.EditValue == 5;
       pnlCount.Visible = e;
       cbExtraLength.Visible = !e;

@@ -219,8 +219,9 @@ namespace norriVel
         fData = tmp;
         
       }
-      // Every value was appended with a leading "/", so the first character is dropped.
-      nData = nData.Remove(0, 1);
+      // Every value was appended with a leading "/", so the first character is dropped. A single
+      // value stands for every node, so removing its node keeps it.
+      nData = nData == "" ? fData : nData.Remove(0, 1);
       pl.SetXProp("FigData", Param(operationId, proj, pl) + "=" + nData);
     }
     /// <summary>
@@ -274,10 +275,10 @@ namespace norriVel
         int mi_id = ilLIB.ToInt(m_MsrmntFigDataFrm.m_Pl.GetXPropStr("FigMINo"), 0);
         DataRow drMeasurementInstance = m_Msrmnt.MeasurementInstanceRow(mi_id, false);
         figData = drMeasurementInstance["MIData"].ToString();
-        // The instance value is read before its Height token is removed. The related polylines
+        // The instance value is read before its token is removed. The related polylines
         // below receive this old shared value, not the edited node values.
         double measurement_height = ilLIB.s2d(ilLIB.ReadToken(parName, figData, ";"));
-        figData = ILStandardLIB.ilStandardLIB.RemoveToken("Height",  figData, ";");
+        figData = ILStandardLIB.ilStandardLIB.RemoveToken(parName,  figData, ";");
         drMeasurementInstance["MIData"] = figData;
 
         vdEntities entities =  m_Msrmnt.MSRMNTLayer.GetReferenceObjects();

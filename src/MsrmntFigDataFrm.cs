@@ -48,10 +48,10 @@ namespace norriVel
 
 		void Init(List<vdFigure> figs)
 		{
-			// Every figure starts with value 0; existing FigData is not read back into the grid.
+			// Every figure starts with the value its FigData holds for the parameter (0 without one).
 			m_Figdata = new List<FigData>();
 			foreach (vdFigure fig in figs)
-				m_Figdata.Add(new FigData(fig, 0));
+				m_Figdata.Add(new FigData(fig, ilLIB.s2d(ilLIB.ReadToken(m_ParamName, fig.GetXPropStr("FigData"), ";"))));
 
 			gvFigures.FocusedRowChanged += new DevExpress.XtraGrid.Views.Base.FocusedRowChangedEventHandler(gvFigures_FocusedRowChanged);
 			gcFigures.AssignDataSource(m_Figdata);
@@ -94,9 +94,9 @@ namespace norriVel
 		{
 			foreach (FigData fd in m_Figdata)
 			{
-				// Every row is written, including ones left at the initial 0, and the FigData
-				// property is overwritten with this single name=value pair.
-				string s = string.Format("{0}={1}", m_ParamName, fd.FigValue.d2s());
+				// Every row is written; the parameter's name=value pair replaces its own in FigData
+				// and the figure's other values stay.
+				string s = ilLIB.WriteToken(m_ParamName, fd.Fig.GetXPropStr("FigData"), fd.FigValue.d2s(), ";");
 				fd.Fig.SetXProp("FigData", s);
 			}
 		}

@@ -153,9 +153,8 @@ namespace norriVel
 		public void mDocument_OnDrawFigure(object sender, vdRender render, ref bool cancel)
 		{
 			if (m_Points == null) return;
-			// The crosses are drawn only while a polyline is drawn, so a plain vdLine figure gets
-			// none.
-			if (!(sender is vdPolyline)) return;
+			// The crosses are drawn only while the edited figure is drawn.
+			if (sender != m_Fig) return;
 			if (m_CurrentSegment == 0) return;
 
 			DrawCross(sender, render, m_Points[m_CurrentSegment - 1]);

@@ -61,15 +61,16 @@ namespace norriVel
        
         private void bbiDockUndock_ItemClick(object sender, ItemClickEventArgs e)
         {
-            m_MuMWBSTreeCtrl.HideTextFrm(true, false);
+            m_MuMWBSTreeCtrl.SetTextView();
         }
 
         private void MuMTextFrm_FormClosed(object sender, FormClosedEventArgs e)
         {
-            // The order matters: SetTextView sees the form as no longer visible and shows the
-            // split panel again, then the reference is dropped so the next access builds a new
-            // form.
-            m_MuMWBSTreeCtrl.SetTextView();
+            // The order matters: a form closed while on screen is docked by SetTextView, which
+            // shows the split panel again (a hidden one is out of view already), then the
+            // reference is dropped so the next access builds a new form.
+            if (Visible)
+                m_MuMWBSTreeCtrl.SetTextView();
             m_MuMWBSTreeCtrl.ClearTextFrm();
         }
 

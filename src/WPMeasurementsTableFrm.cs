@@ -119,8 +119,8 @@ namespace norriVel
             // reads it as soon as rows are bound.
             Drawings = Proj.GetDrawings();
             ILVSLib.ilUIUtils.AssignDataSource(xgMeasurements, GetMeasurements());
-            // Each call to Init adds new repository items, so a layout reset makes the collection
-            // grow.
+            // Each call to Init adds new repository items, so those of the last call go first.
+            xgMeasurements.RepositoryItems.Clear();
             xgMeasurements.RepositoryItems.Add(ILVSLib.ilLIB.CreateLookupRepositoryItem(Proj.Sheets, "SheetGID", "SheetTitle", new string[] { "SheetTitle" }));
             // The item just added is last in the collection; this pairing depends on nothing being
             // added in between.

@@ -335,6 +335,34 @@ namespace norriVel.Tests
 				});
 				Run(() => om.EditMeasurement(ModelTests.Id(7, 1).ToString()));
 				Assert.Equal(VectorDraw.Professional.Constants.VdConstLineWeight.LW_100, exnLib.vdDocumentExt.GetMeasurementLayer(om.vdDoc, ModelTests.Id(7, 1).ToString()).LineWeight);
+
+				// A layer whose lines are not drawn keeps that weight.
+				VectorDraw.Professional.vdObjects.vdLayer l = exnLib.vdDocumentExt.GetMeasurementLayer(om.vdDoc, ModelTests.Id(7, 1).ToString());
+				l.LineWeight = (VectorDraw.Professional.Constants.VdConstLineWeight)vdLayerExt.NonVisibleLineTypeId;
+				OnDialog<Msrmnt2dFrm>(Ok);
+				Run(() => om.EditMeasurement(ModelTests.Id(7, 1).ToString()));
+				Assert.Equal(vdLayerExt.NonVisibleLineTypeId, (int)l.LineWeight);
+			}
+		}
+
+		[Fact]
+		public void EditKeepsTheManualLengthOfSelectedObjects()
+		{
+			using (TestApp app = new TestApp())
+			{
+				OperationModeBase om = OpenSheet(app);
+				// Skirting living room: its last instance becomes one of selected objects with a manual length (job type 6).
+				DataRow inst = app.Proj.Data.Tables[exnProject.ProjectDomain.TblMeasurementInstances].Select(string.Format("MSRMNTGID = '{0}' AND InstanceId = 2", ModelTests.Id(7, 2))).Single();
+				inst["MIJobType"] = 6;
+				inst["MIData"] = "";
+				int jobType = 0;
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					jobType = f.MIJobType;
+					f.DialogResult = DialogResult.Cancel;
+				});
+				Run(() => om.EditMeasurement(ModelTests.Id(7, 2).ToString()));
+				Assert.Equal(6, jobType);
 			}
 		}
 
@@ -386,6 +414,27 @@ namespace norriVel.Tests
 				Assert.Null(editorOnT);
 				Assert.NotNull(editorOnH);
 				Assert.Equal("H=3;T=0.3", Instance(app, 3, 2)["MIParams"]);
+			}
+		}
+
+		[Fact]
+		public void NewMeasurementWithoutCategoriesMeasuresAParameterInTheDrawing()
+		{
+			using (TestApp app = new TestApp())
+			{
+				OperationModeBase om = OpenSheet(app);
+				app.Proj.Categories.Rows.Clear();
+				double measured = 0;
+				OnDialog<Msrmnt2dFrm>(f =>
+				{
+					F<DevExpress.XtraGrid.Views.Grid.GridView>(f, "xgvMeasurementParams").FocusedRowHandle = 0;
+					MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Post(new VectorDraw.Geometry.gPoint(0, 0));
+					MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Post(new VectorDraw.Geometry.gPoint(0, 3));
+					OnDialog<Msrmnt2dFrm>(x => { measured = x.ParamValue; x.DialogResult = DialogResult.Cancel; }, x => x.ParamValue != 0);
+					Call(f, "riMeasureInDrawing_ButtonClick", null, null);
+				});
+				Run(() => om.AddMeasurement(3, ModelTests.Id(6, 1), Guid.Empty));   // Wall with openings: H is measured in the drawing
+				Assert.Equal(3.0, measured);
 			}
 		}
 

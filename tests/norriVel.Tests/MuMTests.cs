@@ -109,9 +109,9 @@ namespace norriVel.Tests
 				NotificationsManager.SendNotification(new ProjectViewNotificationMessage(ProjectViewNotificationCode.DsgnbleCtrlWasRemoved, app.Proj.ProjGID, "MuM"));
 				Assert.True(frm.Visible);
 
-				// Move to a measurement, dock again with the button (its empty page is docked), undock, then close the floating window: the docked browser is back.
+				// Move to a measurement, dock again with the floating window's own button (its empty page is docked), undock, then close the floating window: the docked browser is back.
 				tl.FocusedNode = tl.FocusedNode.Nodes[0];
-				mum.GetType().GetMethod("bb_ItemClick", All).Invoke(mum, new object[] { mum, new ItemClickEventArgs(dock) });
+				frm.GetType().GetMethod("bbiDockUndock_ItemClick", All).Invoke(frm, new object[] { frm, null });
 				Assert.False(frm.Visible);
 				Assert.DoesNotContain("<p>", docked.DocumentText);
 				Assert.Equal(SplitPanelVisibility.Both, split.PanelVisibility);
