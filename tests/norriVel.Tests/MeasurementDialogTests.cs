@@ -117,6 +117,15 @@ namespace norriVel.Tests
 			return m.MeasurementInstanceRow(instance, false);
 		}
 
+		/// <summary>Measure in drawing on the focused parameter row: the dialog closes, a 3 long dimension is drawn and the dialog comes back with its length to act.</summary>
+		private static void MeasureInDrawing(Msrmnt2dFrm f, Action<Msrmnt2dFrm> back)
+		{
+			MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Post(new VectorDraw.Geometry.gPoint(0, 0));
+			MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Post(new VectorDraw.Geometry.gPoint(0, 3));
+			OnDialog(back, x => x.ParamValue != 0);
+			Call(f, "riMeasureInDrawing_ButtonClick", null, null);
+		}
+
 		private static void WbsClick(WBSTreeCtrl w, int id)
 		{
 			BarItem item = F<BarManager>(w, "bmMain").Items.Cast<BarItem>().Single(i => i.Id == id);
@@ -399,16 +408,12 @@ namespace norriVel.Tests
 					gv.SetRowCellValue(1, value, 0.3);
 					gv.FocusedRowHandle = 0;
 					editorOnH = value.ColumnEdit;
-					// Measure in drawing: the dialog closes, the dimension is drawn and the dialog comes back with its length.
-					MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Post(new VectorDraw.Geometry.gPoint(0, 0));
-					MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Post(new VectorDraw.Geometry.gPoint(0, 3));
-					OnDialog<Msrmnt2dFrm>(x =>
+					MeasureInDrawing(f, x =>
 					{
 						// Shown again with the measured length: activated (as the window manager does), it takes the value.
 						typeof(Form).GetMethod("OnActivated", All).Invoke(x, new object[] { EventArgs.Empty });
 						Ok(x);
-					}, x => x.ParamValue != 0);
-					Call(f, "riMeasureInDrawing_ButtonClick", null, null);
+					});
 				});
 				Run(() => om.EditMeasurement(ModelTests.Id(7, 3).ToString()));   // Walls: parameters H (measurable in the drawing) and T
 				Assert.Null(editorOnT);
@@ -428,10 +433,7 @@ namespace norriVel.Tests
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
 					F<DevExpress.XtraGrid.Views.Grid.GridView>(f, "xgvMeasurementParams").FocusedRowHandle = 0;
-					MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Post(new VectorDraw.Geometry.gPoint(0, 0));
-					MsrmntsBaseUIIntfc.CurDocCtrl.vdDoc.ActionUtility.Post(new VectorDraw.Geometry.gPoint(0, 3));
-					OnDialog<Msrmnt2dFrm>(x => { measured = x.ParamValue; x.DialogResult = DialogResult.Cancel; }, x => x.ParamValue != 0);
-					Call(f, "riMeasureInDrawing_ButtonClick", null, null);
+					MeasureInDrawing(f, x => { measured = x.ParamValue; x.DialogResult = DialogResult.Cancel; });
 				});
 				Run(() => om.AddMeasurement(3, ModelTests.Id(6, 1), Guid.Empty));   // Wall with openings: H is measured in the drawing
 				Assert.Equal(3.0, measured);
