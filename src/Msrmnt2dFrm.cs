@@ -134,7 +134,7 @@ namespace norriVel
         return DrngMsrmnt ? Msrmnt.MsrmntDocCtrl.vdDoc : null;
       }
     }
-    private ulong MeasurementHandle { get { return (ulong)(Msrmnt.MSRMNTLayer != null ? Msrmnt.MSRMNTLayer.Handle.Value : 0); } }
+    private ulong MeasurementHandle { get { return Msrmnt.MSRMNTLayer != null ? Msrmnt.MSRMNTLayer.Handle.Value : 0; } }
     /// <summary>
     /// The custom measurement row, only when exactly one library row matches; an empty GUID means
     /// none.
@@ -805,25 +805,25 @@ namespace norriVel
       m_Msrmnt2DInputParams.PropertyChanged += m_Msrmnt2DInputParams_PropertyChanged;
 
       teHeightNum.Properties.Mask.ShowPlaceHolders = false;
-      teHeightNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "Height2d");
+      teHeightNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "Height2d");
 
       teWidthNum.Properties.Mask.ShowPlaceHolders = false;
-      teWidthNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "Width2d");
+      teWidthNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "Width2d");
 
       teBlockValNum.Properties.Mask.ShowPlaceHolders = false;
-      teBlockValNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "BlockVal2d");
+      teBlockValNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "BlockVal2d");
 
       teCoefNum.Properties.Mask.ShowPlaceHolders = false;
-      teCoefNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "CoefNum2d");
+      teCoefNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "CoefNum2d");
 
       teSlope.Properties.Mask.ShowPlaceHolders = false;
-      teSlope.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "SlopeAngle2d");
+      teSlope.DataBindings.Add("Text", m_Msrmnt2DInputParams, "SlopeAngle2d");
 
       teBaseOffsetNum.Properties.Mask.ShowPlaceHolders = false;
-      teBaseOffsetNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "BaseOffset2d");
+      teBaseOffsetNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "BaseOffset2d");
 
       teMarkBlockSizeNum.Properties.Mask.ShowPlaceHolders = false;
-      teMarkBlockSizeNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "MarkBlockSize2d");
+      teMarkBlockSizeNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "MarkBlockSize2d");
     }
 
     private void m_Msrmnt2DInputParams_PropertyChanged(object sender, PropertyChangedEventArgs e)
