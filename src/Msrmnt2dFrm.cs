@@ -1021,7 +1021,7 @@ namespace norriVel
         // Only the parse matters here; any exception from GetSlope is reported as a slope error.
         try
         {
-          double dSlope = numericExt.GetSlope(m_Msrmnt2DInputParams.SlopeAngle2d);
+          numericExt.GetSlope(m_Msrmnt2DInputParams.SlopeAngle2d);
         }
         catch
         {
