@@ -1179,15 +1179,15 @@ namespace norriVel
     {
       // Count type 3 enables the value editor, but it is shown only for linear, area and volume.
       // The Get area button stays hidden.
-      bool e = CountType == 3;
-      bool f = Msrmnt.MSRMNTType == 2 || Msrmnt.MSRMNTType == 3 || Msrmnt.MSRMNTType == 4;
+      bool countBlocks = CountType == 3;
+      bool showBlockVal = Msrmnt.MSRMNTType == 2 || Msrmnt.MSRMNTType == 3 || Msrmnt.MSRMNTType == 4;
 
-      lblBlockVal.Enabled = e | f;
-      teBlockValNum.Enabled = e | f;
+      lblBlockVal.Enabled = countBlocks | showBlockVal;
+      teBlockValNum.Enabled = countBlocks | showBlockVal;
       sbGetArea.Enabled = teBlockValNum.Enabled;
 
-      lblBlockVal.Visible = f;
-      teBlockValNum.Visible = f;
+      lblBlockVal.Visible = showBlockVal;
+      teBlockValNum.Visible = showBlockVal;
       sbGetArea.Visible = false;
     }
 
@@ -1206,26 +1206,26 @@ namespace norriVel
       if (Msrmnt.MSRMNTType != 3)
         return;
 
-      var d = rgAreaDirection.EditValue;
-      if (d == null || rgAreaMeasurementType.EditValue == null)
+      var direction = rgAreaDirection.EditValue;
+      if (direction == null || rgAreaMeasurementType.EditValue == null)
         return;
 
-      lblBaseOffset.Enabled = (int)d != 3;
+      lblBaseOffset.Enabled = (int)direction != 3;
       teBaseOffsetNum.Enabled = lblBaseOffset.Enabled;
 
       lblWidth.Enabled = false;
       teWidthNum.Enabled = false;
 
-      lblSlope.Enabled = (int)d == 1 && (int)rgAreaMeasurementType.EditValue != 4;
+      lblSlope.Enabled = (int)direction == 1 && (int)rgAreaMeasurementType.EditValue != 4;
       teSlope.Enabled = lblSlope.Enabled;
 
-      lblHeight.Enabled = (int)d == 2;
+      lblHeight.Enabled = (int)direction == 2;
       teHeightNum.Enabled = lblHeight.Enabled;
 
-      bool e = (int)d == 3;
-      pnlCount.Visible = e;
-      lblAreaMeasurementType.Visible = !e;
-      rgAreaMeasurementType.Visible = !e;
+      bool counting = (int)direction == 3;
+      pnlCount.Visible = counting;
+      lblAreaMeasurementType.Visible = !counting;
+      rgAreaMeasurementType.Visible = !counting;
 
       pnlDetails3d.Visible = !pnlCount.Visible;
 
@@ -1248,19 +1248,19 @@ namespace norriVel
     {
       if (Msrmnt.MSRMNTType != 4)
         return;
-      var d = rgVolumeDirection.EditValue;
-      if (d == null)
+      var direction = rgVolumeDirection.EditValue;
+      if (direction == null)
         return;
 
-      lblBaseOffset.Enabled = (int)d != 3;
+      lblBaseOffset.Enabled = (int)direction != 3;
       teBaseOffsetNum.Enabled = lblBaseOffset.Enabled;
       lblSlope.Enabled = false;
       teSlope.Enabled = false;
-      lblHeight.Enabled = (int)d <= 2;
+      lblHeight.Enabled = (int)direction <= 2;
       teHeightNum.Enabled = lblHeight.Enabled;
-      lblWidth.Enabled = (int)d == 2;
+      lblWidth.Enabled = (int)direction == 2;
       teWidthNum.Enabled = lblWidth.Enabled;
-      pnlCount.Visible = (int)d == 3;
+      pnlCount.Visible = (int)direction == 3;
       lblVolumeMeasurementType.Visible = !pnlCount.Visible;
       rgVolumeMeasurementType.Visible = !pnlCount.Visible;
 
