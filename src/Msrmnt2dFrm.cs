@@ -145,9 +145,9 @@ namespace norriVel
       {
         if (Msrmnt.MSRMNTCustomMeasurementGID == Guid.Empty.ToString())
           return null;
-        DataRow[] m = exnLib.exnServices.ExnAppServices.Lib.Measurements.Select(String.Format("MSRMNTGID = '{0}'", Msrmnt.MSRMNTCustomMeasurementGID));
-        if (m.Length == 1)
-          return m[0];
+        DataRow[] msrmnts = exnLib.exnServices.ExnAppServices.Lib.Measurements.Select(String.Format("MSRMNTGID = '{0}'", Msrmnt.MSRMNTCustomMeasurementGID));
+        if (msrmnts.Length == 1)
+          return msrmnts[0];
         else
           return null;
       }
@@ -565,8 +565,8 @@ namespace norriVel
       // Preselects the alphabetically first category, when any exist.
       if ((luMeasurementCateg.Properties.DataSource as DataTable).Rows.Count > 0)
       {
-        DataRow[] rs = (luMeasurementCateg.Properties.DataSource as DataTable).Select("", "MCDescr");
-        luMeasurementCateg.EditValue = rs[0]["MCGID"];
+        DataRow[] categs = (luMeasurementCateg.Properties.DataSource as DataTable).Select("", "MCDescr");
+        luMeasurementCateg.EditValue = categs[0]["MCGID"];
       }
       m_Msrmnt2DInputParams.CoefNum2d = 1;
       m_Msrmnt2DInputParams.BlockVal2d = 0;
@@ -1165,10 +1165,10 @@ namespace norriVel
 
     private void sbOK_Click(object sender, EventArgs e)
     {
-      string sTmp = DoChecks();
-      if (sTmp != "")
+      string checkMsg = DoChecks();
+      if (checkMsg != "")
       {
-        XtraMessageBox.Show(sTmp);
+        XtraMessageBox.Show(checkMsg);
         return;
       }
       Data2Measurement();
@@ -1371,10 +1371,10 @@ namespace norriVel
     /// </summary>
     private void AddPreSelectedItems()
     {
-      object wpgid = ILVSLib.Notifications.NotificationsManager.GetData(new ProjectViewNotificationMessage(ProjectViewNotificationCode.GetSelectedData, Proj.ProjGID, null));
-      string sTmp = wpgid != null ? wpgid.ToString() : "";
-      while (sTmp != "")
-        Msrmnt.AddWP(ILStandardLIB.ilStandardLIB.StrUpToToken(ref sTmp, DataItem.DefDelimeter), true);
+      object selectedData = ILVSLib.Notifications.NotificationsManager.GetData(new ProjectViewNotificationMessage(ProjectViewNotificationCode.GetSelectedData, Proj.ProjGID, null));
+      string wpGIDs = selectedData != null ? selectedData.ToString() : "";
+      while (wpGIDs != "")
+        Msrmnt.AddWP(ILStandardLIB.ilStandardLIB.StrUpToToken(ref wpGIDs, DataItem.DefDelimeter), true);
     }
 
     /// <summary>
@@ -1392,12 +1392,12 @@ namespace norriVel
       }
       else
       {
-        string sTmp = Proj.MdtrExec(ProjMdtrActions.WBSSelectDialog, new WBSSelectionPrms() { SelMode = Proj.ProjType == (byte)enProjectType.BuildingEleMonitoring ? WBSSelMode.WBSLs : WBSSelMode.WBSWIs, CurWPGID = GetFirstWP(), MultiSelect = false, NoneVisible = true }, false) as string;
+        string wpGID = Proj.MdtrExec(ProjMdtrActions.WBSSelectDialog, new WBSSelectionPrms() { SelMode = Proj.ProjType == (byte)enProjectType.BuildingEleMonitoring ? WBSSelMode.WBSLs : WBSSelMode.WBSWIs, CurWPGID = GetFirstWP(), MultiSelect = false, NoneVisible = true }, false) as string;
 
         foreach (DataRow dr in Msrmnt.TblMeasurementWPs.Select("", "", DataViewRowState.CurrentRows))
           dr.Delete();
-        if (sTmp != Guid.Empty.ToString())
-          Msrmnt.AddWP(sTmp);
+        if (wpGID != Guid.Empty.ToString())
+          Msrmnt.AddWP(wpGID);
       }
       SetWPDescr(false);
     }
@@ -1411,8 +1411,8 @@ namespace norriVel
         gcValue.ColumnEdit = null;
       else
       {
-        var vv = xgvMeasurementParams.GetRowCellValue(xgvMeasurementParams.FocusedRowHandle, LibData.GetValueInDrawing);
-        if (vv != null && vv.ToString() == "1")
+        var valueInDrawing = xgvMeasurementParams.GetRowCellValue(xgvMeasurementParams.FocusedRowHandle, LibData.GetValueInDrawing);
+        if (valueInDrawing != null && valueInDrawing.ToString() == "1")
           gcValue.ColumnEdit = riMeasureInDrawing;
         else
           gcValue.ColumnEdit = null;
@@ -1466,8 +1466,8 @@ namespace norriVel
     {
       if (e.RowHandle == DevExpress.XtraGrid.GridControl.InvalidRowHandle)
         return;
-      object oVal = xgvMeasurementParams.GetRowCellValue(e.RowHandle, LibData.GetValueInDrawing);
-      if (oVal != null && oVal.ToString() != "1")
+      object valueInDrawing = xgvMeasurementParams.GetRowCellValue(e.RowHandle, LibData.GetValueInDrawing);
+      if (valueInDrawing != null && valueInDrawing.ToString() != "1")
         return;
 
       vdLayer l = (vdLayer)Msrmnt.MsrmntDocCtrl.vdDoc.FindFromHandle(new vdHandle(MeasurementHandle), typeof(vdLayer));
