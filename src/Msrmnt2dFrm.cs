@@ -134,7 +134,7 @@ namespace norriVel
         return DrngMsrmnt ? Msrmnt.MsrmntDocCtrl.vdDoc : null;
       }
     }
-    private ulong MeasurementHandle { get { return (ulong)(Msrmnt.MSRMNTLayer != null ? Msrmnt.MSRMNTLayer.Handle.Value : 0); } }
+    private ulong MeasurementHandle { get { return Msrmnt.MSRMNTLayer != null ? Msrmnt.MSRMNTLayer.Handle.Value : 0; } }
     /// <summary>
     /// The custom measurement row, only when exactly one library row matches; an empty GUID means
     /// none.
@@ -145,9 +145,9 @@ namespace norriVel
       {
         if (Msrmnt.MSRMNTCustomMeasurementGID == Guid.Empty.ToString())
           return null;
-        DataRow[] m = exnLib.exnServices.ExnAppServices.Lib.Measurements.Select(String.Format("MSRMNTGID = '{0}'", Msrmnt.MSRMNTCustomMeasurementGID));
-        if (m.Length == 1)
-          return m[0];
+        DataRow[] msrmnts = exnLib.exnServices.ExnAppServices.Lib.Measurements.Select(String.Format("MSRMNTGID = '{0}'", Msrmnt.MSRMNTCustomMeasurementGID));
+        if (msrmnts.Length == 1)
+          return msrmnts[0];
         else
           return null;
       }
@@ -565,8 +565,8 @@ namespace norriVel
       // Preselects the alphabetically first category, when any exist.
       if ((luMeasurementCateg.Properties.DataSource as DataTable).Rows.Count > 0)
       {
-        DataRow[] rs = (luMeasurementCateg.Properties.DataSource as DataTable).Select("", "MCDescr");
-        luMeasurementCateg.EditValue = rs[0]["MCGID"];
+        DataRow[] categs = (luMeasurementCateg.Properties.DataSource as DataTable).Select("", "MCDescr");
+        luMeasurementCateg.EditValue = categs[0]["MCGID"];
       }
       m_Msrmnt2DInputParams.CoefNum2d = 1;
       m_Msrmnt2DInputParams.BlockVal2d = 0;
@@ -805,25 +805,25 @@ namespace norriVel
       m_Msrmnt2DInputParams.PropertyChanged += m_Msrmnt2DInputParams_PropertyChanged;
 
       teHeightNum.Properties.Mask.ShowPlaceHolders = false;
-      teHeightNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "Height2d");
+      teHeightNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "Height2d");
 
       teWidthNum.Properties.Mask.ShowPlaceHolders = false;
-      teWidthNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "Width2d");
+      teWidthNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "Width2d");
 
       teBlockValNum.Properties.Mask.ShowPlaceHolders = false;
-      teBlockValNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "BlockVal2d");
+      teBlockValNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "BlockVal2d");
 
       teCoefNum.Properties.Mask.ShowPlaceHolders = false;
-      teCoefNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "CoefNum2d");
+      teCoefNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "CoefNum2d");
 
       teSlope.Properties.Mask.ShowPlaceHolders = false;
-      teSlope.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "SlopeAngle2d");
+      teSlope.DataBindings.Add("Text", m_Msrmnt2DInputParams, "SlopeAngle2d");
 
       teBaseOffsetNum.Properties.Mask.ShowPlaceHolders = false;
-      teBaseOffsetNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "BaseOffset2d");
+      teBaseOffsetNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "BaseOffset2d");
 
       teMarkBlockSizeNum.Properties.Mask.ShowPlaceHolders = false;
-      teMarkBlockSizeNum.DataBindings.Add("Text", (object)m_Msrmnt2DInputParams, "MarkBlockSize2d");
+      teMarkBlockSizeNum.DataBindings.Add("Text", m_Msrmnt2DInputParams, "MarkBlockSize2d");
     }
 
     private void m_Msrmnt2DInputParams_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -1021,7 +1021,7 @@ namespace norriVel
         // Only the parse matters here; any exception from GetSlope is reported as a slope error.
         try
         {
-          double dSlope = numericExt.GetSlope(m_Msrmnt2DInputParams.SlopeAngle2d);
+          numericExt.GetSlope(m_Msrmnt2DInputParams.SlopeAngle2d);
         }
         catch
         {
@@ -1165,10 +1165,10 @@ namespace norriVel
 
     private void sbOK_Click(object sender, EventArgs e)
     {
-      string sTmp = DoChecks();
-      if (sTmp != "")
+      string checkMsg = DoChecks();
+      if (checkMsg != "")
       {
-        XtraMessageBox.Show(sTmp);
+        XtraMessageBox.Show(checkMsg);
         return;
       }
       Data2Measurement();
@@ -1179,15 +1179,15 @@ namespace norriVel
     {
       // Count type 3 enables the value editor, but it is shown only for linear, area and volume.
       // The Get area button stays hidden.
-      bool e = CountType == 3;
-      bool f = Msrmnt.MSRMNTType == 2 || Msrmnt.MSRMNTType == 3 || Msrmnt.MSRMNTType == 4;
+      bool countBlocks = CountType == 3;
+      bool showBlockVal = Msrmnt.MSRMNTType == 2 || Msrmnt.MSRMNTType == 3 || Msrmnt.MSRMNTType == 4;
 
-      lblBlockVal.Enabled = e | f;
-      teBlockValNum.Enabled = e | f;
+      lblBlockVal.Enabled = countBlocks | showBlockVal;
+      teBlockValNum.Enabled = countBlocks | showBlockVal;
       sbGetArea.Enabled = teBlockValNum.Enabled;
 
-      lblBlockVal.Visible = f;
-      teBlockValNum.Visible = f;
+      lblBlockVal.Visible = showBlockVal;
+      teBlockValNum.Visible = showBlockVal;
       sbGetArea.Visible = false;
     }
 
@@ -1206,26 +1206,26 @@ namespace norriVel
       if (Msrmnt.MSRMNTType != 3)
         return;
 
-      var d = rgAreaDirection.EditValue;
-      if (d == null || rgAreaMeasurementType.EditValue == null)
+      var direction = rgAreaDirection.EditValue;
+      if (direction == null || rgAreaMeasurementType.EditValue == null)
         return;
 
-      lblBaseOffset.Enabled = (int)d != 3;
+      lblBaseOffset.Enabled = (int)direction != 3;
       teBaseOffsetNum.Enabled = lblBaseOffset.Enabled;
 
       lblWidth.Enabled = false;
       teWidthNum.Enabled = false;
 
-      lblSlope.Enabled = (int)d == 1 && (int)rgAreaMeasurementType.EditValue != 4;
+      lblSlope.Enabled = (int)direction == 1 && (int)rgAreaMeasurementType.EditValue != 4;
       teSlope.Enabled = lblSlope.Enabled;
 
-      lblHeight.Enabled = (int)d == 2;
+      lblHeight.Enabled = (int)direction == 2;
       teHeightNum.Enabled = lblHeight.Enabled;
 
-      bool e = (int)d == 3;
-      pnlCount.Visible = e;
-      lblAreaMeasurementType.Visible = !e;
-      rgAreaMeasurementType.Visible = !e;
+      bool counting = (int)direction == 3;
+      pnlCount.Visible = counting;
+      lblAreaMeasurementType.Visible = !counting;
+      rgAreaMeasurementType.Visible = !counting;
 
       pnlDetails3d.Visible = !pnlCount.Visible;
 
@@ -1248,19 +1248,19 @@ namespace norriVel
     {
       if (Msrmnt.MSRMNTType != 4)
         return;
-      var d = rgVolumeDirection.EditValue;
-      if (d == null)
+      var direction = rgVolumeDirection.EditValue;
+      if (direction == null)
         return;
 
-      lblBaseOffset.Enabled = (int)d != 3;
+      lblBaseOffset.Enabled = (int)direction != 3;
       teBaseOffsetNum.Enabled = lblBaseOffset.Enabled;
       lblSlope.Enabled = false;
       teSlope.Enabled = false;
-      lblHeight.Enabled = (int)d <= 2;
+      lblHeight.Enabled = (int)direction <= 2;
       teHeightNum.Enabled = lblHeight.Enabled;
-      lblWidth.Enabled = (int)d == 2;
+      lblWidth.Enabled = (int)direction == 2;
       teWidthNum.Enabled = lblWidth.Enabled;
-      pnlCount.Visible = (int)d == 3;
+      pnlCount.Visible = (int)direction == 3;
       lblVolumeMeasurementType.Visible = !pnlCount.Visible;
       rgVolumeMeasurementType.Visible = !pnlCount.Visible;
 
@@ -1371,10 +1371,10 @@ namespace norriVel
     /// </summary>
     private void AddPreSelectedItems()
     {
-      object wpgid = ILVSLib.Notifications.NotificationsManager.GetData(new ProjectViewNotificationMessage(ProjectViewNotificationCode.GetSelectedData, Proj.ProjGID, null));
-      string sTmp = wpgid != null ? wpgid.ToString() : "";
-      while (sTmp != "")
-        Msrmnt.AddWP(ILStandardLIB.ilStandardLIB.StrUpToToken(ref sTmp, DataItem.DefDelimeter), true);
+      object selectedData = ILVSLib.Notifications.NotificationsManager.GetData(new ProjectViewNotificationMessage(ProjectViewNotificationCode.GetSelectedData, Proj.ProjGID, null));
+      string wpGIDs = selectedData != null ? selectedData.ToString() : "";
+      while (wpGIDs != "")
+        Msrmnt.AddWP(ILStandardLIB.ilStandardLIB.StrUpToToken(ref wpGIDs, DataItem.DefDelimeter), true);
     }
 
     /// <summary>
@@ -1392,12 +1392,12 @@ namespace norriVel
       }
       else
       {
-        string sTmp = Proj.MdtrExec(ProjMdtrActions.WBSSelectDialog, new WBSSelectionPrms() { SelMode = Proj.ProjType == (byte)enProjectType.BuildingEleMonitoring ? WBSSelMode.WBSLs : WBSSelMode.WBSWIs, CurWPGID = GetFirstWP(), MultiSelect = false, NoneVisible = true }, false) as string;
+        string wpGID = Proj.MdtrExec(ProjMdtrActions.WBSSelectDialog, new WBSSelectionPrms() { SelMode = Proj.ProjType == (byte)enProjectType.BuildingEleMonitoring ? WBSSelMode.WBSLs : WBSSelMode.WBSWIs, CurWPGID = GetFirstWP(), MultiSelect = false, NoneVisible = true }, false) as string;
 
         foreach (DataRow dr in Msrmnt.TblMeasurementWPs.Select("", "", DataViewRowState.CurrentRows))
           dr.Delete();
-        if (sTmp != Guid.Empty.ToString())
-          Msrmnt.AddWP(sTmp);
+        if (wpGID != Guid.Empty.ToString())
+          Msrmnt.AddWP(wpGID);
       }
       SetWPDescr(false);
     }
@@ -1411,8 +1411,8 @@ namespace norriVel
         gcValue.ColumnEdit = null;
       else
       {
-        var vv = xgvMeasurementParams.GetRowCellValue(xgvMeasurementParams.FocusedRowHandle, LibData.GetValueInDrawing);
-        if (vv != null && vv.ToString() == "1")
+        var valueInDrawing = xgvMeasurementParams.GetRowCellValue(xgvMeasurementParams.FocusedRowHandle, LibData.GetValueInDrawing);
+        if (valueInDrawing != null && valueInDrawing.ToString() == "1")
           gcValue.ColumnEdit = riMeasureInDrawing;
         else
           gcValue.ColumnEdit = null;
@@ -1466,8 +1466,8 @@ namespace norriVel
     {
       if (e.RowHandle == DevExpress.XtraGrid.GridControl.InvalidRowHandle)
         return;
-      object oVal = xgvMeasurementParams.GetRowCellValue(e.RowHandle, LibData.GetValueInDrawing);
-      if (oVal != null && oVal.ToString() != "1")
+      object valueInDrawing = xgvMeasurementParams.GetRowCellValue(e.RowHandle, LibData.GetValueInDrawing);
+      if (valueInDrawing != null && valueInDrawing.ToString() != "1")
         return;
 
       vdLayer l = (vdLayer)Msrmnt.MsrmntDocCtrl.vdDoc.FindFromHandle(new vdHandle(MeasurementHandle), typeof(vdLayer));
