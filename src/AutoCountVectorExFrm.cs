@@ -184,24 +184,23 @@ namespace norriVel
             }
         }
         /// <summary>
-        /// Zooms so the figure fills about 1/flag of the view height. It returns false and leaves
+        /// Zooms so the figure appears about figZoomSize pixels tall. It returns false and leaves
         /// the zoom alone when the combo holds the non-numeric "NoZoom" entry. It also leaves it
-        /// alone when resetZoom is false and the figure already appears at least flag pixels tall.
+        /// alone when resetZoom is false and the figure already appears at least figZoomSize pixels tall.
         /// </summary>
         bool ResizeFigure(vdFigure fig, bool resetZoom)
         {
-            int fl;
-            if (!int.TryParse(this.beiFigureZoomSize.EditValue.ToString(), out fl)) return false;
+            int figZoomSize;
+            if (!int.TryParse(this.beiFigureZoomSize.EditValue.ToString(), out figZoomSize)) return false;
 
-            int flag = fl;
-            if (!resetZoom && (fig.BoundingBox.Height / Doc.ActiveLayOut.PixelSize) >= flag) return false; // Do not adjust zoom
+            if (!resetZoom && (fig.BoundingBox.Height / Doc.ActiveLayOut.PixelSize) >= figZoomSize) return false; // Do not adjust zoom
 
-            // Example: DisplayHeight 600 and flag 50 give num 12, so ViewSize becomes 12 figure
-            // heights. When the display is shorter than flag, the integer division gives 0, and
-            // that is raised to 1.
-            int num = Doc.ActiveLayOut.DisplayHeight / flag;
-            num = num == 0 ? 1 : num;
-            Doc.ViewSize = num * fig.BoundingBox.Height;
+            // Example: DisplayHeight 600 and figZoomSize 50 give figHeightsInView 12, so ViewSize
+            // becomes 12 figure heights. When the display is shorter than figZoomSize, the integer
+            // division gives 0, and that is raised to 1.
+            int figHeightsInView = Doc.ActiveLayOut.DisplayHeight / figZoomSize;
+            figHeightsInView = figHeightsInView == 0 ? 1 : figHeightsInView;
+            Doc.ViewSize = figHeightsInView * fig.BoundingBox.Height;
 
             return true;
         }
