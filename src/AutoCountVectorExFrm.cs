@@ -156,7 +156,7 @@ namespace norriVel
                 if (m_CurrentIns <= 0 || m_CurrentIns > m_acvMode.m_TotalIns) return;
 
                 // m_Inserts is 0-based while m_CurrentIns is 1-based.
-                acvInsertInfo info = m_acvMode.m_Inserts[m_CurrentIns - 1] as acvInsertInfo;
+                acvInsertInfo info = m_acvMode.m_Inserts[m_CurrentIns - 1];
                 vdFigure fig = info.ObjectCounted;
 
                 if (fig != null)
@@ -222,7 +222,7 @@ namespace norriVel
             rect.setDocumentDefaults();
             rect.Layer = layer;
             rect.HatchProperties = new vdHatchProperties(VdConstFill.VdFillModeSolid);
-            rect.HatchProperties.Solid2dTransparency = (byte)120;
+            rect.HatchProperties.Solid2dTransparency = 120;
             Doc.Model.Entities.Add(rect);
             // Sends the fill rectangle behind the other entities, so it tints the figure without
             // covering it.
