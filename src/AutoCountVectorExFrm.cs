@@ -295,8 +295,8 @@ namespace norriVel
 
                 if (plSrc.ContainsKey(kv.Key))
                 {
-                    vdLayer lrDes = plSrc[kv.Key];
-                    kv.Value.SetFrozen(lrDes.IsFrozen(), false, false);
+                    vdLayer lrSrc = plSrc[kv.Key];
+                    kv.Value.SetFrozen(lrSrc.IsFrozen(), false, false);
                 }
             }
         }
