@@ -383,9 +383,7 @@ namespace norriVel
                         idxFocuse = i + 1;
 
                     // Match points are in world coordinates (both search paths store them so).
-                    gPoint pt = insert.pt;
-
-                    vdInsert ni = new vdInsert(Doc, m_Block4Mark, pt, 0, 1, 1, 1);
+                    vdInsert ni = new vdInsert(Doc, m_Block4Mark, insert.pt, 0, 1, 1, 1);
                     ni.Layer = Layer(SearchLayers.Objects);
                     ni.Xscale = m_BlockScaleX;
                     ni.Yscale = m_BlockScaleY;
