@@ -166,7 +166,7 @@ namespace norriVel
 		/// Recursively gathers countable blocks, descending into xrefs and tagging each with the
 		/// xref path it came from; dimension, anonymous, marker and main-xref blocks are skipped.
 		/// </summary>
-		private static void GetDocBlocks(vdDocument doc, string XrefPath, List<acvBlockInfo> m_Blocks)
+		private static void GetDocBlocks(vdDocument doc, string XrefPath, List<acvBlockInfo> blocks)
 		{
 			if (doc == null) return;
 			foreach (vdBlock b in doc.Blocks)
@@ -175,21 +175,21 @@ namespace norriVel
 				if (b.GetXPropStr("Block4Mark") != "" || b.Name.IndexOf("VDDIM_", System.StringComparison.OrdinalIgnoreCase) >= 0) continue;
 				if (!b.IsXref)
 				{
-					if (b.Name.IndexOf("ANONYM_", System.StringComparison.OrdinalIgnoreCase) < 0) m_Blocks.Add(new acvBlockInfo(b, XrefPath));
+					if (b.Name.IndexOf("ANONYM_", System.StringComparison.OrdinalIgnoreCase) < 0) blocks.Add(new acvBlockInfo(b, XrefPath));
 					continue;
 				}
-				else GetDocBlocks(b.ToDocument(), b.ExternalReferencePath, m_Blocks);
+				else GetDocBlocks(b.ToDocument(), b.ExternalReferencePath, blocks);
 			}
 		}
 
 		public static List<acvBlockInfo> InitBlocks(vdDocument doc)
 		{
-			List<acvBlockInfo> m_Blocks = new List<acvBlockInfo>();
-			GetDocBlocks(doc, "", m_Blocks);
-			m_Blocks = m_Blocks.OrderBy(o => o.Name).ToList();
+			List<acvBlockInfo> blocks = new List<acvBlockInfo>();
+			GetDocBlocks(doc, "", blocks);
+			blocks = blocks.OrderBy(o => o.Name).ToList();
 			// Entry zero holds a null block shown as "<None>", so index 0 means no block chosen.
-			m_Blocks.Insert(0, new acvBlockInfo(null, ""));
-			return m_Blocks;
+			blocks.Insert(0, new acvBlockInfo(null, ""));
+			return blocks;
 		}
 
 		public static acvBlockInfo GetBlock(List<acvBlockInfo> blocks, string name)
