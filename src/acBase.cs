@@ -89,7 +89,7 @@ namespace norriVel
 		protected bool FigInsideSearchRegion(vdFigure fig)
 		{
 			var reg = GetSearchRegion();
-			return reg?.BoundingBox.PointInBox(fig.BoundingBox.MidPoint) == true ? true : false;
+			return reg?.BoundingBox.PointInBox(fig.BoundingBox.MidPoint) == true;
 		}
 
 
