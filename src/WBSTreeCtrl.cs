@@ -629,8 +629,7 @@ namespace norriVel
 				string objType = ObjType(tln);
 				if (exnLibUtils.IsMeasurementRow(objType))
 				{
-					// Same value as NodeIsMeasurement.
-					ns.msrmntNodeType = 3;
+					ns.msrmntNodeType = NodeIsMeasurement;
 					ns.msrmntType = ilLIB.ToInt(tln.GetValue(tlcMSRMNTType), -1);
 					ns.msrmntGID = new Guid(tln.GetValue(tlcMSRMNTGID).ToString());
 					try
