@@ -238,7 +238,7 @@ namespace norriVel
 		private Guid GetWI(string unit)
 		{
 			string wi = Proj.MdtrExec(ProjMdtrActions.WBSSelectDialog,
-				new WBSSelectionPrms { SelMode = ((IProjectDomain)Proj).ProjType == (int)ProjectType.Absolute ? WBSSelMode.WI : WBSSelMode.Any,
+				new WBSSelectionPrms { SelMode = Proj.ProjType == (int)ProjectType.Absolute ? WBSSelMode.WI : WBSSelMode.Any,
 										MultiSelect = false,
 										NoneVisible = false }, false) as string;
 			// A cancelled dialog or an all-zero GID means nothing was chosen.
