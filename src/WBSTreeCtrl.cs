@@ -42,7 +42,7 @@ namespace norriVel
 		protected int m_MeasurementImageId = -1;
 
 		private bool m_EventRegistered = false;
-		private int m_flag;
+		private int m_VisibleValue;
 		private string m_SheetGID;
 		private bool m_SkipSetFocuseNode = false;
 
@@ -1219,7 +1219,7 @@ namespace norriVel
 			// Compares case-insensitively against m_SheetGID, which SetMeasurementNodeVisibility
 			// sets before iterating.
 			if (string.Compare(node.GetValue(tlcSheetGID).ToString(), m_SheetGID, true) == 0)
-				node.SetValue(tlcVisible, m_flag);
+				node.SetValue(tlcVisible, m_VisibleValue);
 		}
 		private void SetMeasurementNodeVisibility(object data)
 		{
@@ -1234,9 +1234,9 @@ namespace norriVel
 				SetMeasurementVisibility(msrmntGID, isVisible);
 			else if (m_SheetGID != "")
 			{
-				// m_flag and m_SheetGID pass state to NodeValid, which the iterator calls without
+				// m_VisibleValue and m_SheetGID pass state to NodeValid, which the iterator calls without
 				// parameters.
-				m_flag = isVisible ? 1 : 0;
+				m_VisibleValue = isVisible ? 1 : 0;
 				FilterWPNodes bfn = new FilterWPNodes(NodeValid);
 				tlMain.BeginUpdate();
 				tlMain.NodesIterator.DoOperation(bfn);
