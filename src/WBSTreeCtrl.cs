@@ -690,7 +690,7 @@ namespace norriVel
 				return;
 			try
 			{
-				int mask = Set2Visible ? 1 : 0;
+				int visibleValue = Set2Visible ? 1 : 0;
 				m_SettingMeasurementVisibility = true;
 				// One measurement may sit under several work items, so every matching tree row
 				// gets the same flag.
@@ -702,7 +702,7 @@ namespace norriVel
 						new GuidConverter().ConvertFrom(r["WPGID"].ToString()));
 					if (tln != null)
 					{
-						tln.SetValue(tlcVisible, mask);
+						tln.SetValue(tlcVisible, visibleValue);
 						if (tln.ParentNode != null)
 							tln.ParentNode.Expanded = true;
 					}
