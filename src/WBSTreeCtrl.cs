@@ -673,8 +673,7 @@ namespace norriVel
 					if (exnLibUtils.IsWIRow(ObjType(tln)))
 					{
 						string tlnGID = tln.GetValue(tlMain.KeyFieldName).ToString();
-						int p = sel.IndexOf(tlnGID);
-						if (p < 0)
+						if (sel.IndexOf(tlnGID) < 0)
 							sel.Add(tlnGID);
 					}
 				}
