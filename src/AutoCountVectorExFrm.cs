@@ -156,7 +156,7 @@ namespace norriVel
                 if (m_CurrentIns <= 0 || m_CurrentIns > m_acvMode.m_TotalIns) return;
 
                 // m_Inserts is 0-based while m_CurrentIns is 1-based.
-                acvInsertInfo info = m_acvMode.m_Inserts[m_CurrentIns - 1] as acvInsertInfo;
+                acvInsertInfo info = m_acvMode.m_Inserts[m_CurrentIns - 1];
                 vdFigure fig = info.ObjectCounted;
 
                 if (fig != null)
@@ -184,24 +184,23 @@ namespace norriVel
             }
         }
         /// <summary>
-        /// Zooms so the figure fills about 1/flag of the view height. It returns false and leaves
+        /// Zooms so the figure appears about figZoomSize pixels tall. It returns false and leaves
         /// the zoom alone when the combo holds the non-numeric "NoZoom" entry. It also leaves it
-        /// alone when resetZoom is false and the figure already appears at least flag pixels tall.
+        /// alone when resetZoom is false and the figure already appears at least figZoomSize pixels tall.
         /// </summary>
         bool ResizeFigure(vdFigure fig, bool resetZoom)
         {
-            int fl;
-            if (!int.TryParse(this.beiFigureZoomSize.EditValue.ToString(), out fl)) return false;
+            int figZoomSize;
+            if (!int.TryParse(this.beiFigureZoomSize.EditValue.ToString(), out figZoomSize)) return false;
 
-            int flag = fl;
-            if (!resetZoom && (fig.BoundingBox.Height / Doc.ActiveLayOut.PixelSize) >= flag) return false; // Do not adjust zoom
+            if (!resetZoom && (fig.BoundingBox.Height / Doc.ActiveLayOut.PixelSize) >= figZoomSize) return false; // Do not adjust zoom
 
-            // Example: DisplayHeight 600 and flag 50 give num 12, so ViewSize becomes 12 figure
-            // heights. When the display is shorter than flag, the integer division gives 0, and
-            // that is raised to 1.
-            int num = Doc.ActiveLayOut.DisplayHeight / flag;
-            num = num == 0 ? 1 : num;
-            Doc.ViewSize = num * fig.BoundingBox.Height;
+            // Example: DisplayHeight 600 and figZoomSize 50 give figHeightsInView 12, so ViewSize
+            // becomes 12 figure heights. When the display is shorter than figZoomSize, the integer
+            // division gives 0, and that is raised to 1.
+            int figHeightsInView = Doc.ActiveLayOut.DisplayHeight / figZoomSize;
+            figHeightsInView = figHeightsInView == 0 ? 1 : figHeightsInView;
+            Doc.ViewSize = figHeightsInView * fig.BoundingBox.Height;
 
             return true;
         }
@@ -223,7 +222,7 @@ namespace norriVel
             rect.setDocumentDefaults();
             rect.Layer = layer;
             rect.HatchProperties = new vdHatchProperties(VdConstFill.VdFillModeSolid);
-            rect.HatchProperties.Solid2dTransparency = (byte)120;
+            rect.HatchProperties.Solid2dTransparency = 120;
             Doc.Model.Entities.Add(rect);
             // Sends the fill rectangle behind the other entities, so it tints the figure without
             // covering it.
@@ -296,8 +295,8 @@ namespace norriVel
 
                 if (plSrc.ContainsKey(kv.Key))
                 {
-                    vdLayer lrDes = plSrc[kv.Key];
-                    kv.Value.SetFrozen(lrDes.IsFrozen(), false, false);
+                    vdLayer lrSrc = plSrc[kv.Key];
+                    kv.Value.SetFrozen(lrSrc.IsFrozen(), false, false);
                 }
             }
         }
@@ -384,9 +383,7 @@ namespace norriVel
                         idxFocuse = i + 1;
 
                     // Match points are in world coordinates (both search paths store them so).
-                    gPoint pt = insert.pt;
-
-                    vdInsert ni = new vdInsert(Doc, m_Block4Mark, pt, 0, 1, 1, 1);
+                    vdInsert ni = new vdInsert(Doc, m_Block4Mark, insert.pt, 0, 1, 1, 1);
                     ni.Layer = Layer(SearchLayers.Objects);
                     ni.Xscale = m_BlockScaleX;
                     ni.Yscale = m_BlockScaleY;

@@ -42,7 +42,7 @@ namespace norriVel
 		protected int m_MeasurementImageId = -1;
 
 		private bool m_EventRegistered = false;
-		private int m_flag;
+		private int m_VisibleValue;
 		private string m_SheetGID;
 		private bool m_SkipSetFocuseNode = false;
 
@@ -238,7 +238,7 @@ namespace norriVel
 		private Guid GetWI(string unit)
 		{
 			string wi = Proj.MdtrExec(ProjMdtrActions.WBSSelectDialog,
-				new WBSSelectionPrms { SelMode = ((IProjectDomain)Proj).ProjType == (int)ProjectType.Absolute ? WBSSelMode.WI : WBSSelMode.Any,
+				new WBSSelectionPrms { SelMode = Proj.ProjType == (int)ProjectType.Absolute ? WBSSelMode.WI : WBSSelMode.Any,
 										MultiSelect = false,
 										NoneVisible = false }, false) as string;
 			// A cancelled dialog or an all-zero GID means nothing was chosen.
@@ -629,8 +629,7 @@ namespace norriVel
 				string objType = ObjType(tln);
 				if (exnLibUtils.IsMeasurementRow(objType))
 				{
-					// Same value as NodeIsMeasurement.
-					ns.msrmntNodeType = 3;
+					ns.msrmntNodeType = NodeIsMeasurement;
 					ns.msrmntType = ilLIB.ToInt(tln.GetValue(tlcMSRMNTType), -1);
 					ns.msrmntGID = new Guid(tln.GetValue(tlcMSRMNTGID).ToString());
 					try
@@ -674,8 +673,7 @@ namespace norriVel
 					if (exnLibUtils.IsWIRow(ObjType(tln)))
 					{
 						string tlnGID = tln.GetValue(tlMain.KeyFieldName).ToString();
-						int p = sel.IndexOf(tlnGID);
-						if (p < 0)
+						if (sel.IndexOf(tlnGID) < 0)
 							sel.Add(tlnGID);
 					}
 				}
@@ -691,7 +689,7 @@ namespace norriVel
 				return;
 			try
 			{
-				int mask = Set2Visible ? 1 : 0;
+				int visibleValue = Set2Visible ? 1 : 0;
 				m_SettingMeasurementVisibility = true;
 				// One measurement may sit under several work items, so every matching tree row
 				// gets the same flag.
@@ -703,7 +701,7 @@ namespace norriVel
 						new GuidConverter().ConvertFrom(r["WPGID"].ToString()));
 					if (tln != null)
 					{
-						tln.SetValue(tlcVisible, mask);
+						tln.SetValue(tlcVisible, visibleValue);
 						if (tln.ParentNode != null)
 							tln.ParentNode.Expanded = true;
 					}
@@ -1220,7 +1218,7 @@ namespace norriVel
 			// Compares case-insensitively against m_SheetGID, which SetMeasurementNodeVisibility
 			// sets before iterating.
 			if (string.Compare(node.GetValue(tlcSheetGID).ToString(), m_SheetGID, true) == 0)
-				node.SetValue(tlcVisible, m_flag);
+				node.SetValue(tlcVisible, m_VisibleValue);
 		}
 		private void SetMeasurementNodeVisibility(object data)
 		{
@@ -1235,9 +1233,9 @@ namespace norriVel
 				SetMeasurementVisibility(msrmntGID, isVisible);
 			else if (m_SheetGID != "")
 			{
-				// m_flag and m_SheetGID pass state to NodeValid, which the iterator calls without
+				// m_VisibleValue and m_SheetGID pass state to NodeValid, which the iterator calls without
 				// parameters.
-				m_flag = isVisible ? 1 : 0;
+				m_VisibleValue = isVisible ? 1 : 0;
 				FilterWPNodes bfn = new FilterWPNodes(NodeValid);
 				tlMain.BeginUpdate();
 				tlMain.NodesIterator.DoOperation(bfn);
