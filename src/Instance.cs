@@ -207,33 +207,33 @@ namespace norriVel
             // Project measurements expose no editable parameters.
             if (m_Measurement.MSRMNTType == (int)eMsrmntBase.Project) return false;
 
-            int d = m_Measurement.MIJobType(instanceNo);
-            string c = m_Measurement.MIData(instanceNo);
+            int jobType = m_Measurement.MIJobType(instanceNo);
+            string miData = m_Measurement.MIData(instanceNo);
             // A parameter whose token is "?" in the item's Data is disabled whatever the job type.
-            if (ilLIB.ReadToken(param, c, ";") == "?") return false;
+            if (ilLIB.ReadToken(param, miData, ";") == "?") return false;
 
             if (m_Measurement.MSRMNTType == (int)eMsrmntBase.Length)
             {
                 // Length measurements enable only "Length", and only for job types 8 to 11
                 // inclusive.
-                return (param == "Length") && (d >= 8) && (d <= 11);
+                return (param == "Length") && (jobType >= 8) && (jobType <= 11);
             }
 
-            bool HasArea = (d == (int)eJobType.AreaIncline) ||
-               (d == (int)eJobType.AreaSub) ||
-               (d == (int)eJobType.AreaTopo) ||
-               (d == (int)eJobType.AreaVertical);
+            bool HasArea = (jobType == (int)eJobType.AreaIncline) ||
+               (jobType == (int)eJobType.AreaSub) ||
+               (jobType == (int)eJobType.AreaTopo) ||
+               (jobType == (int)eJobType.AreaVertical);
 
-            bool HasVolume = (d == (int)eJobType.Excavation) ||
-               (d == (int)eJobType.FillBorders) ||
-               (d == (int)eJobType.FillDistance) ||
-               (d == (int)eJobType.LandVolume);
+            bool HasVolume = (jobType == (int)eJobType.Excavation) ||
+               (jobType == (int)eJobType.FillBorders) ||
+               (jobType == (int)eJobType.FillDistance) ||
+               (jobType == (int)eJobType.LandVolume);
 
             if (m_Measurement.MSRMNTType == (int)eMsrmntBase.Area)
             {
                 // For area job types, Height is offered only when a Height token already exists in
                 // Data. BaseOffset is always offered.
-                if (HasArea) return ((param == HeightStr) && ilLIB.TokenExists(param, c, ";")) || (param == BaseOffsetStr);
+                if (HasArea) return ((param == HeightStr) && ilLIB.TokenExists(param, miData, ";")) || (param == BaseOffsetStr);
                 if (HasVolume) return (param == "Area");
                 // Area measurements whose job type is neither area nor volume get Slope and
                 // BaseOffset.
@@ -258,16 +258,16 @@ namespace norriVel
             Params = inst.Params;
             Id = inst.Id;
 
-            string key;
+            string tokenVal;
 
             var dat = Data;
             // Height and BlockVal are assigned only when their token is present ("?" means
             // absent), so a missing token keeps the current value. Width, Slope and BaseOffset are
             // always assigned from whatever ReadToken returns.
-            if ((key = ilLIB.ReadToken(HeightStr, dat, ";")) != "?") Height = ilLIB.s2d(key);
+            if ((tokenVal = ilLIB.ReadToken(HeightStr, dat, ";")) != "?") Height = ilLIB.s2d(tokenVal);
             // The token name depends on the measurement type, so the same Data string yields a
             // different BlockVal under a Length, Area or Volume measurement.
-            if ((key = ilLIB.ReadToken(BlockValDescr, dat, ";")) != "?") BlockVal = ilLIB.s2d(key);
+            if ((tokenVal = ilLIB.ReadToken(BlockValDescr, dat, ";")) != "?") BlockVal = ilLIB.s2d(tokenVal);
             Width = ilLIB.s2d(ilLIB.ReadToken(WidthStr, dat, ";"));
             SlopeAngle = ilLIB.Num2View(ilLIB.ReadToken("Slope", dat, ";"));
             BaseOffset = ilLIB.s2d(ilLIB.ReadToken(BaseOffsetStr, dat, ";"));
