@@ -204,7 +204,7 @@ namespace norriVel
       string nData = "", fData = "";
       while (data != "")
       {
-        string tmp = ILStandardLIB.ilStandardLIB.StrUpToToken(ref data, "/");
+        string nodeVal = ILStandardLIB.ilStandardLIB.StrUpToToken(ref data, "/");
         cnt++;
         
         if (isAdd)
@@ -212,11 +212,11 @@ namespace norriVel
           
           if (cnt == nodeId)
             nData = nData + "/" + fData;
-          nData = nData + "/" + tmp;
+          nData = nData + "/" + nodeVal;
         }
         else if (cnt != nodeId)
-            nData = nData + "/" + tmp;
-        fData = tmp;
+            nData = nData + "/" + nodeVal;
+        fData = nodeVal;
         
       }
       // Every value was appended with a leading "/", so the first character is dropped. A single
@@ -286,9 +286,9 @@ namespace norriVel
         // vertices. This moves the shared value from the instance onto the figures themselves.
         foreach (vdFigure entity in entities)
         {
-          figData = entity.GetXPropStr("FigMINo");
-          if (figData == "") continue;
-          int entity_mi_id = ilLIB.ToInt(figData, 0);
+          string figMINo = entity.GetXPropStr("FigMINo");
+          if (figMINo == "") continue;
+          int entity_mi_id = ilLIB.ToInt(figMINo, 0);
           if (entity_mi_id != mi_id)
             continue;
           vdPolyline pl = entity as vdPolyline;
