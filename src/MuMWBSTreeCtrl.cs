@@ -279,8 +279,8 @@ namespace norriVel
             // A work item with no unit counts as a text node, and only WI rows can be text nodes.
             if (node != null && exnLibUtils.IsWIRow(ObjType(node)))
             {
-                object obj = node.GetValue(tlcWPUnit);
-                return obj == null || String.IsNullOrEmpty(obj.ToString());
+                object wpUnit = node.GetValue(tlcWPUnit);
+                return wpUnit == null || String.IsNullOrEmpty(wpUnit.ToString());
             }
             else return false;
         }
