@@ -43,17 +43,17 @@ namespace norriVel
 
                     if (sheetRes.SheetOpRes == SheetOpRes.NoError)
                     {
-                        string errRes1 = null;
+                        string itemErr = null;
 
                         // Types of 100 and above are not copied here, but with no error message
                         // they are still counted as successful.
                         if (item.MsrmntType < 100)
-                            errRes1 = NewMsrmnt2d(item, workItemId, sheetRes.Document);
+                            itemErr = NewMsrmnt2d(item, workItemId, sheetRes.Document);
 
-                        if (String.IsNullOrEmpty(errRes1))
+                        if (String.IsNullOrEmpty(itemErr))
                             successfullModifiedMsrmnts.Add(item.MsrmntId);
                         else
-                            errRes.Add(errRes1 + " (" + item.MsrmntDescr +")");
+                            errRes.Add(itemErr + " (" + item.MsrmntDescr +")");
                     }
                     else
                         errRes.Add(sheetRes.GetSheetOpResMsg() + "(" + item.MsrmntDescr + ")");

@@ -42,16 +42,16 @@ namespace norriVel
 
                     if (sheetRes.SheetOpRes == SheetOpRes.NoError)
                     {
-                        string errRes1 = null;
+                        string itemErr = null;
 
                         // Types of 100 and above are skipped and counted as successful.
                         if (item.MsrmntType < 100)
-                            errRes1 = MoveMsrmnt2d(item, workItemId);
+                            itemErr = MoveMsrmnt2d(item, workItemId);
 
-                        if (String.IsNullOrEmpty(errRes1))
+                        if (String.IsNullOrEmpty(itemErr))
                             successfullModifiedMsrmnts.Add(item.MsrmntId);
                         else
-                            errRes.Add(errRes1 + " (" + item.MsrmntDescr + ")");
+                            errRes.Add(itemErr + " (" + item.MsrmntDescr + ")");
                     }
                     else
                         errRes.Add(sheetRes.GetSheetOpResMsg() + " (" + item.MsrmntDescr + ")");
