@@ -154,11 +154,11 @@ namespace exnMsrmnts2d
 				{
 					if (FigInstance(f) != id || f.XProperties.FindName("ParamFig") != null)
 						continue;
-					double fc, fl, fa;
-					FigMeasures(f, kind, out fc, out fl, out fa);
-					cnt += fc;
-					len += fl;
-					ar += fa;
+					double figCnt, figLen, figAr;
+					FigMeasures(f, kind, out figCnt, out figLen, out figAr);
+					cnt += figCnt;
+					len += figLen;
+					ar += figAr;
 				}
 				r["MICount"] = cnt;
 				r["MILength"] = Math.Round(len, DecimalsNo);
