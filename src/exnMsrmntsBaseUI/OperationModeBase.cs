@@ -178,7 +178,7 @@ namespace exnMsrmntsBaseUI
 				fig.Deleted = true;
 		}
 
-		public virtual bool GetLength(ref double r)
+		public virtual bool GetLength(ref double length)
 		{
 			return false;
 		}
@@ -186,7 +186,8 @@ namespace exnMsrmntsBaseUI
 		public abstract void LabelSearch();
 		public abstract void ZoomOnLabel(vdInsert label);
 		public abstract void ZoomOnMsrmnt(Guid msrmntId);
-		public abstract bool EditMeasurement(string flag, IActionsList actionsList = null);
+		/// <summary>Edits a measurement: msrmntId is its GID, or "MeasurementGid=..;InstanceNo=.." for one of its instances.</summary>
+		public abstract bool EditMeasurement(string msrmntId, IActionsList actionsList = null);
 		public abstract void ContinueMeasurement(bool IsPlus, Guid msrmntId);
 		public abstract IMsrmntBase AddMeasurement(int msrmntType, Guid msrmntSpecId, Guid msrmntParentId, string msrmntDescr = "");
 		public abstract void EnableButtons(DrawingOperationMode dom, bool enable);
