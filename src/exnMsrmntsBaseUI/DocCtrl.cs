@@ -109,8 +109,7 @@ namespace exnMsrmntsBaseUI
 		#region bars
 		private BarButtonItem Item(string name, string caption, BarButtonStyle style = BarButtonStyle.Default)
 		{
-			BarButtonItem bi = new BarButtonItem(bmDoc, caption) { Name = name, ButtonStyle = style };
-			return bi;
+			return new BarButtonItem(bmDoc, caption) { Name = name, ButtonStyle = style };
 		}
 
 		private BarSubItem Sub(string name, string caption, params BarItem[] items)
