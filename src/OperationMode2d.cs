@@ -230,7 +230,7 @@ namespace norriVel
                 {
                   // Z is flattened before recalculating because the measurement is 2D.
                   fig.ZCoordToZero();
-                  Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, fig.Layer, ((ilUserControl)m_DocCtrl).OperationId) as Msrmnt2d;
+                  Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, fig.Layer, m_DocCtrl.OperationId) as Msrmnt2d;
                   string pname = ""; int miNo = 0;
                   if (IsParamFig(fig, ref pname, ref miNo))
                     msrmnt.UpdateParameterValue(pname, msrmnt.GetInstanceParamValue(fig.Layer, pname, miNo), miNo);
@@ -376,7 +376,7 @@ namespace norriVel
     private void bbiLabelFigures_ItemClick(object sender, ItemClickEventArgs e)
     {
       vdSelection sel = vdDoc.GetGripsCollection(false);
-      using (MlPropertiesFrm f = new MlPropertiesFrm(((ilUserControl)m_DocCtrl).OperationId))
+      using (MlPropertiesFrm f = new MlPropertiesFrm(m_DocCtrl.OperationId))
       {
         if (f.ShowDialog() == DialogResult.OK)
         {
@@ -396,7 +396,7 @@ namespace norriVel
 
     private void bbiAddNote_ItemClick(object sender, ItemClickEventArgs e)
     {
-      using (EditDrawingNoteFrm f = new EditDrawingNoteFrm(((ilUserControl)m_DocCtrl).OperationId, null))
+      using (EditDrawingNoteFrm f = new EditDrawingNoteFrm(m_DocCtrl.OperationId, null))
       {
         if (f.ShowDialog() != DialogResult.OK) return;
         UpdateNote(null, f.Note, f.TextHeight, f.TextColor);
@@ -574,7 +574,7 @@ namespace norriVel
           m_DocCtrl.bbiHyperlink.Visibility = string.IsNullOrEmpty(hlnk) ? BarItemVisibility.Never : BarItemVisibility.Always;
           m_DocCtrl.bbiHyperlink.Caption = hlnk;
           m_DocCtrl.bbiHyperlink.Enabled = true;
-          m_DocCtrl.bbiFigData.Enabled = fromMsrmntLayer && !string.IsNullOrEmpty(Msrmnt2d.GetFigureData(((ilUserControl)m_DocCtrl).OperationId, Proj, fig, true));
+          m_DocCtrl.bbiFigData.Enabled = fromMsrmntLayer && !string.IsNullOrEmpty(Msrmnt2d.GetFigureData(m_DocCtrl.OperationId, Proj, fig, true));
           if (fromMsrmntLayer && fig is vdPolyline)
           {
             m_DocCtrl.bbiAddNodeToPolyline.Enabled = true;
@@ -689,7 +689,7 @@ namespace norriVel
 
     public override void DeleteMsrmntFigures(KeyValuePair<vdLayer, List<vdFigure>> msrmntFigs, IActionsList actionsList)
     {
-      Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, msrmntFigs.Key, ((ilUserControl)m_DocCtrl).OperationId) as Msrmnt2d;
+      Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, msrmntFigs.Key, m_DocCtrl.OperationId) as Msrmnt2d;
       IAction act = exnLib.ActionsList.CreateAction(typeof(MsrmntDeleteFiguresAction), new MsrmntActionParams() { ParentActionsList = actionsList, Info = msrmnt });      
       foreach (vdFigure fig in msrmntFigs.Value)      
         AlcMultiline.DeleteFig(fig);
@@ -820,7 +820,7 @@ namespace norriVel
                   // placements, so each measurement is recalculated only once at the end.
                   if (!dupActions.TryGetValue(fig.Layer, out msrmntAction))
                   {
-                    Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, fig.Layer, ((ilUserControl)m_DocCtrl).OperationId) as Msrmnt2d;
+                    Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, fig.Layer, m_DocCtrl.OperationId) as Msrmnt2d;
                     msrmntAction = ActionsList.CreateAction(typeof(Msrmnt2dDuplicateFiguresAction), new MsrmntActionParams() { ParentActionsList = actionsList, Info = msrmnt });
                     dupActions.Add(fig.Layer, msrmntAction);
                   }    
@@ -860,7 +860,7 @@ namespace norriVel
           {
             foreach (var kvp in dupActions)
             {
-              (MsrmntBase.GetMeasurement(Proj, kvp.Key, ((ilUserControl)m_DocCtrl).OperationId) as Msrmnt2d).Calculate(true, true, true, true, kvp.Value);
+              (MsrmntBase.GetMeasurement(Proj, kvp.Key, m_DocCtrl.OperationId) as Msrmnt2d).Calculate(true, true, true, true, kvp.Value);
             }
             m_DocCtrl.SaveDoc();
             // The whole duplicate list is added to the parent undo history only if at least one
@@ -883,11 +883,11 @@ namespace norriVel
 
     void EditFigData(vdFigure fig)
     {
-      string fd = Msrmnt2d.GetFigureData(((ilUserControl)m_DocCtrl).OperationId, Proj, fig, true);
+      string fd = Msrmnt2d.GetFigureData(m_DocCtrl.OperationId, Proj, fig, true);
       // Figures with no figure data are ignored.
       if (string.IsNullOrEmpty(fd)) return;
       bool okPressed = false;
-      Msrmnt2d m = MsrmntBase.LoadMeasurement(((ilUserControl)m_DocCtrl).OperationId, Proj, new Guid(fig.Layer.MeasurementGID()), HostServices.MsrmntClassType.MsrmntFactory, vdDoc, null) as Msrmnt2d;
+      Msrmnt2d m = MsrmntBase.LoadMeasurement(m_DocCtrl.OperationId, Proj, new Guid(fig.Layer.MeasurementGID()), HostServices.MsrmntClassType.MsrmntFactory, vdDoc, null) as Msrmnt2d;
       IAction act = ActionsList.CreateAction(typeof(Msrmnt2dEditFigureDataAction), new MsrmntActionParams() { Info = m, ParentActionsList = m_DocCtrl.m_ActionsList });
       if (fig is vdPolyline) // measurement = nodes
       {
@@ -939,8 +939,8 @@ namespace norriVel
 
     protected override void UpdateFigureOnNodeChange(vdPolyline pl, int nodeNo, bool isAdd)
     {
-      PolylineNodes.UpdateNodeData(((ilUserControl)m_DocCtrl).OperationId, Proj, pl, nodeNo, isAdd);
-      (MsrmntBase.GetMeasurement(Proj, pl.Layer, ((ilUserControl)m_DocCtrl).OperationId) as Msrmnt2d).Calculate(true, true, false, true, null);
+      PolylineNodes.UpdateNodeData(m_DocCtrl.OperationId, Proj, pl, nodeNo, isAdd);
+      (MsrmntBase.GetMeasurement(Proj, pl.Layer, m_DocCtrl.OperationId) as Msrmnt2d).Calculate(true, true, false, true, null);
     }
 
     private void EditMeasurement(vdFigure fig)
@@ -1005,7 +1005,7 @@ namespace norriVel
     private void EditNote(vdMText txt)
     {
       if (txt == null) return;
-      using (EditDrawingNoteFrm f = new EditDrawingNoteFrm(((ilUserControl)m_DocCtrl).OperationId, txt))
+      using (EditDrawingNoteFrm f = new EditDrawingNoteFrm(m_DocCtrl.OperationId, txt))
       {
         if (f.ShowDialog() != DialogResult.OK) return;
         UpdateNote(txt, f.Note, f.TextHeight, f.TextColor);
@@ -1165,7 +1165,7 @@ namespace norriVel
 
     public void DrawMeasuredRegion()
     {
-      using (MeasuredRegionFrm dlg = new MeasuredRegionFrm(((ilUserControl)m_DocCtrl).OperationId))
+      using (MeasuredRegionFrm dlg = new MeasuredRegionFrm(m_DocCtrl.OperationId))
       {
         dlg.MeasuredRegionColor = m_DocCtrl.DocAL.PenColor.SystemColor;
         dlg.MeasuredRegionDescr = RsrcMngr.GetStrRsrc("AreaDescription");
@@ -1240,7 +1240,7 @@ namespace norriVel
       // The region is edited only when both halves of the pair are found. Otherwise false lets the
       // double click be treated as not handled.
       if (pl == null || txt == null) return false;
-      using (MeasuredRegionFrm dlg = new MeasuredRegionFrm(((ilUserControl)m_DocCtrl).OperationId))
+      using (MeasuredRegionFrm dlg = new MeasuredRegionFrm(m_DocCtrl.OperationId))
       {
         dlg.MeasuredRegionColor = pl.PenColor.SystemColor;
         dlg.MeasuredRegionDescr = txt.TextString;
