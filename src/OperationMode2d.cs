@@ -809,9 +809,9 @@ namespace norriVel
               foreach (vdFigure fig in newSel)
               {
                 // a figure belongs to a gidded measurement or is an annotation (e.g. text, image)                
-                bool sault = !string.IsNullOrEmpty(fig.Layer.MeasurementGID());
+                bool isMsrmntFig = !string.IsNullOrEmpty(fig.Layer.MeasurementGID());
                 IAction action = null;
-                if (!sault)
+                if (!isMsrmntFig)
                   action = ActionsList.CreateAction(typeof(bririzoDrawings.DrngDuplicateFigureAction), new bririzoDrawings.DrngActionParams() { ParentActionsList = actionsList, Proj = Proj, Fig = fig, DocId = new Guid(m_DocCtrl.SheetGID) });
                 else
                 {
@@ -895,8 +895,8 @@ namespace norriVel
         // FigMINo, which defaults to 0.
         if (m.MSRMNTType == (int)HostServices.MsrmntClassType.MsrmntFactoryFigByFig)
         { // alternating measurements
-          int ifx = ILVSLib.ilLIB.ToInt(fig.GetXPropStr("FigMINo"), 0);
-          int miType = m.MIJobType(ifx);
+          int miNo = ILVSLib.ilLIB.ToInt(fig.GetXPropStr("FigMINo"), 0);
+          int miType = m.MIJobType(miNo);
           if ((miType == (int)HostServices.MsrmntJobType.CumulativeDepthLength) 
             || (miType == (int)HostServices.MsrmntJobType.CumulativePlainDepthLength) 
             || (miType == (int)HostServices.MsrmntJobType.Height))
@@ -954,9 +954,9 @@ namespace norriVel
     {
       Guid msrmntId = ilLIB.GetGuid(fig.Layer.MeasurementGID());
       if (msrmntId == Guid.Empty) return;
-      object o = Proj.MdtrExec(ProjMdtrActions.GetMeasurementHyperlink, msrmntId, false);
-      if (InputValueFrm.GetValue(RsrcMngr.GetStrRsrc("EnterHyperlink"), RsrcMngr.GetStrRsrc("Hyperlink"), "H", false, 400, ref o))
-        Proj.MdtrExec(ProjMdtrActions.SetMeasurementHyperlink, new HyperlinkPrms(msrmntId, o.ToString()), false);
+      object hyperlink = Proj.MdtrExec(ProjMdtrActions.GetMeasurementHyperlink, msrmntId, false);
+      if (InputValueFrm.GetValue(RsrcMngr.GetStrRsrc("EnterHyperlink"), RsrcMngr.GetStrRsrc("Hyperlink"), "H", false, 400, ref hyperlink))
+        Proj.MdtrExec(ProjMdtrActions.SetMeasurementHyperlink, new HyperlinkPrms(msrmntId, hyperlink.ToString()), false);
     }
 
     private void UpdateNote(vdMText note, string noteText, double textHeight, Color TextColor)
@@ -1027,7 +1027,7 @@ namespace norriVel
         if (label != null && !string.IsNullOrEmpty(label.ToString().Trim()))
         {
           string labelText = label.ToString();
-          vdInsert f = null;
+          vdInsert foundLabel = null;
           Cursor cursor = Cursor.Current;
           try
           {
@@ -1042,16 +1042,16 @@ namespace norriVel
               if (MsrmntXProps.GetMsrmntXPropInt(fig, MsrmntXPropsEnum.KeyMark, null) <= 0) continue;
               if (string.Compare(labelText, MsrmntXProps.GetMsrmntXPropStr(fig, MsrmntXPropsEnum.MarkName), true) == 0)
               {
-                f = fig as vdInsert;
+                foundLabel = fig as vdInsert;
                 break;
               }
             }
           }
           finally { Cursor.Current = cursor; }
-          if (f == null)
+          if (foundLabel == null)
             ilLIB.MsgBoxRsrc("LabelNotFound");
           else
-            ZoomOnLabel(f);
+            ZoomOnLabel(foundLabel);
         }
     }    
 
@@ -1100,18 +1100,18 @@ namespace norriVel
 
     public override void EnableButtons(HostServices.DrawingOperationMode dom, bool enable)
     {
-      bool to = vdDoc.GetGripsCollection(false).Count > 0;
+      bool hasSelection = vdDoc.GetGripsCollection(false).Count > 0;
       // These buttons keep any earlier disabled state and are also disabled when nothing is
       // selected.
-      m_DocCtrl.bbiDeleteX__Selected.Enabled = m_DocCtrl.bbiDeleteX__Selected.Enabled & to;      
-      m_DocCtrl.bbiDuplicate__Selection.Enabled = m_DocCtrl.bbiDuplicate__Selection.Enabled & to;
-      m_DocCtrl.bbiMove__Selection.Enabled = m_DocCtrl.bbiMove__Selection.Enabled & to;
-      bool enableRotate = m_DocCtrl.bbiRotate.Enabled & to;
+      m_DocCtrl.bbiDeleteX__Selected.Enabled = m_DocCtrl.bbiDeleteX__Selected.Enabled & hasSelection;      
+      m_DocCtrl.bbiDuplicate__Selection.Enabled = m_DocCtrl.bbiDuplicate__Selection.Enabled & hasSelection;
+      m_DocCtrl.bbiMove__Selection.Enabled = m_DocCtrl.bbiMove__Selection.Enabled & hasSelection;
+      bool enableRotate = m_DocCtrl.bbiRotate.Enabled & hasSelection;
       m_DocCtrl.bbiRotate.Enabled = enableRotate;
       m_DocCtrl.bbiRotate__Selection.Enabled = enableRotate;
       m_DocCtrl.bbiRotate_Anticlockwise90.Enabled = enableRotate;
       m_DocCtrl.bbiRotate_Clockwise90.Enabled = enableRotate;      
-      m_DocCtrl.bbiLabelFigures.Enabled = m_DocCtrl.bbiLabelFigures.Enabled & to;
+      m_DocCtrl.bbiLabelFigures.Enabled = m_DocCtrl.bbiLabelFigures.Enabled & hasSelection;
       m_DocCtrl.bbiClearLabels.Enabled = m_DocCtrl.bbiLabelFigures.Enabled;
     }
     #endregion [enabling buttons]
