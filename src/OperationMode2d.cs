@@ -161,8 +161,7 @@ namespace norriVel
     {
       IEnumerable<string> bt = from d in ExnAppServices.Lib.Msrmnt2dTablesSpecs.AsEnumerable()
                                select string.Format("Tag={0};Caption={1}", d["DSId"].ToString(), d["DSDescription"].ToString());
-      List<string> l = new List<string>(bt);
-      BarMngr.FillDropDown(m_DocCtrl.bbiTableV1__Msrmnts2dTables, l, bbiTableV1__Msrmnts2dTables_ItemClick, m_DocCtrl.bmDoc.Categories["Assigned"]);
+      BarMngr.FillDropDown(m_DocCtrl.bbiTableV1__Msrmnts2dTables, new List<string>(bt), bbiTableV1__Msrmnts2dTables_ItemClick, m_DocCtrl.bmDoc.Categories["Assigned"]);
     }
 
     private void bbiTableV1__Msrmnts2dTables_ItemClick(object sender, ItemClickEventArgs e)
@@ -1066,8 +1065,7 @@ namespace norriVel
       if (msrmntId == Guid.Empty) return;
       vdLayer layerMsrmnt = vdDoc.GetMeasurementLayer(msrmntId.ToString());
       layerMsrmnt.SetFrozen(false, false, false);
-      Box f = layerMsrmnt.GetReferenceObjects().GetBoundingBox(true, true);
-      vdDoc.ZoomOnBox(f, 0.2);
+      vdDoc.ZoomOnBox(layerMsrmnt.GetReferenceObjects().GetBoundingBox(true, true), 0.2);
     }
     #endregion [project/measurement selection]
 
