@@ -1069,9 +1069,9 @@ namespace norriVel
     }
     #endregion [project/measurement selection]
 
-    public override bool EditMeasurement(string flag, IActionsList actionsList = null)
+    public override bool EditMeasurement(string msrmntPrms, IActionsList actionsList = null)
     {
-      return m_PerformMeasurement.EditMsrmnt(flag, actionsList);
+      return m_PerformMeasurement.EditMsrmnt(msrmntPrms, actionsList);
     }
 
     public override void ContinueMeasurement(bool IsPlus, Guid msrmntId)
