@@ -431,7 +431,7 @@ namespace norriVel
 		{
 			var curNodeSheetId = "";
 			if (aNode != null && aNode.TreeList != tlMain) return "";
-			var node = aNode == null ? tlMain.FocusedNode : aNode as TreeListNode;
+			var node = aNode == null ? tlMain.FocusedNode : aNode;
 			var nodeType = node == null ? -1 : ilLIB.ToInt(node.GetValue(tlcNodeType), -1);
 			curNodeSheetId = nodeType < (int)MsrmntNodeType.Sheet ? "" : nodeType == (int)MsrmntNodeType.Sheet ? node.GetValue(tlcId).ToString() : node.GetValue(tlcParentId).ToString();
 			return curNodeSheetId;
@@ -442,7 +442,7 @@ namespace norriVel
 			var curNodeDrwId = "";
 			var curNodeSheetId = "";
 			if (aNode != null && aNode.TreeList != tlMain) return "";
-			var node = aNode == null ? tlMain.FocusedNode : aNode as TreeListNode;
+			var node = aNode == null ? tlMain.FocusedNode : aNode;
 			var nodeType = node == null ? -1 : ilLIB.ToInt(node.GetValue(tlcNodeType), -1);
 			if (node == null || nodeType <= (int)MsrmntNodeType.Root) return "";
 			if (nodeType == (int)MsrmntNodeType.Drawing)
@@ -502,7 +502,7 @@ namespace norriVel
 				m_SettingMeasurementVisibility = true;
 				// The id arrives as a string and is converted to a Guid, because the tree's key
 				// field holds Guid values. An id with no matching node is ignored.
-				var node = tlMain.FindNodeByKeyID(TypeDescriptor.GetConverter(Guid.Empty).ConvertFrom(Id)) as TreeListNode;
+				var node = tlMain.FindNodeByKeyID(TypeDescriptor.GetConverter(Guid.Empty).ConvertFrom(Id));
 				if (node != null) node.SetValue(tlcVisible, vis);
 			}
 			finally
@@ -828,7 +828,7 @@ namespace norriVel
 		{
 			var nodeId = id is pncFocusNodeInfo ? (id as pncFocusNodeInfo).FocusToNodeId : Guid.Empty;
 			if (nodeId == Guid.Empty) return;
-			var node = tlMain.FindNodeByKeyID(nodeId) as TreeListNode;
+			var node = tlMain.FindNodeByKeyID(nodeId);
 			if (node != null)
 				tlMain.FocusedNode = node;
 		}
@@ -847,7 +847,7 @@ namespace norriVel
 			else if (sheetId != "")
 			{
 				var vis = set2Vis ? 1 : 0;
-				var sheet = tlMain.FindNodeByKeyID(TypeDescriptor.GetConverter(Guid.Empty).ConvertFrom(sheetId)) as TreeListNode;
+				var sheet = tlMain.FindNodeByKeyID(TypeDescriptor.GetConverter(Guid.Empty).ConvertFrom(sheetId));
 				if (sheet != null)
 				{
 					tlMain.BeginUpdate();
