@@ -339,8 +339,7 @@ namespace norriVel
 				ilLIB.MsgBoxRsrc("TerminateMeasurementCommandBeforeExecutingCommand", false);
 				return;
 			}
-			var notfMssg = new ProjectDomainNotificationMessage(ProjectDomainNotificationCode.Measurements2dDisableCommands, Proj.ProjGID, null);
-			Notifications.NotificationsManager.SendNotification(notfMssg);
+			Notifications.NotificationsManager.SendNotification(new ProjectDomainNotificationMessage(ProjectDomainNotificationCode.Measurements2dDisableCommands, Proj.ProjGID, null));
 			using (var frm = new MeasurementsFrm(Proj))
 			{
 				frm.ShowDialog();
@@ -429,12 +428,10 @@ namespace norriVel
 		/// </summary>
 		string CurSheetId(TreeListNode aNode)
 		{
-			var curNodeSheetId = "";
 			if (aNode != null && aNode.TreeList != tlMain) return "";
 			var node = aNode == null ? tlMain.FocusedNode : aNode;
 			var nodeType = node == null ? -1 : ilLIB.ToInt(node.GetValue(tlcNodeType), -1);
-			curNodeSheetId = nodeType < (int)MsrmntNodeType.Sheet ? "" : nodeType == (int)MsrmntNodeType.Sheet ? node.GetValue(tlcId).ToString() : node.GetValue(tlcParentId).ToString();
-			return curNodeSheetId;
+			return nodeType < (int)MsrmntNodeType.Sheet ? "" : nodeType == (int)MsrmntNodeType.Sheet ? node.GetValue(tlcId).ToString() : node.GetValue(tlcParentId).ToString();
 		}
 
 		string CurDrawingId(TreeListNode aNode)
