@@ -302,9 +302,9 @@ namespace norriVel
 
 		void EditMsrmnts()
 		{
-			var retainedActnList = GetSelectedMsrmnts();
+			var selectedMsrmnts = GetSelectedMsrmnts();
 			var action = new Msrmnts2dEditAction(Proj, tlMain);
-			action.DoExecute(action.ConvertList(retainedActnList));
+			action.DoExecute(action.ConvertList(selectedMsrmnts));
 		}
 
 		void GetHyperlink()
@@ -532,15 +532,15 @@ namespace norriVel
 					// finally.
 					m_CurFocusedNodeKey = node[tlMain.KeyFieldName];
 					var sheetId = nodeType == (int)MsrmntNodeType.Sheet ? node.GetValue(tlcId).ToString() : node.GetValue(tlcParentId).ToString();
-					var r = MsrmntsBaseUIIntfc.OpenSheet(Proj, sheetId, false, DrawingOperationMode.Measurements);
-					if (r == exnLib.OpeningSheetResult.Failed) return true;
+					var openResult = MsrmntsBaseUIIntfc.OpenSheet(Proj, sheetId, false, DrawingOperationMode.Measurements);
+					if (openResult == exnLib.OpeningSheetResult.Failed) return true;
 					if (nodeType == (int)MsrmntNodeType.Measurement)
 					{
 						var msrmntId = node.GetValue(tlcId).ToString();
 						// After a Saved result, the measurement is shown and the visibility of the
 						// whole sheet is re-read from the document, rather than toggling one
 						// layer.
-						if (r == exnLib.OpeningSheetResult.Saved)
+						if (openResult == exnLib.OpeningSheetResult.Saved)
 						{
 							CurDocCtrl.ShowMeasurements(msrmntId);
 							SetSheetMeasurementsVisibility(m_ActiveModule.CurDoc);
@@ -691,11 +691,11 @@ namespace norriVel
 					e.CellText = unit == null ? "" : UnitsLIB.GetDisplayUnit(exnLib.exnServices.ExnAppServices.Lib.BaseToDisplayUnit, unit.ToString());
 					if (e.Column == tlcValue)
 					{
-						unit = e.Node.GetValue(tlcValue);
+						var value = e.Node.GetValue(tlcValue);
 						// The Value cell shows the number followed by the display unit, for
 						// example 12.5 and "m2" become "12.5 m2". A null value gives an empty
 						// cell, and an empty unit adds no trailing space.
-						e.CellText = unit == null ? "" : ilLIB.Num2View(unit.ToString()) + (e.CellText == "" ? "" : " " + e.CellText);
+						e.CellText = value == null ? "" : ilLIB.Num2View(value.ToString()) + (e.CellText == "" ? "" : " " + e.CellText);
 					}
 				}
 				else if (e.Column == tlcExpression)
@@ -805,10 +805,10 @@ namespace norriVel
 				// The categories lookup shows MCDescr for each MCGID, with an empty text for null
 				// and no buttons, so it is display only. tl_CompareNodeValues sorts this column by
 				// the shown text.
-				var rpstTaskId = rpstItems.Add(ilLIB.CreateLookupRepositoryItem(Proj.Categories, "MCGID", "MCDescr", new string[] { "MCDescr" }));
-				rpstItems[rpstTaskId].NullText = "";
-				(rpstItems[rpstTaskId] as RepositoryItemLookUpEdit).Buttons.Clear();
-				tlcCategId.ColumnEdit = rpstItems[rpstTaskId];
+				var rpstCategIdx = rpstItems.Add(ilLIB.CreateLookupRepositoryItem(Proj.Categories, "MCGID", "MCDescr", new string[] { "MCDescr" }));
+				rpstItems[rpstCategIdx].NullText = "";
+				(rpstItems[rpstCategIdx] as RepositoryItemLookUpEdit).Buttons.Clear();
+				tlcCategId.ColumnEdit = rpstItems[rpstCategIdx];
 			}
 		}
 
