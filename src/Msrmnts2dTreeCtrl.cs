@@ -302,9 +302,9 @@ namespace norriVel
 
 		void EditMsrmnts()
 		{
-			var retainedActnList = GetSelectedMsrmnts();
+			var selectedMsrmnts = GetSelectedMsrmnts();
 			var action = new Msrmnts2dEditAction(Proj, tlMain);
-			action.DoExecute(action.ConvertList(retainedActnList));
+			action.DoExecute(action.ConvertList(selectedMsrmnts));
 		}
 
 		void GetHyperlink()
@@ -339,8 +339,7 @@ namespace norriVel
 				ilLIB.MsgBoxRsrc("TerminateMeasurementCommandBeforeExecutingCommand", false);
 				return;
 			}
-			var notfMssg = new ProjectDomainNotificationMessage(ProjectDomainNotificationCode.Measurements2dDisableCommands, Proj.ProjGID, null);
-			Notifications.NotificationsManager.SendNotification(notfMssg);
+			Notifications.NotificationsManager.SendNotification(new ProjectDomainNotificationMessage(ProjectDomainNotificationCode.Measurements2dDisableCommands, Proj.ProjGID, null));
 			using (var frm = new MeasurementsFrm(Proj))
 			{
 				frm.ShowDialog();
@@ -429,12 +428,10 @@ namespace norriVel
 		/// </summary>
 		string CurSheetId(TreeListNode aNode)
 		{
-			var curNodeSheetId = "";
 			if (aNode != null && aNode.TreeList != tlMain) return "";
-			var node = aNode == null ? tlMain.FocusedNode : aNode as TreeListNode;
+			var node = aNode == null ? tlMain.FocusedNode : aNode;
 			var nodeType = node == null ? -1 : ilLIB.ToInt(node.GetValue(tlcNodeType), -1);
-			curNodeSheetId = nodeType < (int)MsrmntNodeType.Sheet ? "" : nodeType == (int)MsrmntNodeType.Sheet ? node.GetValue(tlcId).ToString() : node.GetValue(tlcParentId).ToString();
-			return curNodeSheetId;
+			return nodeType < (int)MsrmntNodeType.Sheet ? "" : nodeType == (int)MsrmntNodeType.Sheet ? node.GetValue(tlcId).ToString() : node.GetValue(tlcParentId).ToString();
 		}
 
 		string CurDrawingId(TreeListNode aNode)
@@ -442,7 +439,7 @@ namespace norriVel
 			var curNodeDrwId = "";
 			var curNodeSheetId = "";
 			if (aNode != null && aNode.TreeList != tlMain) return "";
-			var node = aNode == null ? tlMain.FocusedNode : aNode as TreeListNode;
+			var node = aNode == null ? tlMain.FocusedNode : aNode;
 			var nodeType = node == null ? -1 : ilLIB.ToInt(node.GetValue(tlcNodeType), -1);
 			if (node == null || nodeType <= (int)MsrmntNodeType.Root) return "";
 			if (nodeType == (int)MsrmntNodeType.Drawing)
@@ -502,7 +499,7 @@ namespace norriVel
 				m_SettingMeasurementVisibility = true;
 				// The id arrives as a string and is converted to a Guid, because the tree's key
 				// field holds Guid values. An id with no matching node is ignored.
-				var node = tlMain.FindNodeByKeyID(TypeDescriptor.GetConverter(Guid.Empty).ConvertFrom(Id)) as TreeListNode;
+				var node = tlMain.FindNodeByKeyID(TypeDescriptor.GetConverter(Guid.Empty).ConvertFrom(Id));
 				if (node != null) node.SetValue(tlcVisible, vis);
 			}
 			finally
@@ -535,15 +532,15 @@ namespace norriVel
 					// finally.
 					m_CurFocusedNodeKey = node[tlMain.KeyFieldName];
 					var sheetId = nodeType == (int)MsrmntNodeType.Sheet ? node.GetValue(tlcId).ToString() : node.GetValue(tlcParentId).ToString();
-					var r = MsrmntsBaseUIIntfc.OpenSheet(Proj, sheetId, false, DrawingOperationMode.Measurements);
-					if (r == exnLib.OpeningSheetResult.Failed) return true;
+					var openResult = MsrmntsBaseUIIntfc.OpenSheet(Proj, sheetId, false, DrawingOperationMode.Measurements);
+					if (openResult == exnLib.OpeningSheetResult.Failed) return true;
 					if (nodeType == (int)MsrmntNodeType.Measurement)
 					{
 						var msrmntId = node.GetValue(tlcId).ToString();
 						// After a Saved result, the measurement is shown and the visibility of the
 						// whole sheet is re-read from the document, rather than toggling one
 						// layer.
-						if (r == exnLib.OpeningSheetResult.Saved)
+						if (openResult == exnLib.OpeningSheetResult.Saved)
 						{
 							CurDocCtrl.ShowMeasurements(msrmntId);
 							SetSheetMeasurementsVisibility(m_ActiveModule.CurDoc);
@@ -694,11 +691,11 @@ namespace norriVel
 					e.CellText = unit == null ? "" : UnitsLIB.GetDisplayUnit(exnLib.exnServices.ExnAppServices.Lib.BaseToDisplayUnit, unit.ToString());
 					if (e.Column == tlcValue)
 					{
-						unit = e.Node.GetValue(tlcValue);
+						var value = e.Node.GetValue(tlcValue);
 						// The Value cell shows the number followed by the display unit, for
 						// example 12.5 and "m2" become "12.5 m2". A null value gives an empty
 						// cell, and an empty unit adds no trailing space.
-						e.CellText = unit == null ? "" : ilLIB.Num2View(unit.ToString()) + (e.CellText == "" ? "" : " " + e.CellText);
+						e.CellText = value == null ? "" : ilLIB.Num2View(value.ToString()) + (e.CellText == "" ? "" : " " + e.CellText);
 					}
 				}
 				else if (e.Column == tlcExpression)
@@ -808,10 +805,10 @@ namespace norriVel
 				// The categories lookup shows MCDescr for each MCGID, with an empty text for null
 				// and no buttons, so it is display only. tl_CompareNodeValues sorts this column by
 				// the shown text.
-				var rpstTaskId = rpstItems.Add(ilLIB.CreateLookupRepositoryItem(Proj.Categories, "MCGID", "MCDescr", new string[] { "MCDescr" }));
-				rpstItems[rpstTaskId].NullText = "";
-				(rpstItems[rpstTaskId] as RepositoryItemLookUpEdit).Buttons.Clear();
-				tlcCategId.ColumnEdit = rpstItems[rpstTaskId];
+				var rpstCategIdx = rpstItems.Add(ilLIB.CreateLookupRepositoryItem(Proj.Categories, "MCGID", "MCDescr", new string[] { "MCDescr" }));
+				rpstItems[rpstCategIdx].NullText = "";
+				(rpstItems[rpstCategIdx] as RepositoryItemLookUpEdit).Buttons.Clear();
+				tlcCategId.ColumnEdit = rpstItems[rpstCategIdx];
 			}
 		}
 
@@ -828,7 +825,7 @@ namespace norriVel
 		{
 			var nodeId = id is pncFocusNodeInfo ? (id as pncFocusNodeInfo).FocusToNodeId : Guid.Empty;
 			if (nodeId == Guid.Empty) return;
-			var node = tlMain.FindNodeByKeyID(nodeId) as TreeListNode;
+			var node = tlMain.FindNodeByKeyID(nodeId);
 			if (node != null)
 				tlMain.FocusedNode = node;
 		}
@@ -847,7 +844,7 @@ namespace norriVel
 			else if (sheetId != "")
 			{
 				var vis = set2Vis ? 1 : 0;
-				var sheet = tlMain.FindNodeByKeyID(TypeDescriptor.GetConverter(Guid.Empty).ConvertFrom(sheetId)) as TreeListNode;
+				var sheet = tlMain.FindNodeByKeyID(TypeDescriptor.GetConverter(Guid.Empty).ConvertFrom(sheetId));
 				if (sheet != null)
 				{
 					tlMain.BeginUpdate();

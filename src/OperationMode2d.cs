@@ -161,8 +161,7 @@ namespace norriVel
     {
       IEnumerable<string> bt = from d in ExnAppServices.Lib.Msrmnt2dTablesSpecs.AsEnumerable()
                                select string.Format("Tag={0};Caption={1}", d["DSId"].ToString(), d["DSDescription"].ToString());
-      List<string> l = new List<string>(bt);
-      BarMngr.FillDropDown(m_DocCtrl.bbiTableV1__Msrmnts2dTables, l, bbiTableV1__Msrmnts2dTables_ItemClick, m_DocCtrl.bmDoc.Categories["Assigned"]);
+      BarMngr.FillDropDown(m_DocCtrl.bbiTableV1__Msrmnts2dTables, new List<string>(bt), bbiTableV1__Msrmnts2dTables_ItemClick, m_DocCtrl.bmDoc.Categories["Assigned"]);
     }
 
     private void bbiTableV1__Msrmnts2dTables_ItemClick(object sender, ItemClickEventArgs e)
@@ -230,7 +229,7 @@ namespace norriVel
                 {
                   // Z is flattened before recalculating because the measurement is 2D.
                   fig.ZCoordToZero();
-                  Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, fig.Layer, ((ilUserControl)m_DocCtrl).OperationId) as Msrmnt2d;
+                  Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, fig.Layer, m_DocCtrl.OperationId) as Msrmnt2d;
                   string pname = ""; int miNo = 0;
                   if (IsParamFig(fig, ref pname, ref miNo))
                     msrmnt.UpdateParameterValue(pname, msrmnt.GetInstanceParamValue(fig.Layer, pname, miNo), miNo);
@@ -376,7 +375,7 @@ namespace norriVel
     private void bbiLabelFigures_ItemClick(object sender, ItemClickEventArgs e)
     {
       vdSelection sel = vdDoc.GetGripsCollection(false);
-      using (MlPropertiesFrm f = new MlPropertiesFrm(((ilUserControl)m_DocCtrl).OperationId))
+      using (MlPropertiesFrm f = new MlPropertiesFrm(m_DocCtrl.OperationId))
       {
         if (f.ShowDialog() == DialogResult.OK)
         {
@@ -396,7 +395,7 @@ namespace norriVel
 
     private void bbiAddNote_ItemClick(object sender, ItemClickEventArgs e)
     {
-      using (EditDrawingNoteFrm f = new EditDrawingNoteFrm(((ilUserControl)m_DocCtrl).OperationId, null))
+      using (EditDrawingNoteFrm f = new EditDrawingNoteFrm(m_DocCtrl.OperationId, null))
       {
         if (f.ShowDialog() != DialogResult.OK) return;
         UpdateNote(null, f.Note, f.TextHeight, f.TextColor);
@@ -574,7 +573,7 @@ namespace norriVel
           m_DocCtrl.bbiHyperlink.Visibility = string.IsNullOrEmpty(hlnk) ? BarItemVisibility.Never : BarItemVisibility.Always;
           m_DocCtrl.bbiHyperlink.Caption = hlnk;
           m_DocCtrl.bbiHyperlink.Enabled = true;
-          m_DocCtrl.bbiFigData.Enabled = fromMsrmntLayer && !string.IsNullOrEmpty(Msrmnt2d.GetFigureData(((ilUserControl)m_DocCtrl).OperationId, Proj, fig, true));
+          m_DocCtrl.bbiFigData.Enabled = fromMsrmntLayer && !string.IsNullOrEmpty(Msrmnt2d.GetFigureData(m_DocCtrl.OperationId, Proj, fig, true));
           if (fromMsrmntLayer && fig is vdPolyline)
           {
             m_DocCtrl.bbiAddNodeToPolyline.Enabled = true;
@@ -689,7 +688,7 @@ namespace norriVel
 
     public override void DeleteMsrmntFigures(KeyValuePair<vdLayer, List<vdFigure>> msrmntFigs, IActionsList actionsList)
     {
-      Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, msrmntFigs.Key, ((ilUserControl)m_DocCtrl).OperationId) as Msrmnt2d;
+      Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, msrmntFigs.Key, m_DocCtrl.OperationId) as Msrmnt2d;
       IAction act = exnLib.ActionsList.CreateAction(typeof(MsrmntDeleteFiguresAction), new MsrmntActionParams() { ParentActionsList = actionsList, Info = msrmnt });      
       foreach (vdFigure fig in msrmntFigs.Value)      
         AlcMultiline.DeleteFig(fig);
@@ -809,9 +808,9 @@ namespace norriVel
               foreach (vdFigure fig in newSel)
               {
                 // a figure belongs to a gidded measurement or is an annotation (e.g. text, image)                
-                bool sault = !string.IsNullOrEmpty(fig.Layer.MeasurementGID());
+                bool isMsrmntFig = !string.IsNullOrEmpty(fig.Layer.MeasurementGID());
                 IAction action = null;
-                if (!sault)
+                if (!isMsrmntFig)
                   action = ActionsList.CreateAction(typeof(bririzoDrawings.DrngDuplicateFigureAction), new bririzoDrawings.DrngActionParams() { ParentActionsList = actionsList, Proj = Proj, Fig = fig, DocId = new Guid(m_DocCtrl.SheetGID) });
                 else
                 {
@@ -820,7 +819,7 @@ namespace norriVel
                   // placements, so each measurement is recalculated only once at the end.
                   if (!dupActions.TryGetValue(fig.Layer, out msrmntAction))
                   {
-                    Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, fig.Layer, ((ilUserControl)m_DocCtrl).OperationId) as Msrmnt2d;
+                    Msrmnt2d msrmnt = MsrmntBase.GetMeasurement(Proj, fig.Layer, m_DocCtrl.OperationId) as Msrmnt2d;
                     msrmntAction = ActionsList.CreateAction(typeof(Msrmnt2dDuplicateFiguresAction), new MsrmntActionParams() { ParentActionsList = actionsList, Info = msrmnt });
                     dupActions.Add(fig.Layer, msrmntAction);
                   }    
@@ -860,7 +859,7 @@ namespace norriVel
           {
             foreach (var kvp in dupActions)
             {
-              (MsrmntBase.GetMeasurement(Proj, kvp.Key, ((ilUserControl)m_DocCtrl).OperationId) as Msrmnt2d).Calculate(true, true, true, true, kvp.Value);
+              (MsrmntBase.GetMeasurement(Proj, kvp.Key, m_DocCtrl.OperationId) as Msrmnt2d).Calculate(true, true, true, true, kvp.Value);
             }
             m_DocCtrl.SaveDoc();
             // The whole duplicate list is added to the parent undo history only if at least one
@@ -883,11 +882,11 @@ namespace norriVel
 
     void EditFigData(vdFigure fig)
     {
-      string fd = Msrmnt2d.GetFigureData(((ilUserControl)m_DocCtrl).OperationId, Proj, fig, true);
+      string fd = Msrmnt2d.GetFigureData(m_DocCtrl.OperationId, Proj, fig, true);
       // Figures with no figure data are ignored.
       if (string.IsNullOrEmpty(fd)) return;
       bool okPressed = false;
-      Msrmnt2d m = MsrmntBase.LoadMeasurement(((ilUserControl)m_DocCtrl).OperationId, Proj, new Guid(fig.Layer.MeasurementGID()), HostServices.MsrmntClassType.MsrmntFactory, vdDoc, null) as Msrmnt2d;
+      Msrmnt2d m = MsrmntBase.LoadMeasurement(m_DocCtrl.OperationId, Proj, new Guid(fig.Layer.MeasurementGID()), HostServices.MsrmntClassType.MsrmntFactory, vdDoc, null) as Msrmnt2d;
       IAction act = ActionsList.CreateAction(typeof(Msrmnt2dEditFigureDataAction), new MsrmntActionParams() { Info = m, ParentActionsList = m_DocCtrl.m_ActionsList });
       if (fig is vdPolyline) // measurement = nodes
       {
@@ -895,8 +894,8 @@ namespace norriVel
         // FigMINo, which defaults to 0.
         if (m.MSRMNTType == (int)HostServices.MsrmntClassType.MsrmntFactoryFigByFig)
         { // alternating measurements
-          int ifx = ILVSLib.ilLIB.ToInt(fig.GetXPropStr("FigMINo"), 0);
-          int miType = m.MIJobType(ifx);
+          int miNo = ILVSLib.ilLIB.ToInt(fig.GetXPropStr("FigMINo"), 0);
+          int miType = m.MIJobType(miNo);
           if ((miType == (int)HostServices.MsrmntJobType.CumulativeDepthLength) 
             || (miType == (int)HostServices.MsrmntJobType.CumulativePlainDepthLength) 
             || (miType == (int)HostServices.MsrmntJobType.Height))
@@ -939,8 +938,8 @@ namespace norriVel
 
     protected override void UpdateFigureOnNodeChange(vdPolyline pl, int nodeNo, bool isAdd)
     {
-      PolylineNodes.UpdateNodeData(((ilUserControl)m_DocCtrl).OperationId, Proj, pl, nodeNo, isAdd);
-      (MsrmntBase.GetMeasurement(Proj, pl.Layer, ((ilUserControl)m_DocCtrl).OperationId) as Msrmnt2d).Calculate(true, true, false, true, null);
+      PolylineNodes.UpdateNodeData(m_DocCtrl.OperationId, Proj, pl, nodeNo, isAdd);
+      (MsrmntBase.GetMeasurement(Proj, pl.Layer, m_DocCtrl.OperationId) as Msrmnt2d).Calculate(true, true, false, true, null);
     }
 
     private void EditMeasurement(vdFigure fig)
@@ -954,9 +953,9 @@ namespace norriVel
     {
       Guid msrmntId = ilLIB.GetGuid(fig.Layer.MeasurementGID());
       if (msrmntId == Guid.Empty) return;
-      object o = Proj.MdtrExec(ProjMdtrActions.GetMeasurementHyperlink, msrmntId, false);
-      if (InputValueFrm.GetValue(RsrcMngr.GetStrRsrc("EnterHyperlink"), RsrcMngr.GetStrRsrc("Hyperlink"), "H", false, 400, ref o))
-        Proj.MdtrExec(ProjMdtrActions.SetMeasurementHyperlink, new HyperlinkPrms(msrmntId, o.ToString()), false);
+      object hyperlink = Proj.MdtrExec(ProjMdtrActions.GetMeasurementHyperlink, msrmntId, false);
+      if (InputValueFrm.GetValue(RsrcMngr.GetStrRsrc("EnterHyperlink"), RsrcMngr.GetStrRsrc("Hyperlink"), "H", false, 400, ref hyperlink))
+        Proj.MdtrExec(ProjMdtrActions.SetMeasurementHyperlink, new HyperlinkPrms(msrmntId, hyperlink.ToString()), false);
     }
 
     private void UpdateNote(vdMText note, string noteText, double textHeight, Color TextColor)
@@ -1005,7 +1004,7 @@ namespace norriVel
     private void EditNote(vdMText txt)
     {
       if (txt == null) return;
-      using (EditDrawingNoteFrm f = new EditDrawingNoteFrm(((ilUserControl)m_DocCtrl).OperationId, txt))
+      using (EditDrawingNoteFrm f = new EditDrawingNoteFrm(m_DocCtrl.OperationId, txt))
       {
         if (f.ShowDialog() != DialogResult.OK) return;
         UpdateNote(txt, f.Note, f.TextHeight, f.TextColor);
@@ -1027,7 +1026,7 @@ namespace norriVel
         if (label != null && !string.IsNullOrEmpty(label.ToString().Trim()))
         {
           string labelText = label.ToString();
-          vdInsert f = null;
+          vdInsert foundLabel = null;
           Cursor cursor = Cursor.Current;
           try
           {
@@ -1042,16 +1041,16 @@ namespace norriVel
               if (MsrmntXProps.GetMsrmntXPropInt(fig, MsrmntXPropsEnum.KeyMark, null) <= 0) continue;
               if (string.Compare(labelText, MsrmntXProps.GetMsrmntXPropStr(fig, MsrmntXPropsEnum.MarkName), true) == 0)
               {
-                f = fig as vdInsert;
+                foundLabel = fig as vdInsert;
                 break;
               }
             }
           }
           finally { Cursor.Current = cursor; }
-          if (f == null)
+          if (foundLabel == null)
             ilLIB.MsgBoxRsrc("LabelNotFound");
           else
-            ZoomOnLabel(f);
+            ZoomOnLabel(foundLabel);
         }
     }    
 
@@ -1066,14 +1065,13 @@ namespace norriVel
       if (msrmntId == Guid.Empty) return;
       vdLayer layerMsrmnt = vdDoc.GetMeasurementLayer(msrmntId.ToString());
       layerMsrmnt.SetFrozen(false, false, false);
-      Box f = layerMsrmnt.GetReferenceObjects().GetBoundingBox(true, true);
-      vdDoc.ZoomOnBox(f, 0.2);
+      vdDoc.ZoomOnBox(layerMsrmnt.GetReferenceObjects().GetBoundingBox(true, true), 0.2);
     }
     #endregion [project/measurement selection]
 
-    public override bool EditMeasurement(string flag, IActionsList actionsList = null)
+    public override bool EditMeasurement(string msrmntPrms, IActionsList actionsList = null)
     {
-      return m_PerformMeasurement.EditMsrmnt(flag, actionsList);
+      return m_PerformMeasurement.EditMsrmnt(msrmntPrms, actionsList);
     }
 
     public override void ContinueMeasurement(bool IsPlus, Guid msrmntId)
@@ -1100,18 +1098,18 @@ namespace norriVel
 
     public override void EnableButtons(HostServices.DrawingOperationMode dom, bool enable)
     {
-      bool to = vdDoc.GetGripsCollection(false).Count > 0;
+      bool hasSelection = vdDoc.GetGripsCollection(false).Count > 0;
       // These buttons keep any earlier disabled state and are also disabled when nothing is
       // selected.
-      m_DocCtrl.bbiDeleteX__Selected.Enabled = m_DocCtrl.bbiDeleteX__Selected.Enabled & to;      
-      m_DocCtrl.bbiDuplicate__Selection.Enabled = m_DocCtrl.bbiDuplicate__Selection.Enabled & to;
-      m_DocCtrl.bbiMove__Selection.Enabled = m_DocCtrl.bbiMove__Selection.Enabled & to;
-      bool enableRotate = m_DocCtrl.bbiRotate.Enabled & to;
+      m_DocCtrl.bbiDeleteX__Selected.Enabled = m_DocCtrl.bbiDeleteX__Selected.Enabled & hasSelection;      
+      m_DocCtrl.bbiDuplicate__Selection.Enabled = m_DocCtrl.bbiDuplicate__Selection.Enabled & hasSelection;
+      m_DocCtrl.bbiMove__Selection.Enabled = m_DocCtrl.bbiMove__Selection.Enabled & hasSelection;
+      bool enableRotate = m_DocCtrl.bbiRotate.Enabled & hasSelection;
       m_DocCtrl.bbiRotate.Enabled = enableRotate;
       m_DocCtrl.bbiRotate__Selection.Enabled = enableRotate;
       m_DocCtrl.bbiRotate_Anticlockwise90.Enabled = enableRotate;
       m_DocCtrl.bbiRotate_Clockwise90.Enabled = enableRotate;      
-      m_DocCtrl.bbiLabelFigures.Enabled = m_DocCtrl.bbiLabelFigures.Enabled & to;
+      m_DocCtrl.bbiLabelFigures.Enabled = m_DocCtrl.bbiLabelFigures.Enabled & hasSelection;
       m_DocCtrl.bbiClearLabels.Enabled = m_DocCtrl.bbiLabelFigures.Enabled;
     }
     #endregion [enabling buttons]
@@ -1165,7 +1163,7 @@ namespace norriVel
 
     public void DrawMeasuredRegion()
     {
-      using (MeasuredRegionFrm dlg = new MeasuredRegionFrm(((ilUserControl)m_DocCtrl).OperationId))
+      using (MeasuredRegionFrm dlg = new MeasuredRegionFrm(m_DocCtrl.OperationId))
       {
         dlg.MeasuredRegionColor = m_DocCtrl.DocAL.PenColor.SystemColor;
         dlg.MeasuredRegionDescr = RsrcMngr.GetStrRsrc("AreaDescription");
@@ -1240,7 +1238,7 @@ namespace norriVel
       // The region is edited only when both halves of the pair are found. Otherwise false lets the
       // double click be treated as not handled.
       if (pl == null || txt == null) return false;
-      using (MeasuredRegionFrm dlg = new MeasuredRegionFrm(((ilUserControl)m_DocCtrl).OperationId))
+      using (MeasuredRegionFrm dlg = new MeasuredRegionFrm(m_DocCtrl.OperationId))
       {
         dlg.MeasuredRegionColor = pl.PenColor.SystemColor;
         dlg.MeasuredRegionDescr = txt.TextString;
