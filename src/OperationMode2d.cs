@@ -1069,9 +1069,9 @@ namespace norriVel
     }
     #endregion [project/measurement selection]
 
-    public override bool EditMeasurement(string msrmntPrms, IActionsList actionsList = null)
+    public override bool EditMeasurement(string msrmntId, IActionsList actionsList = null)
     {
-      return m_PerformMeasurement.EditMsrmnt(msrmntPrms, actionsList);
+      return m_PerformMeasurement.EditMsrmnt(msrmntId, actionsList);
     }
 
     public override void ContinueMeasurement(bool IsPlus, Guid msrmntId)

@@ -62,7 +62,7 @@ namespace exnMsrmnts2d
 
 		private Guid OperationId
 		{
-			get { return ((ilUserControl)Ctrl).OperationId; }
+			get { return Ctrl.OperationId; }
 		}
 
 		/// <summary>The measurement whose figures are being taken (null when none is).</summary>
@@ -575,17 +575,17 @@ namespace exnMsrmnts2d
 
 		#region edit
 		/// <summary>
-		/// Edits a measurement of the sheet in Msrmnt2dFrm; msrmntIdOrTokens is its id, or
+		/// Edits a measurement of the sheet in Msrmnt2dFrm; msrmntId is its id, or
 		/// "MeasurementGid=..;InstanceNo=..". The values of the last instance's data are taken from
 		/// the dialog, the layer gets the measurement's colour and line weight, and the measurement
 		/// is measured from its figures and saved as one action of actionsList (the sheet's list
 		/// when null); the sheet is written.
 		/// False when the measurement is not found or the dialog is cancelled.
 		/// </summary>
-		public bool EditMsrmnt(string msrmntIdOrTokens, IActionsList actionsList)
+		public bool EditMsrmnt(string msrmntId, IActionsList actionsList)
 		{
-			string id = ilLIB.ReadToken("MeasurementGid", msrmntIdOrTokens ?? "", ";");
-			Guid gid = ilLIB.GetGuid(id == "" ? msrmntIdOrTokens : id);
+			string id = ilLIB.ReadToken("MeasurementGid", msrmntId ?? "", ";");
+			Guid gid = ilLIB.GetGuid(id == "" ? msrmntId : id);
 			if (gid == Guid.Empty || InMeasurement || Proj.Msrmnts2d().Select(string.Format("MSRMNTGID = '{0}'", gid)).Length != 1)
 				return false;
 			Msrmnt2d m = MsrmntBase.LoadMeasurement(OperationId, Proj, gid, MsrmntClassType.Measurement2d, Doc, null) as Msrmnt2d;
@@ -593,7 +593,7 @@ namespace exnMsrmnts2d
 			if (m.MSRMNTType > 0)
 				m.MsrmntDocCtrl = Ctrl;
 			m.MsrmntDrngOperations = m_OpMode;
-			int inst = ilLIB.ToInt(ilLIB.ReadToken("InstanceNo", msrmntIdOrTokens ?? "", ";"), 0);
+			int inst = ilLIB.ToInt(ilLIB.ReadToken("InstanceNo", msrmntId ?? "", ";"), 0);
 			if (inst > 0)
 				m.CurInstanceNo = inst;
 			IAction act = ActionsList.CreateAction(typeof(Msrmnt2dEditAction), new MsrmntActionParams { Info = m, ParentActionsList = actionsList ?? Ctrl.m_ActionsList });
