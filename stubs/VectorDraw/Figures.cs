@@ -306,11 +306,11 @@ namespace VectorDraw.Professional.vdFigures
 
 		protected override void DoTransform(Matrix m)
 		{
-			var x = m.Transform(Corner(m_Width, 0)); var y = m.Transform(Corner(0, m_Height));
+			var widthCorner = m.Transform(Corner(m_Width, 0)); var heightCorner = m.Transform(Corner(0, m_Height));
 			m_Ins = m.Transform(m_Ins);
-			m_Width = Math.Sign(m_Width) * m_Ins.Distance2D(x);
-			m_Height = Math.Sign(m_Height) * m_Ins.Distance2D(y) * (m.Mirrors ? -1 : 1);
-			m_Rotation = Math.Atan2(x.y - m_Ins.y, x.x - m_Ins.x) - (m_Width < 0 ? Math.PI : 0);
+			m_Width = Math.Sign(m_Width) * m_Ins.Distance2D(widthCorner);
+			m_Height = Math.Sign(m_Height) * m_Ins.Distance2D(heightCorner) * (m.Mirrors ? -1 : 1);
+			m_Rotation = Math.Atan2(widthCorner.y - m_Ins.y, widthCorner.x - m_Ins.x) - (m_Width < 0 ? Math.PI : 0);
 		}
 
 		public override void Serialize(vdXmlSerializer s)
@@ -781,12 +781,12 @@ namespace VectorDraw.Professional.vdFigures
 
 		protected override void DoTransform(Matrix m)
 		{
-			var x = m.Transform(InsertMatrix.Transform(new gPoint(1, 0)));
-			var y = m.Transform(InsertMatrix.Transform(new gPoint(0, 1)));
+			var unitX = m.Transform(InsertMatrix.Transform(new gPoint(1, 0)));
+			var unitY = m.Transform(InsertMatrix.Transform(new gPoint(0, 1)));
 			m_Ins = m.Transform(m_Ins);
-			m_Rotation = Math.Atan2(x.y - m_Ins.y, x.x - m_Ins.x);
-			m_Xscale = Math.Sign(m_Xscale) * m_Ins.Distance2D(x);
-			m_Yscale = Math.Sign(m_Yscale) * m_Ins.Distance2D(y) * (m.Mirrors ? -1 : 1);
+			m_Rotation = Math.Atan2(unitX.y - m_Ins.y, unitX.x - m_Ins.x);
+			m_Xscale = Math.Sign(m_Xscale) * m_Ins.Distance2D(unitX);
+			m_Yscale = Math.Sign(m_Yscale) * m_Ins.Distance2D(unitY) * (m.Mirrors ? -1 : 1);
 			foreach (var a in m_Attributes) a.Transform(m);
 		}
 
