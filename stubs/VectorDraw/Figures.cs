@@ -57,12 +57,12 @@ namespace VectorDraw.Professional.vdFigures
 			base.Serialize(s);
 			var mode = (int)m_Hatch.FillMode;
 			s.Int("Fill", ref mode);
-			if (mode == 0) return;
+			if (mode == (int)VdConstFill.VdFillModeNone) return;
 			var c = m_Hatch.FillColor;
-			int tr = m_Hatch.Solid2dTransparency;
+			int transparency = m_Hatch.Solid2dTransparency;
 			s.Color("FillColor", ref c);
-			s.Int("Transparency", ref tr);
-			m_Hatch = new vdHatchProperties((VdConstFill)mode) { FillColor = c, Solid2dTransparency = (byte)tr };
+			s.Int("Transparency", ref transparency);
+			m_Hatch = new vdHatchProperties((VdConstFill)mode) { FillColor = c, Solid2dTransparency = (byte)transparency };
 		}
 	}
 
