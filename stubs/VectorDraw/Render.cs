@@ -281,30 +281,26 @@ namespace VectorDraw.Serialize
 
 		public void Layer(string name, ref vdLayer l)
 		{
-			var doc = m_Doc;
-			if (doc == null && m_Reading) return;
-			l = Named(name, l, d => d.Layers, src => src != null ? (vdLayer)src.Clone(doc) : null) ?? (m_Reading && m_El.HasAttribute(name) ? m_Doc.GetLayer(m_El.GetAttribute(name), true) : l);
+			if (m_Doc == null && m_Reading) return;
+			l = Named(name, l, d => d.Layers, src => src != null ? (vdLayer)src.Clone(m_Doc) : null) ?? (m_Reading && m_El.HasAttribute(name) ? m_Doc.GetLayer(m_El.GetAttribute(name), true) : l);
 		}
 
 		public void LineType(string name, ref vdLineType lt)
 		{
-			var doc = m_Doc;
-			if (doc == null && m_Reading) return;
-			lt = Named(name, lt, d => d.LineTypes, src => src != null ? (vdLineType)src.Clone(doc) : null);
+			if (m_Doc == null && m_Reading) return;
+			lt = Named(name, lt, d => d.LineTypes, src => src != null ? (vdLineType)src.Clone(m_Doc) : null);
 		}
 
 		public void Style(string name, ref vdTextstyle st)
 		{
-			var doc = m_Doc;
-			if (doc == null && m_Reading) return;
-			st = Named(name, st, d => d.TextStyles, src => src != null ? (vdTextstyle)src.Clone(doc) : null);
+			if (m_Doc == null && m_Reading) return;
+			st = Named(name, st, d => d.TextStyles, src => src != null ? (vdTextstyle)src.Clone(m_Doc) : null);
 		}
 
 		public void Block(string name, ref vdBlock b)
 		{
-			var doc = m_Doc;
-			if (doc == null && m_Reading) return;
-			b = Named(name, b, d => d.Blocks, src => src == null ? null : CopyBlock(src, doc));
+			if (m_Doc == null && m_Reading) return;
+			b = Named(name, b, d => d.Blocks, src => src == null ? null : CopyBlock(src, m_Doc));
 		}
 
 		static vdBlock CopyBlock(vdBlock src, vdDocument doc)
