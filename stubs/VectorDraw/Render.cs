@@ -369,14 +369,14 @@ namespace VectorDraw.Serialize
 			obj.Serialize(new vdXmlSerializer(el, false, doc, null));
 			foreach (var p in obj.XProperties)
 			{
-				var x = xml.CreateElement("XProp");
-				x.SetAttribute("Name", p.Name);
+				var xprop = xml.CreateElement("XProp");
+				xprop.SetAttribute("Name", p.Name);
 				if (p.Value != null)
 				{
-					x.SetAttribute("Type", p.Value.GetType().FullName);
-					x.SetAttribute("Value", Convert.ToString(p.Value, Inv));
+					xprop.SetAttribute("Type", p.Value.GetType().FullName);
+					xprop.SetAttribute("Value", Convert.ToString(p.Value, Inv));
 				}
-				el.AppendChild(x);
+				el.AppendChild(xprop);
 			}
 			return el;
 		}
@@ -389,12 +389,12 @@ namespace VectorDraw.Serialize
 			if (obj.Document == null) obj.SetUnRegisterDocument(doc);
 			if (register && el.HasAttribute("Handle")) obj.Register(doc, ulong.Parse(el.GetAttribute("Handle"), Inv));
 			obj.Serialize(new vdXmlSerializer(el, true, doc, source));
-			foreach (XmlElement x in el.ChildNodes.OfType<XmlElement>().Where(e => e.Name == "XProp"))
+			foreach (XmlElement xprop in el.ChildNodes.OfType<XmlElement>().Where(e => e.Name == "XProp"))
 			{
-				object v = x.HasAttribute("Value") ? x.GetAttribute("Value") : null;
-				var vt = x.HasAttribute("Type") ? Type.GetType(x.GetAttribute("Type"), false) : null;
+				object v = xprop.HasAttribute("Value") ? xprop.GetAttribute("Value") : null;
+				var vt = xprop.HasAttribute("Type") ? Type.GetType(xprop.GetAttribute("Type"), false) : null;
 				if (v != null && vt != null && vt != typeof(string) && typeof(IConvertible).IsAssignableFrom(vt)) v = Convert.ChangeType(v, vt, Inv);
-				obj.XProperties.Add(x.GetAttribute("Name")).Value = v;
+				obj.XProperties.Add(xprop.GetAttribute("Name")).Value = v;
 			}
 			return obj;
 		}
