@@ -470,7 +470,7 @@ namespace VectorDraw.Serialize
 			foreach (var b in blocks)
 			{
 				var blk = doc.Blocks.FindName(b.GetAttribute("Name"));
-				if (blk == null) doc.Blocks.Add(blk = new vdBlock(doc, b.GetAttribute("Name")));
+				if (blk == null) doc.Blocks.Add(new vdBlock(doc, b.GetAttribute("Name")));
 			}
 			foreach (var b in blocks) Read(b, doc, null, true, doc.Blocks.FindName(b.GetAttribute("Name")));
 			if (root["Model"] != null) new vdXmlSerializer(root["Model"], true, doc, null).Entities(doc.Model.Entities);
