@@ -281,30 +281,26 @@ namespace VectorDraw.Serialize
 
 		public void Layer(string name, ref vdLayer l)
 		{
-			var doc = m_Doc;
-			if (doc == null && m_Reading) return;
-			l = Named(name, l, d => d.Layers, src => src != null ? (vdLayer)src.Clone(doc) : null) ?? (m_Reading && m_El.HasAttribute(name) ? m_Doc.GetLayer(m_El.GetAttribute(name), true) : l);
+			if (m_Doc == null && m_Reading) return;
+			l = Named(name, l, d => d.Layers, src => src != null ? (vdLayer)src.Clone(m_Doc) : null) ?? (m_Reading && m_El.HasAttribute(name) ? m_Doc.GetLayer(m_El.GetAttribute(name), true) : l);
 		}
 
 		public void LineType(string name, ref vdLineType lt)
 		{
-			var doc = m_Doc;
-			if (doc == null && m_Reading) return;
-			lt = Named(name, lt, d => d.LineTypes, src => src != null ? (vdLineType)src.Clone(doc) : null);
+			if (m_Doc == null && m_Reading) return;
+			lt = Named(name, lt, d => d.LineTypes, src => src != null ? (vdLineType)src.Clone(m_Doc) : null);
 		}
 
 		public void Style(string name, ref vdTextstyle st)
 		{
-			var doc = m_Doc;
-			if (doc == null && m_Reading) return;
-			st = Named(name, st, d => d.TextStyles, src => src != null ? (vdTextstyle)src.Clone(doc) : null);
+			if (m_Doc == null && m_Reading) return;
+			st = Named(name, st, d => d.TextStyles, src => src != null ? (vdTextstyle)src.Clone(m_Doc) : null);
 		}
 
 		public void Block(string name, ref vdBlock b)
 		{
-			var doc = m_Doc;
-			if (doc == null && m_Reading) return;
-			b = Named(name, b, d => d.Blocks, src => src == null ? null : CopyBlock(src, doc));
+			if (m_Doc == null && m_Reading) return;
+			b = Named(name, b, d => d.Blocks, src => src == null ? null : CopyBlock(src, m_Doc));
 		}
 
 		static vdBlock CopyBlock(vdBlock src, vdDocument doc)
@@ -373,14 +369,14 @@ namespace VectorDraw.Serialize
 			obj.Serialize(new vdXmlSerializer(el, false, doc, null));
 			foreach (var p in obj.XProperties)
 			{
-				var x = xml.CreateElement("XProp");
-				x.SetAttribute("Name", p.Name);
+				var xprop = xml.CreateElement("XProp");
+				xprop.SetAttribute("Name", p.Name);
 				if (p.Value != null)
 				{
-					x.SetAttribute("Type", p.Value.GetType().FullName);
-					x.SetAttribute("Value", Convert.ToString(p.Value, Inv));
+					xprop.SetAttribute("Type", p.Value.GetType().FullName);
+					xprop.SetAttribute("Value", Convert.ToString(p.Value, Inv));
 				}
-				el.AppendChild(x);
+				el.AppendChild(xprop);
 			}
 			return el;
 		}
@@ -393,12 +389,12 @@ namespace VectorDraw.Serialize
 			if (obj.Document == null) obj.SetUnRegisterDocument(doc);
 			if (register && el.HasAttribute("Handle")) obj.Register(doc, ulong.Parse(el.GetAttribute("Handle"), Inv));
 			obj.Serialize(new vdXmlSerializer(el, true, doc, source));
-			foreach (XmlElement x in el.ChildNodes.OfType<XmlElement>().Where(e => e.Name == "XProp"))
+			foreach (XmlElement xprop in el.ChildNodes.OfType<XmlElement>().Where(e => e.Name == "XProp"))
 			{
-				object v = x.HasAttribute("Value") ? x.GetAttribute("Value") : null;
-				var vt = x.HasAttribute("Type") ? Type.GetType(x.GetAttribute("Type"), false) : null;
+				object v = xprop.HasAttribute("Value") ? xprop.GetAttribute("Value") : null;
+				var vt = xprop.HasAttribute("Type") ? Type.GetType(xprop.GetAttribute("Type"), false) : null;
 				if (v != null && vt != null && vt != typeof(string) && typeof(IConvertible).IsAssignableFrom(vt)) v = Convert.ChangeType(v, vt, Inv);
-				obj.XProperties.Add(x.GetAttribute("Name")).Value = v;
+				obj.XProperties.Add(xprop.GetAttribute("Name")).Value = v;
 			}
 			return obj;
 		}
@@ -474,7 +470,7 @@ namespace VectorDraw.Serialize
 			foreach (var b in blocks)
 			{
 				var blk = doc.Blocks.FindName(b.GetAttribute("Name"));
-				if (blk == null) doc.Blocks.Add(blk = new vdBlock(doc, b.GetAttribute("Name")));
+				if (blk == null) doc.Blocks.Add(new vdBlock(doc, b.GetAttribute("Name")));
 			}
 			foreach (var b in blocks) Read(b, doc, null, true, doc.Blocks.FindName(b.GetAttribute("Name")));
 			if (root["Model"] != null) new vdXmlSerializer(root["Model"], true, doc, null).Entities(doc.Model.Entities);
