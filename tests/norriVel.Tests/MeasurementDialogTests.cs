@@ -24,7 +24,7 @@ namespace norriVel.Tests
 
 		private static Exception m_Failure;
 
-		private static T F<T>(object o, string name)
+		private static T Get<T>(object o, string name)
 		{
 			FieldInfo f = o.GetType().GetField(name, All);
 			return (T)(f != null ? f.GetValue(o) : o.GetType().GetProperty(name, All).GetValue(o));
@@ -73,7 +73,7 @@ namespace norriVel.Tests
 		/// <summary>Types into the dialog's editor as the user does: it takes the focus, then gets the text.</summary>
 		private static void Type(object owner, string editor, string text)
 		{
-			TextEdit te = F<TextEdit>(owner, editor);
+			TextEdit te = Get<TextEdit>(owner, editor);
 			te.Focus();
 			te.Text = text;
 		}
@@ -128,7 +128,7 @@ namespace norriVel.Tests
 
 		private static void WbsClick(WBSTreeCtrl w, int id)
 		{
-			BarItem item = F<BarManager>(w, "bmMain").Items.Cast<BarItem>().Single(i => i.Id == id);
+			BarItem item = Get<BarManager>(w, "bmMain").Items.Cast<BarItem>().Single(i => i.Id == id);
 			Call(w, "bb_ItemClick", w, new ItemClickEventArgs(item));
 		}
 
@@ -143,12 +143,12 @@ namespace norriVel.Tests
 				string shown = null, notes = null;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
-					shown = F<TextEdit>(f, "teDescr").Text + "|" + F<TextEdit>(f, "teCoefNum").Text;
+					shown = Get<TextEdit>(f, "teDescr").Text + "|" + Get<TextEdit>(f, "teCoefNum").Text;
 					Type(f, "teDescr", "Cleaning, final");
 					Type(f, "teCoefNum", "20");
 					Type(f, "meComments", "two people\nfrom 8 to 12");
 					Call(f, "ppceNotes_Closed", null, null);
-					notes = F<PopupContainerEdit>(f, "ppceNotes").Text;
+					notes = Get<PopupContainerEdit>(f, "ppceNotes").Text;
 					Ok(f);
 				});
 				Run(() => WbsClick(w, 7));
@@ -173,12 +173,12 @@ namespace norriVel.Tests
 				string wp = null, firstCheck = null;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
-					wp = F<ButtonEdit>(f, "beWP").Text;
+					wp = Get<ButtonEdit>(f, "beWP").Text;
 					firstCheck = (string)Call(f, "DoChecks");
 					Type(f, "teDescr", "Window cleaning");
 					Type(f, "teUnit", "h");
 					Type(f, "teCoefNum", "4");
-					F<ColorEdit>(f, "ceColor").Color = Color.Teal;
+					Get<ColorEdit>(f, "ceColor").Color = Color.Teal;
 					Type(f, "meComments", "outside too");
 					Ok(f);
 				});
@@ -203,7 +203,7 @@ namespace norriVel.Tests
 				List<string> blocks = null;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
-					ComboBoxEdit cb = F<ComboBoxEdit>(f, "cbImageName");
+					ComboBoxEdit cb = Get<ComboBoxEdit>(f, "cbImageName");
 					blocks = cb.Properties.Items.Cast<object>().Select(o => o.ToString()).ToList();
 					cb.SelectedIndex = blocks.IndexOf("Square");
 					Type(f, "teDescr", "Sockets");
@@ -229,7 +229,7 @@ namespace norriVel.Tests
 				string text = null;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
-					TextBox box = TestApp.Find<TextBox>(F<TextEdit>(f, "teMarkBlockSizeNum"));
+					TextBox box = TestApp.Find<TextBox>(Get<TextEdit>(f, "teMarkBlockSizeNum"));
 					box.Focus();
 					box.SelectAll();
 					foreach (char c in "-0.4")
@@ -307,12 +307,12 @@ namespace norriVel.Tests
 				bool recalc = false;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
-					MeasurementInstanceCtrl ic = F<MeasurementInstanceCtrl>(f, "ctrlMsrmntInstance");
+					MeasurementInstanceCtrl ic = Get<MeasurementInstanceCtrl>(f, "ctrlMsrmntInstance");
 					Assert.Equal(3, f.MeasurementCurrentInstanceNo);
 					Type(ic, "teDescr", "Beam 2");
 					Type(ic, "teWidthNum", "0.4");
-					LineTypeCtrl lt = F<LineTypeCtrl>(f, "m_LineTypeCtrl");
-					F<RadioGroup>(lt, "rgLineMode").EditValue = LineMode.UserDefinedVariable;
+					LineTypeCtrl lt = Get<LineTypeCtrl>(f, "m_LineTypeCtrl");
+					Get<RadioGroup>(lt, "rgLineMode").EditValue = LineMode.UserDefinedVariable;
 					Type(lt, "teLineWidthNum", "0.1");
 					Call(f, "ppceLineType_CloseUp", null, null);
 					Ok(f);
@@ -338,7 +338,7 @@ namespace norriVel.Tests
 				OperationModeBase om = OpenSheet(app);
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
-					F<ComboBoxEdit>(F<LineTypeCtrl>(f, "m_LineTypeCtrl"), "cbLineWeight").SelectedIndex = Array.IndexOf(MsrmntLines.LineWeights, 100);
+					Get<ComboBoxEdit>(Get<LineTypeCtrl>(f, "m_LineTypeCtrl"), "cbLineWeight").SelectedIndex = Array.IndexOf(MsrmntLines.LineWeights, 100);
 					Call(f, "ppceLineType_CloseUp", null, null);
 					Ok(f);
 				});
@@ -384,7 +384,7 @@ namespace norriVel.Tests
 				string shown = null;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
-					shown = F<ComboBoxEdit>(f, "cbImageName").Text;
+					shown = Get<ComboBoxEdit>(f, "cbImageName").Text;
 					f.DialogResult = DialogResult.Cancel;
 				});
 				Run(() => om.EditMeasurement(ModelTests.Id(7, 1).ToString()));   // Doors D1, marked with circles
@@ -401,8 +401,8 @@ namespace norriVel.Tests
 				object editorOnH = null, editorOnT = null;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
-					var gv = F<DevExpress.XtraGrid.Views.Grid.GridView>(f, "xgvMeasurementParams");
-					var value = F<DevExpress.XtraGrid.Columns.GridColumn>(f, "gcValue");
+					var gv = Get<DevExpress.XtraGrid.Views.Grid.GridView>(f, "xgvMeasurementParams");
+					var value = Get<DevExpress.XtraGrid.Columns.GridColumn>(f, "gcValue");
 					gv.FocusedRowHandle = 1;
 					editorOnT = value.ColumnEdit;
 					gv.SetRowCellValue(1, value, 0.3);
@@ -432,7 +432,7 @@ namespace norriVel.Tests
 				double measured = 0;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
-					F<DevExpress.XtraGrid.Views.Grid.GridView>(f, "xgvMeasurementParams").FocusedRowHandle = 0;
+					Get<DevExpress.XtraGrid.Views.Grid.GridView>(f, "xgvMeasurementParams").FocusedRowHandle = 0;
 					MeasureInDrawing(f, x => { measured = x.ParamValue; x.DialogResult = DialogResult.Cancel; });
 				});
 				Run(() => om.AddMeasurement(3, ModelTests.Id(6, 1), Guid.Empty));   // Wall with openings: H is measured in the drawing
@@ -450,7 +450,7 @@ namespace norriVel.Tests
 				string shown = null;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
-					shown = F<int>(f, "CountType") + "|" + F<TextEdit>(f, "teBlockValNum").Text;
+					shown = Get<int>(f, "CountType") + "|" + Get<TextEdit>(f, "teBlockValNum").Text;
 					f.DialogResult = DialogResult.Cancel;
 				});
 				Run(() => om.EditMeasurement(ModelTests.Id(7, 3).ToString()));
@@ -469,7 +469,7 @@ namespace norriVel.Tests
 				string shown = null;
 				Action<exnMediatorLib.WBSSelectFrm, int> choose = (s, wp) =>
 				{
-					TreeView tv = F<TreeView>(s, "m_Tree");
+					TreeView tv = Get<TreeView>(s, "m_Tree");
 					tv.SelectedNode = tv.Nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(n.Nodes.Cast<TreeNode>())).Single(n => n.Tag.Equals(ModelTests.Id(2, wp)));
 					s.AcceptButton.PerformClick();
 				};
@@ -478,7 +478,7 @@ namespace norriVel.Tests
 					// The button is licence-gated: its handler is called. Without the multiple-WPs licence the choice replaces the work item.
 					OnDialog<exnMediatorLib.WBSSelectFrm>(s => choose(s, 6));
 					Call(f, "beWP_ButtonClick", null, null);
-					shown = F<ButtonEdit>(f, "beWP").Text;
+					shown = Get<ButtonEdit>(f, "beWP").Text;
 					Ok(f);
 				});
 				Run(() => WbsClick(w, 7));
