@@ -210,7 +210,7 @@ namespace norriVel.Tests
 					Ok(f);
 				});
 				Draw(new VectorDraw.Geometry.gPoint(1, 1), new VectorDraw.Geometry.gPoint(2, 1), "");
-				Run(() => om.AddMeasurement(1, Guid.Empty, Guid.Empty));
+				Run(() => om.AddMeasurement((int)eMsrmntBase.Count, Guid.Empty, Guid.Empty));
 				Assert.Equal(new[] { "Circle", "Cross", "Square", "Triangle" }, blocks);
 				DataRow r = Msrmnts2dIntfc.Msrmnts2d(app.Proj).Select("MSRMNTDescr = 'Sockets'").Single();
 				Assert.Equal(2.0, Convert.ToDouble(r["MSRMNTValue"]));
@@ -240,7 +240,7 @@ namespace norriVel.Tests
 					text = box.Text;
 					f.DialogResult = DialogResult.Cancel;
 				});
-				Run(() => om.AddMeasurement(1, Guid.Empty, Guid.Empty));
+				Run(() => om.AddMeasurement((int)eMsrmntBase.Count, Guid.Empty, Guid.Empty));
 				Assert.Equal("0.4", text);
 			}
 		}
@@ -435,7 +435,7 @@ namespace norriVel.Tests
 					Get<DevExpress.XtraGrid.Views.Grid.GridView>(f, "xgvMeasurementParams").FocusedRowHandle = 0;
 					MeasureInDrawing(f, x => { measured = x.ParamValue; x.DialogResult = DialogResult.Cancel; });
 				});
-				Run(() => om.AddMeasurement(3, ModelTests.Id(6, 1), Guid.Empty));   // Wall with openings: H is measured in the drawing
+				Run(() => om.AddMeasurement((int)eMsrmntBase.Area, ModelTests.Id(6, 1), Guid.Empty));   // Wall with openings: H is measured in the drawing
 				Assert.Equal(3.0, measured);
 			}
 		}

@@ -45,7 +45,7 @@ namespace norriVel.Tests
 		/// <summary>A new measurement of the given type with one instance (number 1) of the given job type and data.</summary>
 		private static Msrmnt2d MeasurementWithInstance(ProjectDomain proj, int type, int jobType, string data)
 		{
-			Msrmnt2d m = (Msrmnt2d)MsrmntBase.AddMeasurement(proj.OperationId, proj, Guid.Empty, type == 0 ? Guid.Empty : Id(5, 1),
+			Msrmnt2d m = (Msrmnt2d)MsrmntBase.AddMeasurement(proj.OperationId, proj, Guid.Empty, type == (int)eMsrmntBase.Project ? Guid.Empty : Id(5, 1),
 				MsrmntClassType.Measurement2d, "B003", null, null);
 			m.MSRMNTType = type;
 			DataRow r = m.MeasurementInstanceRow(1, true);
