@@ -115,7 +115,7 @@ namespace norriVel
     {
       get
       {
-        return DrngMsrmnt && (Msrmnt.MSRMNTType == 3 || Msrmnt.MSRMNTType == 4);
+        return DrngMsrmnt && (Msrmnt.MSRMNTType == (int)eMsrmntBase.Area || Msrmnt.MSRMNTType == (int)eMsrmntBase.Volume);
       }
     }
     private double InitialMeasurementsCoef { get; set; }
@@ -253,7 +253,7 @@ namespace norriVel
     {
       get
       {
-        return Msrmnt.MSRMNTType == 3 ? (int)rgAreaDirection.EditValue : (int)rgVolumeDirection.EditValue;
+        return Msrmnt.MSRMNTType == (int)eMsrmntBase.Area ? (int)rgAreaDirection.EditValue : (int)rgVolumeDirection.EditValue;
       }
     }
 
@@ -267,10 +267,10 @@ namespace norriVel
         int nJobType = 0;
         switch (Msrmnt.MSRMNTType)
         {
-          case 1:
+          case (int)eMsrmntBase.Count:
             nJobType = CountType;
             break;
-          case 2:
+          case (int)eMsrmntBase.Length:
             nJobType = (int)rgLinear.EditValue;
             // Linear job types: 1 with extra length gives 4, 1 with manual length gives 5, 2 with
             // manual gives 6, and 4 gives 7. Method 5 gives 8..11 from CountType, for example
@@ -288,10 +288,10 @@ namespace norriVel
             else if (nJobType == 5)
               nJobType = CountType + 8 - 1;
             break;
-          case 3:
-          case 4:
+          case (int)eMsrmntBase.Area:
+          case (int)eMsrmntBase.Volume:
             int nType;
-            if (Msrmnt.MSRMNTType == 3)
+            if (Msrmnt.MSRMNTType == (int)eMsrmntBase.Area)
               nType = AreaVolumeDirection != 3 ? (int)rgAreaMeasurementType.EditValue : CountType;
             else
               nType = AreaVolumeDirection != 3 ? (int)rgVolumeMeasurementType.EditValue : CountType;
@@ -315,11 +315,11 @@ namespace norriVel
     {
       get
       {
-        if (MeasurementType == 1)
+        if (MeasurementType == (int)eMsrmntBase.Count)
           return "";
 
         String strData = "";
-        if (MeasurementType == 2)
+        if (MeasurementType == (int)eMsrmntBase.Length)
         {
           if (MIJobType == 4)
             strData = string.Format("{0}=?", "ExtraLen");
@@ -330,7 +330,7 @@ namespace norriVel
         {
           String strHeight = String.Format("{0}={1}", "Height", GetVal(m_Msrmnt2DInputParams.Height2d, "?"));
           String strBaseOffset = String.Format("{0}={1}", "BaseOffset", GetVal(m_Msrmnt2DInputParams.BaseOffset2d, ""));
-          if (MeasurementType == 3)
+          if (MeasurementType == (int)eMsrmntBase.Area)
           {
             if (AreaVolumeDirection == 1)
               strData = String.Format("{0}={1};{2}", "Slope", ilLIB.Num2Calc(m_Msrmnt2DInputParams.SlopeAngle2d), strBaseOffset);
@@ -339,7 +339,7 @@ namespace norriVel
             else if (AreaVolumeDirection == 3)
               strData = string.Format("{0}={1}", "Area", GetVal(m_Msrmnt2DInputParams.BlockVal2d, "?"));
           }
-          else if (MeasurementType == 4)
+          else if (MeasurementType == (int)eMsrmntBase.Volume)
           {
             if (AreaVolumeDirection == 1)
               strData = string.Format("{0};{1}", strHeight, strBaseOffset);
@@ -582,7 +582,7 @@ namespace norriVel
       }
 
       cbAnalysisInTriangles.Checked = false;
-      if (Msrmnt.MSRMNTType == 1)
+      if (Msrmnt.MSRMNTType == (int)eMsrmntBase.Count)
         teUnit.Text = ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("Items");
       else if (DrngMsrmnt)
         teUnit.Text = UnitsLIB.StandardUnit(exnLib.exnServices.ExnAppServices.Lib.UnitAliases, exnLib.exnServices.ExnAppServices.Lib.BaseToDisplayUnit, (int)vdDocumentExt.UnitType(Doc, Msrmnt.Proj), vdDocumentExt.DrngUnit(Doc, Msrmnt.Proj), Msrmnt.MSRMNTType);
@@ -667,13 +667,13 @@ namespace norriVel
       if (DrngMsrmnt)
       {
         int nJobType = Msrmnt.MIJobType(m_MsrmntNextInstncId - 1);
-        m_Msrmnt2DInputParams.BlockVal2d = ReadValue(Msrmnt.MSRMNTType == 2 ? "Length" : Msrmnt.MSRMNTType == 3 ? "Area" : "Volume");
+        m_Msrmnt2DInputParams.BlockVal2d = ReadValue(Msrmnt.MSRMNTType == (int)eMsrmntBase.Length ? "Length" : Msrmnt.MSRMNTType == (int)eMsrmntBase.Area ? "Area" : "Volume");
         switch (Msrmnt.MSRMNTType)
         {
-          case 1:
+          case (int)eMsrmntBase.Count:
             CountType = nJobType;
             break;
-          case 2:
+          case (int)eMsrmntBase.Length:
             // Reverses the mapping in MIJobType. Job types 4 and 5 both come from method 1, and
             // 8..11 all mean method 5 with count types 1..4.
             if (nJobType == 4 || nJobType == 5)
@@ -692,10 +692,10 @@ namespace norriVel
             cbExtraLength.Checked = nJobType == 4;
             cbManualLength.Checked = nJobType == 5 || nJobType == 6;
             break;
-          case 3:
-          case 4:
+          case (int)eMsrmntBase.Area:
+          case (int)eMsrmntBase.Volume:
             m_Msrmnt2DInputParams.BaseOffset2d = ReadValue("BaseOffset");
-            if (Msrmnt.MSRMNTType == 3)
+            if (Msrmnt.MSRMNTType == (int)eMsrmntBase.Area)
             {
               m_Msrmnt2DInputParams.Height2d = ReadValue("Height");
               m_Msrmnt2DInputParams.SlopeAngle2d = ilLIB.ReadToken("Slope", Msrmnt.MIData(m_MsrmntNextInstncId - 1), ";");
@@ -714,7 +714,7 @@ namespace norriVel
                 {
                   if (i == 2)
                     CountType = j + 1;
-                  if (Msrmnt.MSRMNTType == 3)
+                  if (Msrmnt.MSRMNTType == (int)eMsrmntBase.Area)
                   {
                     rgAreaDirection.EditValue = i + 1;
                     if ((int)rgAreaDirection.EditValue == 3)
@@ -894,17 +894,17 @@ namespace norriVel
       // value label is renamed.
       switch (Msrmnt.MSRMNTType)
       {
-        case 2:
+        case (int)eMsrmntBase.Length:
           pnlCount.Parent = xtpMsrmntType2;
           pnlCount.Location = cbExtraLength.Location;
           lblBlockVal.Text = ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("CommonLength");
           break;
-        case 3:
+        case (int)eMsrmntBase.Area:
           pnlCount.Parent = xtpMsrmntType3;
           pnlCount.Location = lblAreaMeasurementType.Location;
           lblBlockVal.Text = ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("CommonArea");
           break;
-        case 4:
+        case (int)eMsrmntBase.Volume:
           pnlCount.Parent = xtpMsrmntType4;
           pnlCount.Location = lblVolumeMeasurementType.Location;
           lblBlockVal.Text = ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("CommonVolume");
@@ -1033,19 +1033,19 @@ namespace norriVel
           // Job types 7 and 10 are the count-based types that need a common area or volume.
           bool bIs3dSectionType = MIJobType == 7 || MIJobType == 10;
 
-          if (Msrmnt.MSRMNTType == 3 & bIs3dSectionType)
+          if (Msrmnt.MSRMNTType == (int)eMsrmntBase.Area & bIs3dSectionType)
           {
             if (m_Msrmnt2DInputParams.BlockVal2d <= 0)
               return ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("NoCommonAreaDefined");
           }
 
-          if (Msrmnt.MSRMNTType == 3)
+          if (Msrmnt.MSRMNTType == (int)eMsrmntBase.Area)
           {
             if (m_Msrmnt2DInputParams.Height2d <= 0)
               if (MIJobType == 12)
                 return ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("NoHeightDefined");
           }
-          else if (Msrmnt.MSRMNTType == 4)
+          else if (Msrmnt.MSRMNTType == (int)eMsrmntBase.Volume)
           {
             if (bIs3dSectionType && m_Msrmnt2DInputParams.BlockVal2d <= 0)
               return ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("NoCommonVolumeDefined");
@@ -1180,7 +1180,7 @@ namespace norriVel
       // Count type 3 enables the value editor, but it is shown only for linear, area and volume.
       // The Get area button stays hidden.
       bool countBlocks = CountType == 3;
-      bool showBlockVal = Msrmnt.MSRMNTType == 2 || Msrmnt.MSRMNTType == 3 || Msrmnt.MSRMNTType == 4;
+      bool showBlockVal = Msrmnt.MSRMNTType == (int)eMsrmntBase.Length || Msrmnt.MSRMNTType == (int)eMsrmntBase.Area || Msrmnt.MSRMNTType == (int)eMsrmntBase.Volume;
 
       lblBlockVal.Enabled = countBlocks | showBlockVal;
       teBlockValNum.Enabled = countBlocks | showBlockVal;
@@ -1203,7 +1203,7 @@ namespace norriVel
     /// </summary>
     private void SetArea()
     {
-      if (Msrmnt.MSRMNTType != 3)
+      if (Msrmnt.MSRMNTType != (int)eMsrmntBase.Area)
         return;
 
       var direction = rgAreaDirection.EditValue;
@@ -1246,7 +1246,7 @@ namespace norriVel
     /// </summary>
     private void SetVolume()
     {
-      if (Msrmnt.MSRMNTType != 4)
+      if (Msrmnt.MSRMNTType != (int)eMsrmntBase.Volume)
         return;
       var direction = rgVolumeDirection.EditValue;
       if (direction == null)
@@ -1279,7 +1279,7 @@ namespace norriVel
     /// </summary>
     private void SetLength()
     {
-      if (Msrmnt.MSRMNTType != 2)
+      if (Msrmnt.MSRMNTType != (int)eMsrmntBase.Length)
         return;
       if (rgLinear.EditValue == null)
         return;

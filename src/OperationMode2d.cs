@@ -516,8 +516,8 @@ namespace norriVel
       m_FigureOnMouseInPopup = null; // reset current item, which has been stored only for purposes of the menu
       // Layer commands use the figure found by GetPopupFigure, which may differ from
       // m_FigureOnMouse, the figure the other commands act on.
-      vdFigure layerFig = AlcMultiline.GetMainFig(m_FigureOnMouseInPopup2);
-      m_FigureOnMouseInPopup2 = null;
+      vdFigure layerFig = AlcMultiline.GetMainFig(m_LayerFigureInPopup);
+      m_LayerFigureInPopup = null;
       if (e.Item == m_DocCtrl.bbiEditNote) EditNote(fig as vdMText);
       else if (e.Item == m_DocCtrl.bbiEditMeasurement) EditMeasurement(fig);
       else if (e.Item == m_DocCtrl.bbiAddNodeToPolyline) AddDeleteNode(fig as vdPolyline, true);
@@ -551,8 +551,8 @@ namespace norriVel
       // This stays null unless a figure was under the mouse while not recording, so figure
       // commands get null otherwise.
       m_FigureOnMouseInPopup = null;
-      m_FigureOnMouseInPopup2 = GetPopupFigure();
-      m_DocCtrl.bbiFigLayerNonVis.Enabled = m_FigureOnMouseInPopup2 != null;
+      m_LayerFigureInPopup = GetPopupFigure();
+      m_DocCtrl.bbiFigLayerNonVis.Enabled = m_LayerFigureInPopup != null;
       m_DocCtrl.bbiFigLayerVisOnly.Enabled = m_DocCtrl.bbiFigLayerNonVis.Enabled;
       m_DocCtrl.bbiHyperlink.Visibility = BarItemVisibility.Never;
       m_DocCtrl.bbiShowAllLayers.Enabled = true;

@@ -35,7 +35,7 @@ namespace exnMsrmntsBaseUI
 		/// <summary>The figure under the mouse at the last press (null while a command waits).</summary>
 		protected vdFigure m_FigureOnMouse;
 		protected vdFigure m_FigureOnMouseInPopup;
-		protected vdFigure m_FigureOnMouseInPopup2;
+		protected vdFigure m_LayerFigureInPopup;
 		/// <summary>The undo action of the figure being modified (made before, consumed after the change).</summary>
 		protected IAction m_ActionItem;
 		/// <summary>While true, clicking a measurement's figure shows its description on the prompt line.</summary>
