@@ -217,18 +217,16 @@ namespace norriVel
             foreach (DataRow row in treeViewWPsTable.Rows)
                 if (exnLibUtils.IsWIRow(row["ObjType"].ToString()))
                 {
-                    string sSQL = row["WPGID"].ToString();
-
                     // The WPGID is put straight into the filter text, so a quote character inside
                     // an id would break the expression. The same holds for every Select in this
                     // loop.
-                    DataRow[] MSRMNTWPCurRows = treeViewWPsTable.Select(string.Format("(ObjParentGID = '{0}')", sSQL));
+                    DataRow[] MSRMNTWPCurRows = treeViewWPsTable.Select(string.Format("(ObjParentGID = '{0}')", row["WPGID"].ToString()));
 
                     foreach (DataRow MSRMNTWPCurRow in MSRMNTWPCurRows)
                     {
-                        sSQL = string.Format("(WPGID = '{0}') and (MSRMNTGID = '{1}')",
-                                             row["WPGID"].ToString(),
-                                             MSRMNTWPCurRow["MSRMNTGID"].ToString());
+                        string sSQL = string.Format("(WPGID = '{0}') and (MSRMNTGID = '{1}')",
+                                                    row["WPGID"].ToString(),
+                                                    MSRMNTWPCurRow["MSRMNTGID"].ToString());
                         DataRow[] WPMSRowsFunc = m_MsrmntWPs.Select(sSQL);
 
                         // Formula, params, value and comments are filled only when exactly one
