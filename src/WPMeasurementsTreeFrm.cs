@@ -465,9 +465,8 @@ namespace norriVel
                 ExportNodes E2XLS = new ExportNodes(this, xls, TLCols, What2Export);
                 tlWPs.NodesIterator.DoOperation(E2XLS);
 
-                float colWidth = 1.1f;
                 for (int i = 1; i <= TLCols.Length; i++)
-                    xls.AutofitCol(i, false, colWidth);
+                    xls.AutofitCol(i, false, 1.1f);
 
                 xls.Save(csXLSFilename);
             }
