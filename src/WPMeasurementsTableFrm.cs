@@ -81,7 +81,7 @@ namespace norriVel
                         WPFunc = dd.Field<string>("Func")
                     }
                     ) on mm.Field<Guid>("MSRMNTGID") equals wp.MSRMNTGID into gj1
-                    from dd in gj1.DefaultIfEmpty()
+                    from wp in gj1.DefaultIfEmpty()
                     select new
                     {
                         MSRMNTGID = mm.Field<Guid>("MSRMNTGID"),
@@ -96,13 +96,13 @@ namespace norriVel
                         MSRMNTValue = ILVSLib.ilLIB.IsNull(mm.Field<double?>("MSRMNTValue")) ? 0 : Convert.ToDouble(mm["MSRMNTValue"].ToString()),
                         MSRMNTExpr = mm.Field<string>("MSRMNTExpr"),
                         MSRMNTLabel = mm.Field<string>("MSRMNTLabel"),
-                        WPDescr = dd == null ? "" : dd.WPDescr,
-                        WPId = dd == null ? "" : dd.WPId,
-                        WPCode = dd == null ? "" : dd.WPCode,
-                        WPValue = dd == null ? 0 : dd.WPValue,
-                        WPPrice = dd == null ? 0 : dd.WPPrice,
-                        WPCost = dd == null ? 0 : dd.WPPrice * dd.WPValue,
-                        WPFunc = dd == null ? "" : dd.WPFunc
+                        WPDescr = wp == null ? "" : wp.WPDescr,
+                        WPId = wp == null ? "" : wp.WPId,
+                        WPCode = wp == null ? "" : wp.WPCode,
+                        WPValue = wp == null ? 0 : wp.WPValue,
+                        WPPrice = wp == null ? 0 : wp.WPPrice,
+                        WPCost = wp == null ? 0 : wp.WPPrice * wp.WPValue,
+                        WPFunc = wp == null ? "" : wp.WPFunc
 
                     };
 
