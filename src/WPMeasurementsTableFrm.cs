@@ -215,11 +215,11 @@ namespace norriVel
                 {
                     // ListSourceRowIndex indexes the DataTable set by Init; this holds only while
                     // the data source stays that table and is not rebuilt in another order.
-                    var drvr = (xgMeasurements.DataSource as DataTable).Rows[e.ListSourceRowIndex];
+                    var drMsrmnt = (xgMeasurements.DataSource as DataTable).Rows[e.ListSourceRowIndex];
                     // Drawings are matched by SheetGID against the measurement's MSRMNTDRNGGID. A
                     // title is shown only when exactly one drawing matches; none or several leave
                     // the cell empty.
-                    var drs = Drawings.Select(string.Format("SheetGID = '{0}'", drvr["MSRMNTDRNGGID"].ToString()));
+                    var drs = Drawings.Select(string.Format("SheetGID = '{0}'", drMsrmnt["MSRMNTDRNGGID"].ToString()));
                     if (drs.Length == 1) e.Value = drs[0]["DRNGTitle"].ToString();
                 }
             }
