@@ -70,7 +70,7 @@ namespace norriVel
 
             // The measurement assignments are loaded once, when the form is built. PrepareTable
             // reads this snapshot, so changes made later are not shown until the form is reopened.
-            m_MsrmntWPs = Proj.MdtrExec(ProjMdtrActions.GetMsrmntWPs, null as object) as DataTable;
+            m_MsrmntWPs = Proj.MdtrExec(ProjMdtrActions.GetMsrmntWPs, null) as DataTable;
         }
 
         public override void SetControlsLayoutVersion()
