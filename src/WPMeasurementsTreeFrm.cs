@@ -70,7 +70,7 @@ namespace norriVel
 
             // The measurement assignments are loaded once, when the form is built. PrepareTable
             // reads this snapshot, so changes made later are not shown until the form is reopened.
-            m_MsrmntWPs = Proj.MdtrExec(ProjMdtrActions.GetMsrmntWPs, null as object) as DataTable;
+            m_MsrmntWPs = Proj.MdtrExec(ProjMdtrActions.GetMsrmntWPs, null) as DataTable;
         }
 
         public override void SetControlsLayoutVersion()
@@ -217,18 +217,16 @@ namespace norriVel
             foreach (DataRow row in treeViewWPsTable.Rows)
                 if (exnLibUtils.IsWIRow(row["ObjType"].ToString()))
                 {
-                    string sSQL = row["WPGID"].ToString();
-
                     // The WPGID is put straight into the filter text, so a quote character inside
                     // an id would break the expression. The same holds for every Select in this
                     // loop.
-                    DataRow[] MSRMNTWPCurRows = treeViewWPsTable.Select(string.Format("(ObjParentGID = '{0}')", sSQL));
+                    DataRow[] MSRMNTWPCurRows = treeViewWPsTable.Select(string.Format("(ObjParentGID = '{0}')", row["WPGID"].ToString()));
 
                     foreach (DataRow MSRMNTWPCurRow in MSRMNTWPCurRows)
                     {
-                        sSQL = string.Format("(WPGID = '{0}') and (MSRMNTGID = '{1}')",
-                                             row["WPGID"].ToString(),
-                                             MSRMNTWPCurRow["MSRMNTGID"].ToString());
+                        string sSQL = string.Format("(WPGID = '{0}') and (MSRMNTGID = '{1}')",
+                                                    row["WPGID"].ToString(),
+                                                    MSRMNTWPCurRow["MSRMNTGID"].ToString());
                         DataRow[] WPMSRowsFunc = m_MsrmntWPs.Select(sSQL);
 
                         // Formula, params, value and comments are filled only when exactly one
@@ -467,9 +465,8 @@ namespace norriVel
                 ExportNodes E2XLS = new ExportNodes(this, xls, TLCols, What2Export);
                 tlWPs.NodesIterator.DoOperation(E2XLS);
 
-                float colWidth = 1.1f;
                 for (int i = 1; i <= TLCols.Length; i++)
-                    xls.AutofitCol(i, false, colWidth);
+                    xls.AutofitCol(i, false, 1.1f);
 
                 xls.Save(csXLSFilename);
             }
