@@ -646,13 +646,13 @@ namespace DevExpress.XtraTreeList
 			while (lists.Count > 0)
 			{
 				List<TreeListNode> list = lists.Pop();
-				MergeSort(list, cmp);
+				InsertionSort(list, cmp);
 				foreach (TreeListNode n in list)
 					lists.Push(n.m_Children);
 			}
 		}
 
-		private static void MergeSort(List<TreeListNode> list, Comparison<TreeListNode> cmp)
+		private static void InsertionSort(List<TreeListNode> list, Comparison<TreeListNode> cmp)
 		{
 			// a stable sort, so equal values keep the order of the data
 			for (int i = 1; i < list.Count; i++)
