@@ -252,8 +252,8 @@ namespace DevExpress.XtraBars
 			t.Enabled = m_Enabled;
 			t.Available = m_Visibility != BarItemVisibility.Never;
 			t.Image = ImageOptions.Image ?? ImageCollection.GetImage(Manager?.Images, ImageOptions.ImageIndex);
-			bool text = inMenu || t.Image == null || m_PaintStyle == BarItemPaintStyle.Caption || m_PaintStyle == BarItemPaintStyle.CaptionGlyph;
-			t.DisplayStyle = t.Image == null ? ToolStripItemDisplayStyle.Text : text ? ToolStripItemDisplayStyle.ImageAndText : ToolStripItemDisplayStyle.Image;
+			bool showText = inMenu || t.Image == null || m_PaintStyle == BarItemPaintStyle.Caption || m_PaintStyle == BarItemPaintStyle.CaptionGlyph;
+			t.DisplayStyle = t.Image == null ? ToolStripItemDisplayStyle.Text : showText ? ToolStripItemDisplayStyle.ImageAndText : ToolStripItemDisplayStyle.Image;
 		}
 	}
 
