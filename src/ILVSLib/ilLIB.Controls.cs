@@ -234,7 +234,7 @@ namespace ILVSLib
 						xls.SetCellValue(row, 1, be.Caption);
 						xls.SetCellFormat(row, 1, headFmt);
 						object v = LookupText(be.Edit, be.EditValue);
-						xls.SetCellValue(row++, 2, v is Color ? (object)((Color)v).Name : v);
+						xls.SetCellValue(row++, 2, v is Color ? ((Color)v).Name : v);
 					}
 				}
 				row++;
