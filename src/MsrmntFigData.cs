@@ -101,9 +101,9 @@ namespace norriVel
       UpdatePolycross();
     }
     void gvNodes_FocusedRowChanged(object sender, DevExpress.XtraGrid.Views.Base.FocusedRowChangedEventArgs e) {
-      // DevExpress reports Int32.MinValue when no row is focused, and there is no NodeNo to read
+      // The grid reports InvalidRowHandle when no row is focused, and there is no NodeNo to read
       // then.
-      if(e.FocusedRowHandle != Int32.MinValue) {
+      if(e.FocusedRowHandle != DevExpress.XtraGrid.GridControl.InvalidRowHandle) {
         m_CurrentNode = (int)gvNodes.GetRowCellValue(e.FocusedRowHandle, gcNodeNo);
         UpdatePolycross();
       }

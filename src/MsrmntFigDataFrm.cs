@@ -75,8 +75,8 @@ namespace norriVel
 
 		void gvFigures_FocusedRowChanged(object sender, DevExpress.XtraGrid.Views.Base.FocusedRowChangedEventArgs e)
 		{
-			// Int32.MinValue is the grid's invalid row handle, which has no figure to highlight.
-			if (e.FocusedRowHandle == Int32.MinValue)
+			// The grid's invalid row handle has no figure to highlight.
+			if (e.FocusedRowHandle == DevExpress.XtraGrid.GridControl.InvalidRowHandle)
 				return;//#DIA#
 
 			vdFigure fig = (vdFigure)gvFigures.GetRowCellValue(e.FocusedRowHandle, gcFig);

@@ -108,7 +108,7 @@ namespace norriVel
 
 		void gvLineSegments_FocusedRowChanged(object sender, DevExpress.XtraGrid.Views.Base.FocusedRowChangedEventArgs e)
 		{
-			if (e.FocusedRowHandle == Int32.MinValue)
+			if (e.FocusedRowHandle == DevExpress.XtraGrid.GridControl.InvalidRowHandle)
 				return;//#DIA#
 
 			m_CurrentSegment = (int)gvLineSegments.GetRowCellValue(e.FocusedRowHandle, gcSegmentNo);
