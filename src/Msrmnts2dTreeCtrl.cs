@@ -835,7 +835,7 @@ namespace norriVel
 			if (data == null) return;
 			var msrmntId = Extensions.StringExtensions.ReadToken(data.ToString(), "MSRMNTGID", ";");
 			var sheetId = Extensions.StringExtensions.ReadToken(data.ToString(), "SheetGID", ";");
-			var set2Vis = Extensions.StringExtensions.ReadToken(data.ToString(), "IsVisible", ";") == "1" ? true : false;
+			var set2Vis = Extensions.StringExtensions.ReadToken(data.ToString(), "IsVisible", ";") == "1";
 			// A measurement id takes priority. Without one, the visibility value is applied to
 			// every direct child of the sheet node inside a single update. Only the token "1"
 			// means visible; any other value means hidden.
