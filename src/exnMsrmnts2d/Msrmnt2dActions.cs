@@ -125,7 +125,7 @@ namespace exnMsrmnts2d
 					if (m_Layer == null)
 					{
 						if (m_Doc.ActiveLayer == l)
-							m_Doc.ActiveLayer = m_Doc.Layers.FindName("0");
+							m_Doc.ActiveLayer = m_Doc.Layer0();
 						m_Doc.Layers.Remove(l);
 					}
 				}

@@ -238,7 +238,7 @@ namespace exnMsrmnts2d
 				{
 					foreach (vdFigure f in layer.GetReferenceObjects())
 						f.Deleted = true;
-					Doc.ActiveLayer = Doc.Layers.FindName("0");
+					Doc.ActiveLayer = Doc.Layer0();
 					Doc.Layers.Remove(layer);
 				}
 				Ctrl.DocDraw(false);

@@ -89,7 +89,7 @@ namespace DevExpress.XtraEditors
 
 		protected TextEdit(RepositoryItem properties) : base(properties)
 		{
-			// the box as a key finds it: a change that EditValueChanging refuses leaves it so, caret and selection too
+			// The text, caret and selection before each key, so that a change EditValueChanging refuses leaves them as they were.
 			TextBox box = m_Inner as TextBox;
 			string before = null;
 			int start = 0, length = 0;
