@@ -277,6 +277,7 @@ namespace exnMsrmnts2d
 			m.Calculate(true, true, true, true, act);
 			Ctrl.SaveDoc();
 			Ctrl.DocDraw(false);
+			Ctrl.SetButtons();
 		}
 
 		private void TakeFigures(Msrmnt2d m, vdLayer layer, MsrmntFigKind kind, int method, List<vdFigure> added)

@@ -89,7 +89,8 @@ namespace DevExpress.XtraEditors
 
 		protected TextEdit(RepositoryItem properties) : base(properties)
 		{
-			// The text, caret and selection before each key, so that a change EditValueChanging refuses leaves them as they were.
+			// The text, caret and selection before each key, so that a change EditValueChanging refuses (the text put back
+			// after the typed one) leaves them as they were; a typed text equal to the old one stays as typed.
 			TextBox box = m_Inner as TextBox;
 			string before = null;
 			int start = 0, length = 0;
@@ -99,8 +100,9 @@ namespace DevExpress.XtraEditors
 			{
 				if (box != null)
 				{
-					ValueFromUI(box.Text);
-					if (!m_Showing && box.Text == before)
+					string typed = box.Text;
+					ValueFromUI(typed);
+					if (!m_Showing && box.Text != typed && box.Text == before)
 						box.Select(start, length);
 				}
 				OnTextChanged(e);

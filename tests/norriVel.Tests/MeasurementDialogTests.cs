@@ -220,8 +220,11 @@ namespace norriVel.Tests
 			}
 		}
 
-		[Fact]
-		public void RefusedMinusLeavesTheNumberAsItWas()
+		/// <summary>Keys typed over the selected value: a refused minus leaves the number as it was; a key giving the selected text again is kept.</summary>
+		[Theory]
+		[InlineData("teMarkBlockSizeNum", "-0.4", "0.4")]
+		[InlineData("teCoefNum", "1.5", "1.5")]
+		public void RefusedMinusLeavesTheNumberAsItWas(string field, string typed, string expected)
 		{
 			using (TestApp app = new TestApp())
 			{
@@ -229,10 +232,10 @@ namespace norriVel.Tests
 				string text = null;
 				OnDialog<Msrmnt2dFrm>(f =>
 				{
-					TextBox box = TestApp.Find<TextBox>(Get<TextEdit>(f, "teMarkBlockSizeNum"));
+					TextBox box = TestApp.Find<TextBox>(Get<TextEdit>(f, field));
 					box.Focus();
 					box.SelectAll();
-					foreach (char c in "-0.4")
+					foreach (char c in typed)
 					{
 						TestApp.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.None));
 						box.SelectedText = c.ToString();
@@ -241,7 +244,7 @@ namespace norriVel.Tests
 					f.DialogResult = DialogResult.Cancel;
 				});
 				Run(() => om.AddMeasurement((int)eMsrmntBase.Count, Guid.Empty, Guid.Empty));
-				Assert.Equal("0.4", text);
+				Assert.Equal(expected, text);
 			}
 		}
 

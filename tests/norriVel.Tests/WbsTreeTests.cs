@@ -215,6 +215,10 @@ namespace norriVel.Tests
 				Assert.Single(seen);
 				Assert.Equal(Id(5, 1).ToString(), MsrmntsBaseUIIntfc.CurDocCtrl.SheetGID);
 				Assert.Equal(before + 1, app.Proj.Msrmnts2d().Rows.Count);
+				// the sheet's Undo is offered at once, and takes the new measurement back
+				Assert.True(MsrmntsBaseUIIntfc.CurDocCtrl.bbiUndo.Enabled);
+				Call(MsrmntsBaseUIIntfc.CurDocCtrl.bbiUndo, "OnClick", (object)null);
+				Assert.Equal(before, app.Proj.Msrmnts2d().Rows.Count);
 			}
 		}
 
