@@ -622,6 +622,7 @@ namespace exnMsrmnts2d
 			{
 				Ctrl.SaveDoc();
 				Ctrl.DocDraw(false);
+				Ctrl.SetButtons();
 			}
 			return true;
 		}
